@@ -1,0 +1,19 @@
+using System;
+using System.Windows.Forms;
+
+using Point = System.Drawing.Point;
+
+namespace BitmapCreator
+{
+    static class Program
+    {
+        /// <summary>
+        /// The main entry point for the application.
+        /// </summary>
+        [STAThread]
+        static void Main()
+        {
+            Application.Run(new MainForm());
+        }
+    }
+}

@@ -1,0 +1,16 @@
+using System.Runtime.InteropServices;
+
+namespace GAME
+{
+	[StructLayout(LayoutKind.Sequential, Size = 16)]
+	internal struct Color
+	{
+		public static unsafe void Assign(Color* destination, Color* source)
+		{
+			*(float*)destination = *(float*)source;
+			*(float*)((byte*)destination + 4) = *(float*)((byte*)source + 4);
+			*(float*)((byte*)destination + 8) = *(float*)((byte*)source + 8);
+			*(float*)((byte*)destination + 12) = *(float*)((byte*)source + 12);
+		}
+	}
+}

@@ -1,0 +1,828 @@
+using System;
+
+using mem;
+using std;
+using System.Runtime.InteropServices;
+
+internal partial class Module1
+{
+    internal static unsafe void PushBackString(aw* vector, ak* value)
+    {
+        ak* last = *(ak**)((byte*)vector + 4);
+        if (value < last && *(ak**)vector <= value)
+        {
+            long index = ((byte*)value - *(byte**)vector) / 24;
+            if (last == *(ak**)((byte*)vector + 8))
+            {
+                apw(vector, 1u);
+            }
+            ak* slot = *(ak**)((byte*)vector + 4);
+            if (slot != null)
+            {
+                akp(slot, (ak*)(*(byte**)vector + index * 24));
+            }
+        }
+        else
+        {
+            if (last == *(ak**)((byte*)vector + 8))
+            {
+                apw(vector, 1u);
+            }
+            ark((bf*)vector, *(ak**)((byte*)vector + 4), value);
+        }
+        *(byte**)((byte*)vector + 4) += 24;
+    }
+
+    internal static unsafe ak* AssignString(ak* target, ak* source)
+    {
+        if (target != source)
+        {
+            akn(target, source, 0u, uint.MaxValue);
+        }
+        return target;
+    }
+
+    internal static unsafe void TidyCreateEntities(cv* vector)
+    {
+        byte* first = *(byte**)vector;
+        if (first != null)
+        {
+            byte* last = *(byte**)((byte*)vector + 4);
+            for (byte* item = first; item != last; item += 48)
+            {
+                ask((GAME.CreateEntity*)item, 0u);
+            }
+            first = *(byte**)vector;
+            akg(first, (uint)((*(byte**)((byte*)vector + 8) - first) / 48), 48u);
+            *(byte**)vector = null;
+            *(byte**)((byte*)vector + 4) = null;
+            *(byte**)((byte*)vector + 8) = null;
+        }
+    }
+
+    internal static unsafe void TidyEditorAttachPoints(cy* vector)
+    {
+        byte* first = *(byte**)vector;
+        if (first != null)
+        {
+            byte* last = *(byte**)((byte*)vector + 4);
+            for (byte* item = first; item != last; item += 120)
+            {
+                amr((GAME.AttachPoint*)(item + 4));
+            }
+            first = *(byte**)vector;
+            akg(first, (uint)((*(byte**)((byte*)vector + 8) - first) / 120), 120u);
+            *(byte**)vector = null;
+            *(byte**)((byte*)vector + 4) = null;
+            *(byte**)((byte*)vector + 8) = null;
+        }
+    }
+
+    internal static unsafe void DestroyLastEditorAttachPoints(cy* vector, uint count)
+    {
+        byte* last = *(byte**)((byte*)vector + 4);
+        byte* newLast = last - count * 120u;
+        for (byte* item = newLast; item != last; item += 120)
+        {
+            amr((GAME.AttachPoint*)(item + 4));
+        }
+        *(byte**)((byte*)vector + 4) = newLast;
+    }
+
+    internal static unsafe void TidyPointerVector(cz* vector)
+    {
+        byte* first = *(byte**)vector;
+        if (first != null)
+        {
+            akg(first, (uint)((*(byte**)((byte*)vector + 8) - first) >> 2), 4u);
+            *(byte**)vector = null;
+            *(byte**)((byte*)vector + 4) = null;
+            *(byte**)((byte*)vector + 8) = null;
+        }
+    }
+
+    internal static unsafe void Tidy52ByteVector(db* vector)
+    {
+        byte* first = *(byte**)vector;
+        if (first != null)
+        {
+            akg(first, (uint)((*(byte**)((byte*)vector + 8) - first) / 52), 52u);
+            *(byte**)vector = null;
+            *(byte**)((byte*)vector + 4) = null;
+            *(byte**)((byte*)vector + 8) = null;
+        }
+    }
+
+    internal static unsafe void TidyRigidBodyDescriptions(dd* vector)
+    {
+        byte* first = *(byte**)vector;
+        if (first != null)
+        {
+            byte* last = *(byte**)((byte*)vector + 4);
+            for (byte* item = first; item != last; item += 204)
+            {
+                beq((GAME.RigidBodyDescription*)item);
+            }
+            first = *(byte**)vector;
+            akg(first, (uint)((*(byte**)((byte*)vector + 8) - first) / 204), 204u);
+            *(byte**)vector = null;
+            *(byte**)((byte*)vector + 4) = null;
+            *(byte**)((byte*)vector + 8) = null;
+        }
+    }
+
+    internal static unsafe void TrivialDestructorA(dq* value)
+    {
+    }
+
+    internal static unsafe void TrivialDestructorB(dr* value)
+    {
+    }
+
+    internal static unsafe void ReleaseSingleNode(di* holder)
+    {
+        akg(*(void**)holder, 1u, 8u);
+        *(void**)holder = null;
+    }
+
+    [return: MarshalAs(UnmanagedType.U1)]
+    internal static unsafe bool StringEquals(ak* left, ak* right)
+    {
+        return akl(left, right) == 0;
+    }
+
+    internal static unsafe GAME.MIFManager.EditorAttachPoint* CopyEditorAttachPoints(GAME.MIFManager.EditorAttachPoint* first, GAME.MIFManager.EditorAttachPoint* last, GAME.MIFManager.EditorAttachPoint* dest)
+    {
+        byte* target = (byte*)dest;
+        for (byte* source = (byte*)first; source != (byte*)last; source += 120, target += 120)
+        {
+            *target = *source;
+            bod((GAME.AttachPoint*)(target + 4), (GAME.AttachPoint*)(source + 4));
+        }
+        return (GAME.MIFManager.EditorAttachPoint*)target;
+    }
+
+    internal static unsafe GAME.AttachedEntity* MoveAttachedEntities(GAME.AttachedEntity* first, GAME.AttachedEntity* last, GAME.AttachedEntity* dest)
+    {
+        byte* target = (byte*)dest;
+        for (byte* source = (byte*)first; source != (byte*)last; source += 28, target += 28)
+        {
+            alf((ak*)target, (ak*)source);
+            *(int*)(target + 24) = *(int*)(source + 24);
+        }
+        return (GAME.AttachedEntity*)target;
+    }
+
+    internal static unsafe GAME.AttachedEntity* CopyAttachedEntities(GAME.AttachedEntity* first, GAME.AttachedEntity* last, GAME.AttachedEntity* dest)
+    {
+        byte* target = (byte*)dest;
+        for (byte* source = (byte*)first; source != (byte*)last; source += 28, target += 28)
+        {
+            AssignString((ak*)target, (ak*)source);
+            *(int*)(target + 24) = *(int*)(source + 24);
+        }
+        return (GAME.AttachedEntity*)target;
+    }
+
+    [return: MarshalAs(UnmanagedType.U1)]
+    internal static unsafe bool IsSeparatorPunctuation(GAME.cu* tokenizer, sbyte c)
+    {
+        return c > 0 && c != '-' && c != '.' && c != '_' && ispunct(c) != 0;
+    }
+
+    [return: MarshalAs(UnmanagedType.U1)]
+    internal static unsafe bool IsDelimiter(GAME.cu* tokenizer, sbyte c)
+    {
+        bool whitespace = c > 0 && (isspace(c) != 0 || c == '\n' || c == '\r');
+        return whitespace || IsSeparatorPunctuation(tokenizer, c);
+    }
+
+    internal static unsafe df* MoveAssignVector(df* target, df* source)
+    {
+        if (target != source)
+        {
+            apr(target);
+            *(int*)target = *(int*)source;
+            *(int*)((byte*)target + 4) = *(int*)((byte*)source + 4);
+            *(int*)((byte*)target + 8) = *(int*)((byte*)source + 8);
+            *(int*)source = 0;
+            *(int*)((byte*)source + 4) = 0;
+            *(int*)((byte*)source + 8) = 0;
+        }
+        return target;
+    }
+
+    internal static unsafe GAME.JointDescription* CopyJointDescriptions(GAME.JointDescription* first, GAME.JointDescription* last, GAME.JointDescription* dest)
+    {
+        uint size = (uint)((byte*)last - (byte*)first);
+        memmove(dest, first, size);
+        return (GAME.JointDescription*)((byte*)dest + size);
+    }
+
+    internal static unsafe GAME.JointDescription* UninitializedCopyJointDescriptions(GAME.JointDescription* first, GAME.JointDescription* last, GAME.JointDescription* dest, dk* allocator)
+    {
+        _Any_tag anyTag = default(_Any_tag);
+        _General_ptr_iterator_tag iteratorTag = default(_General_ptr_iterator_tag);
+        return asd(first, last, dest, allocator, iteratorTag, anyTag);
+    }
+
+    internal static unsafe bd* End(aw* vector, bd* result)
+    {
+        *(int*)result = *(int*)((byte*)vector + 4);
+        return result;
+    }
+
+    internal static unsafe bd* Begin(aw* vector, bd* result)
+    {
+        *(int*)result = *(int*)vector;
+        return result;
+    }
+
+    internal static unsafe cl* End(dd* vector, cl* result)
+    {
+        *(int*)result = *(int*)((byte*)vector + 4);
+        return result;
+    }
+
+    internal static unsafe cl* Begin(dd* vector, cl* result)
+    {
+        *(int*)result = *(int*)vector;
+        return result;
+    }
+
+    internal static unsafe cb* End(df* vector, cb* result)
+    {
+        *(int*)result = *(int*)((byte*)vector + 4);
+        return result;
+    }
+
+    internal static unsafe cb* Begin(df* vector, cb* result)
+    {
+        *(int*)result = *(int*)vector;
+        return result;
+    }
+
+    internal static unsafe GAME.MIFManager.RigidBodyUndo** CopyRigidBodyUndoPointers(GAME.MIFManager.RigidBodyUndo** first, GAME.MIFManager.RigidBodyUndo** last, GAME.MIFManager.RigidBodyUndo** dest)
+    {
+        uint size = (uint)((byte*)last - (byte*)first);
+        memmove(dest, first, size);
+        return (GAME.MIFManager.RigidBodyUndo**)((byte*)dest + size);
+    }
+
+    internal static unsafe df* MoveConstructVector(df* target, df* source)
+    {
+        *(int*)target = *(int*)source;
+        *(int*)((byte*)target + 4) = *(int*)((byte*)source + 4);
+        *(int*)((byte*)target + 8) = *(int*)((byte*)source + 8);
+        *(int*)source = 0;
+        *(int*)((byte*)source + 4) = 0;
+        *(int*)((byte*)source + 8) = 0;
+        return target;
+    }
+
+    internal static unsafe Viewer.FFDManager* ConstructFfdManager(Viewer.FFDManager* manager)
+    {
+        byte* gizmo = (byte*)manager;
+        for (int i = 0; i < 8; i++)
+        {
+            bgl((GAME.TransformGizmo*)gizmo);
+            gizmo += 148;
+        }
+        return manager;
+    }
+
+    internal static unsafe void DestroyFfdManager(Viewer.FFDManager* manager)
+    {
+    }
+
+    internal static unsafe void DrawFfdManager(Viewer.FFDManager* manager, GAME.GraphicsCanvas* canvas, GAME.Camera* camera, GAME.Viewport* viewport)
+    {
+        byte* gizmo = (byte*)manager;
+        for (int i = 0; i < 8; i++)
+        {
+            bfj((GAME.TransformGizmo*)gizmo, canvas, camera, viewport);
+            gizmo += 148;
+        }
+    }
+
+    internal static unsafe void ApplyFfdControlPoints(Viewer.FFDManager* manager, GAME.ViewerEntity* entity)
+    {
+        byte* gizmo = (byte*)manager;
+        for (int index = 0; index < 8; index++)
+        {
+            bgu(baj(entity), index, (GAME.Vec3*)((byte*)bfw((GAME.TransformGizmo*)gizmo) + 36));
+            gizmo += 148;
+        }
+    }
+
+    [return: MarshalAs(UnmanagedType.U1)]
+    internal static unsafe bool HandleFfdMouseButton(Viewer.FFDManager* manager, GAME.Camera* camera, GAME.Viewport* viewport, int button, int state, GAME.Vec2* position)
+    {
+        byte* gizmo = (byte*)manager;
+        for (int i = 0; i < 8; i++)
+        {
+            bgc((GAME.TransformGizmo*)gizmo, camera, viewport, button, state, position);
+            gizmo += 148;
+        }
+        return true;
+    }
+
+    [return: MarshalAs(UnmanagedType.U1)]
+    internal static unsafe bool HandleFfdMouseMove(Viewer.FFDManager* manager, GAME.Camera* camera, GAME.Viewport* viewport, GAME.Vec2* position)
+    {
+        byte* gizmo = (byte*)manager;
+        for (int i = 0; i < 8; i++)
+        {
+            bfz((GAME.TransformGizmo*)gizmo, camera, viewport, position);
+            gizmo += 148;
+        }
+        return true;
+    }
+
+    internal static unsafe uint HashBytes(byte* first, uint count)
+    {
+        uint hash = 2166136261u;
+        for (uint i = 0u; i < count; i++)
+        {
+            hash = (first[i] ^ hash) * 16777619u;
+        }
+        return hash;
+    }
+
+    internal static float WrapRange(float x, float min, float max)
+    {
+        float range = max - min;
+        if (x < min)
+        {
+            x = (float)Math.Floor((max - x) / range) * range + x;
+        }
+        if (x >= max)
+        {
+            x = x - (float)Math.Floor((x - min) / range) * range;
+        }
+        return x;
+    }
+
+    internal static unsafe GAME.Vec3* ScaleVec3(GAME.Vec3* result, float x, GAME.Vec3* v)
+    {
+        *(float*)result = *(float*)v * x;
+        *(float*)((byte*)result + 4) = *(float*)((byte*)v + 4) * x;
+        *(float*)((byte*)result + 8) = *(float*)((byte*)v + 8) * x;
+        return result;
+    }
+
+    internal static unsafe float DotVec3(GAME.Vec3* v, GAME.Vec3* w)
+    {
+        return *(float*)((byte*)v + 4) * *(float*)((byte*)w + 4)
+            + *(float*)v * *(float*)w
+            + *(float*)((byte*)v + 8) * *(float*)((byte*)w + 8);
+    }
+
+    internal static unsafe void ReadCoords(GAME.BinaryReader* reader, GAME.Coords* value)
+    {
+        ate(reader, (GAME.Vec3*)value);
+        ate(reader, (GAME.Vec3*)((byte*)value + 12));
+        ate(reader, (GAME.Vec3*)((byte*)value + 24));
+        ate(reader, (GAME.Vec3*)((byte*)value + 36));
+    }
+
+    internal static unsafe GAME.PhysicsRigidBody2.CreateParams* InitRigidBodyCreateParams(GAME.PhysicsRigidBody2.CreateParams* createParams)
+    {
+        byte* p = (byte*)createParams;
+        *(int*)p = 0;
+        *(sbyte*)(p + 4) = 1;
+        *(int*)(p + 8) = 0;
+        bgt((GAME.Coords*)(p + 12));
+        *(float*)(p + 60) = 0f;
+        *(float*)(p + 64) = 0f;
+        *(float*)(p + 68) = 0f;
+        *(int*)(p + 72) = 0;
+        *(float*)(p + 76) = 0f;
+        *(float*)(p + 80) = 1f;
+        *(float*)(p + 84) = 0f;
+        *(short*)(p + 88) = 0;
+        *(short*)(p + 90) = 0;
+        *(float*)(p + 92) = 0f;
+        *(float*)(p + 96) = 0f;
+        *(float*)(p + 100) = 0f;
+        *(float*)(p + 104) = 0f;
+        *(float*)(p + 108) = 0f;
+        *(sbyte*)(p + 112) = 0;
+        *(int*)(p + 116) = 0;
+        *(int*)(p + 120) = 0;
+        return createParams;
+    }
+
+    internal static unsafe void SetViewMesh(Viewer.ViewerBackend* backend, [MarshalAs(UnmanagedType.U1)] bool viewMesh)
+    {
+        *(bool*)((byte*)backend + 460) = viewMesh;
+    }
+
+    internal static unsafe void SetFfdMode(Viewer.ViewerBackend* backend, [MarshalAs(UnmanagedType.U1)] bool ffdMode)
+    {
+        GAME.ViewerEntity* entity = *(GAME.ViewerEntity**)((byte*)backend + 56);
+        if (ffdMode)
+        {
+            asp((Viewer.FFDManager*)((byte*)backend + 688), entity);
+        }
+        bah(entity, ffdMode);
+        *(bool*)((byte*)backend + 484) = ffdMode;
+    }
+
+    internal static unsafe void SetViewHitBoxes(Viewer.ViewerBackend* backend, [MarshalAs(UnmanagedType.U1)] bool viewHitBoxes)
+    {
+        *(bool*)((byte*)backend + 480) = viewHitBoxes;
+    }
+
+    [return: MarshalAs(UnmanagedType.U1)]
+    internal static unsafe bool IsPrimaryMaskBitSet(Viewer.ViewerBackend* backend, int i)
+    {
+        return awp((ej*)((byte*)backend + 464), (uint)i);
+    }
+
+    [return: MarshalAs(UnmanagedType.U1)]
+    internal static unsafe bool IsSecondaryMaskBitSet(Viewer.ViewerBackend* backend, int i)
+    {
+        return awp((ej*)((byte*)backend + 488), (uint)i);
+    }
+
+    internal static unsafe void SetViewAnimation(Viewer.ViewerBackend* backend, [MarshalAs(UnmanagedType.U1)] bool viewAnimation)
+    {
+        baf(*(GAME.ViewerEntity**)((byte*)backend + 56), viewAnimation);
+    }
+
+    internal static unsafe void SetViewAttachments(Viewer.ViewerBackend* backend, [MarshalAs(UnmanagedType.U1)] bool viewAttachments)
+    {
+        *(bool*)((byte*)backend + 481) = viewAttachments;
+    }
+
+    internal static unsafe void SetAuxiliaryView(Viewer.ViewerBackend* backend, [MarshalAs(UnmanagedType.U1)] bool state)
+    {
+        *(bool*)((byte*)backend + 482) = state;
+    }
+
+    internal static unsafe int GetMeshElementCount(Viewer.ViewerBackend* backend)
+    {
+        GAME.GraphicsMesh* mesh = bal(*(GAME.ViewerEntity**)((byte*)backend + 56));
+        if (mesh != null)
+        {
+            return (int)bee(mesh);
+        }
+        return 0;
+    }
+
+    internal static unsafe int GetAttachPointCount(Viewer.ViewerBackend* backend)
+    {
+        return amd((GAME.MIFManager*)((byte*)backend + 60));
+    }
+
+    internal static unsafe GAME.AttachPoint* GetAttachPoint(Viewer.ViewerBackend* backend, uint i)
+    {
+        return ame((GAME.MIFManager*)((byte*)backend + 60), i);
+    }
+
+    internal static unsafe void SelectAttachPoint(Viewer.ViewerBackend* backend, int i)
+    {
+        amg((GAME.MIFManager*)((byte*)backend + 60), i);
+    }
+
+    internal static unsafe GAME.AttachPoint* GetSelectedAttachPoint(Viewer.ViewerBackend* backend)
+    {
+        GAME.MIFManager* manager = (GAME.MIFManager*)((byte*)backend + 60);
+        int selected = amf(manager);
+        if (selected == -1)
+        {
+            return null;
+        }
+        return ame(manager, (uint)selected);
+    }
+
+    internal static unsafe void RenameSelectedAttachPoint(Viewer.ViewerBackend* backend, sbyte* newName)
+    {
+        GAME.MIFManager* manager = (GAME.MIFManager*)((byte*)backend + 60);
+        int selected = amf(manager);
+        amh(manager, selected, newName);
+    }
+
+    internal static unsafe void SetSelectedAttachPointBone(Viewer.ViewerBackend* backend, sbyte* newBone)
+    {
+        GAME.MIFManager* manager = (GAME.MIFManager*)((byte*)backend + 60);
+        int selected = amf(manager);
+        ami(manager, selected, newBone);
+    }
+
+    internal static unsafe void SetSelectedAttachPointRecord(Viewer.ViewerBackend* backend, ak* recordName)
+    {
+        GAME.MIFManager* manager = (GAME.MIFManager*)((byte*)backend + 60);
+        int selected = amf(manager);
+        amj(manager, selected, recordName);
+    }
+
+    internal static unsafe void RefreshAttachPoints(Viewer.ViewerBackend* backend)
+    {
+        amo((GAME.MIFManager*)((byte*)backend + 60));
+    }
+
+    internal static unsafe void SetSelectedAttachPointOption(Viewer.ViewerBackend* backend, int i)
+    {
+        GAME.MIFManager* manager = (GAME.MIFManager*)((byte*)backend + 60);
+        int selected = amf(manager);
+        aml(manager, selected, i);
+    }
+
+    internal static unsafe int GetSelectedAttachPointOptionCount(Viewer.ViewerBackend* backend)
+    {
+        GAME.MIFManager* manager = (GAME.MIFManager*)((byte*)backend + 60);
+        int selected = amf(manager);
+        return amm(manager, selected);
+    }
+
+    internal static unsafe ak* GetSelectedAttachPointOption(Viewer.ViewerBackend* backend, int i)
+    {
+        GAME.MIFManager* manager = (GAME.MIFManager*)((byte*)backend + 60);
+        int selected = amf(manager);
+        return amn(manager, selected, i);
+    }
+
+    internal static unsafe ak* GetCurrentName(Viewer.ViewerBackend* backend)
+    {
+        return (ak*)((byte*)backend + 12);
+    }
+
+    internal static unsafe mem.aq* GetHandle(Viewer.ViewerBackend* backend)
+    {
+        return (mem.aq*)((byte*)backend + 36);
+    }
+
+    internal static unsafe void SetGizmoMode(Viewer.ViewerBackend* backend, GAME.TransformGizmo.Mode mode)
+    {
+        amv((GAME.MIFManager*)((byte*)backend + 60), mode);
+    }
+
+    internal static unsafe GAME.MIFManager* GetMifManager(Viewer.ViewerBackend* backend)
+    {
+        return (GAME.MIFManager*)((byte*)backend + 60);
+    }
+
+    internal static unsafe void SetEntityOption(Viewer.ViewerBackend* backend, [MarshalAs(UnmanagedType.U1)] bool value)
+    {
+        bag(*(GAME.ViewerEntity**)((byte*)backend + 56), value);
+    }
+
+    internal static unsafe void SetSimulationEnabled(Viewer.ViewerBackend* backend, [MarshalAs(UnmanagedType.U1)] bool state)
+    {
+        *(bool*)((byte*)backend + 1888) = state;
+        GAME.ViewerEntity* entity = *(GAME.ViewerEntity**)((byte*)backend + 56);
+        ban(entity, 0);
+        if (bal(entity) != null)
+        {
+            if (state)
+            {
+                bav(entity, *((byte*)backend + 1889) != 0);
+            }
+            else
+            {
+                baw(entity);
+            }
+        }
+    }
+
+    internal static unsafe void SetSimulationVariant(Viewer.ViewerBackend* backend, [MarshalAs(UnmanagedType.U1)] bool state)
+    {
+        *(bool*)((byte*)backend + 1889) = state;
+        if (*((byte*)backend + 1888) != 0)
+        {
+            SetSimulationEnabled(backend, false);
+            SetSimulationEnabled(backend, true);
+        }
+    }
+
+    internal static unsafe void SetCameraYaw(Viewer.ViewerBackend* backend, float cameraYaw)
+    {
+        *(float*)((byte*)backend + 520) = cameraYaw;
+        avy(backend);
+    }
+
+    internal static unsafe void SetCameraPitch(Viewer.ViewerBackend* backend, float cameraPitch)
+    {
+        float limit = (float)(akb * 0.5 - aka);
+        float pitch = cameraPitch > -limit ? cameraPitch : -limit;
+        *(float*)((byte*)backend + 524) = pitch < limit ? pitch : limit;
+        avy(backend);
+    }
+
+    internal static unsafe void SetCameraDistance(Viewer.ViewerBackend* backend, float cameraDistance)
+    {
+        float distance = cameraDistance > 0.1f ? cameraDistance : 0.1f;
+        *(float*)((byte*)backend + 528) = distance < 50f ? distance : 50f;
+        avy(backend);
+    }
+
+    internal static unsafe void SetTime(Viewer.ViewerBackend* backend, int time)
+    {
+        GAME.GraphicsAnim* animation = bam(*(GAME.ViewerEntity**)((byte*)backend + 56));
+        if (animation != null)
+        {
+            double duration = (float)(bgx(animation) - 1u) * 1000d;
+            float length = (float)Math.Floor((float)(duration / (float)bgw(animation)) + 0.5f);
+            *(int*)((byte*)backend + 456) = (int)WrapRange(time, 0f, length + 1f);
+        }
+        else
+        {
+            *(int*)((byte*)backend + 456) = 0;
+        }
+    }
+
+    internal static unsafe void SetWireframe(Viewer.ViewerBackend* backend, [MarshalAs(UnmanagedType.U1)] bool wireframe)
+    {
+        *(bool*)((byte*)backend + 485) = wireframe;
+    }
+
+    internal static unsafe void SetEnabled(Viewer.ViewerBackend* backend, [MarshalAs(UnmanagedType.U1)] bool enable)
+    {
+        *(bool*)((byte*)backend + 483) = enable;
+    }
+
+    internal static unsafe int GetTime(Viewer.ViewerBackend* backend)
+    {
+        return *(int*)((byte*)backend + 456);
+    }
+
+    internal static unsafe float GetCameraYaw(Viewer.ViewerBackend* backend)
+    {
+        return *(float*)((byte*)backend + 520);
+    }
+
+    internal static unsafe float GetCameraPitch(Viewer.ViewerBackend* backend)
+    {
+        return *(float*)((byte*)backend + 524);
+    }
+
+    internal static unsafe float GetCameraDistance(Viewer.ViewerBackend* backend)
+    {
+        return *(float*)((byte*)backend + 528);
+    }
+
+    internal static unsafe GAME.Camera* GetCamera(Viewer.ViewerBackend* backend)
+    {
+        return (GAME.Camera*)((byte*)backend + 532);
+    }
+
+    internal static unsafe GAME.Region* GetRegion(Viewer.ViewerBackend* backend)
+    {
+        return *(GAME.Region**)((byte*)backend + 52);
+    }
+
+    internal static unsafe GAME.Color* GetClearColor(Viewer.ViewerBackend* backend, GAME.Color* result)
+    {
+        *(float*)result = *(float*)((byte*)backend + 504);
+        *(float*)((byte*)result + 4) = *(float*)((byte*)backend + 508);
+        *(float*)((byte*)result + 8) = *(float*)((byte*)backend + 512);
+        *(float*)((byte*)result + 12) = *(float*)((byte*)backend + 516);
+        return result;
+    }
+
+    internal static unsafe GAME.GraphicsMesh* GetMesh(Viewer.ViewerBackend* backend)
+    {
+        return bal(*(GAME.ViewerEntity**)((byte*)backend + 56));
+    }
+
+    internal static unsafe GAME.GraphicsAnim* GetAnimation(Viewer.ViewerBackend* backend)
+    {
+        return bam(*(GAME.ViewerEntity**)((byte*)backend + 56));
+    }
+
+    internal static unsafe void UpdateMifManager(Viewer.ViewerBackend* backend)
+    {
+        ams((GAME.MIFManager*)((byte*)backend + 60));
+    }
+
+    internal static unsafe void DestroyEc(mem.ec* value)
+    {
+        Tidy48ByteVector((eh*)value);
+    }
+
+    internal static unsafe void DestroySoundEntry(ed* entry)
+    {
+        bhl((GAME.SoundDescriptor*)((byte*)entry + 4));
+    }
+
+    internal static unsafe GAME.SkeletalPose* GetSkeletalPose(Viewer.ViewerBackend* backend)
+    {
+        return bao(*(GAME.ViewerEntity**)((byte*)backend + 56));
+    }
+
+    internal static unsafe void SetSelectedJoint(Viewer.ViewerBackend* backend, uint j)
+    {
+        *(uint*)((byte*)backend + 684) = j;
+    }
+
+    internal static unsafe dv* End(eg* tree, dv* result)
+    {
+        *(int*)result = *(int*)tree;
+        return result;
+    }
+
+    internal static unsafe ee* End(eg* tree, ee* result)
+    {
+        *(int*)result = *(int*)tree;
+        return result;
+    }
+
+    internal static unsafe eb* ConstructTree(eb* tree)
+    {
+        *(void**)tree = null;
+        *(int*)((byte*)tree + 4) = 0;
+        *(void**)tree = axu((em*)tree);
+        return tree;
+    }
+
+    internal static unsafe void DestroyBitVector(ej* bits)
+    {
+        axo((ep*)bits);
+    }
+
+    internal static unsafe ak* AssignCString(ak* text, sbyte* source)
+    {
+        sbyte* end = source;
+        while (*end != 0)
+        {
+            end++;
+        }
+        return apx(text, source, (uint)(end - source));
+    }
+
+    internal static unsafe void FreeTreeHead(em* tree)
+    {
+        akg(*(void**)tree, 1u, 104u);
+    }
+
+    internal static unsafe void EraseSubtree(eg* tree, el* node)
+    {
+        while (*((sbyte*)node + 13) == 0)
+        {
+            EraseSubtree(tree, *(el**)((byte*)node + 8));
+            el* next = *(el**)node;
+            bhl((GAME.SoundDescriptor*)((byte*)node + 20));
+            akg(node, 1u, 104u);
+            node = next;
+        }
+    }
+
+    internal static unsafe void Tidy48ByteVector(eh* vector)
+    {
+        byte* first = *(byte**)vector;
+        if (first != null)
+        {
+            akg(first, (uint)((*(byte**)((byte*)vector + 8) - first) / 48), 48u);
+            *(byte**)vector = null;
+            *(byte**)((byte*)vector + 4) = null;
+            *(byte**)((byte*)vector + 8) = null;
+        }
+    }
+
+    internal static unsafe dx* End(ej* bits, dx* result)
+    {
+        Begin(bits, result);
+        uint size = *(uint*)((byte*)bits + 12);
+        if (size > 0u)
+        {
+            AdvanceBitIterator((dw*)result, (int)size);
+        }
+        return result;
+    }
+
+    internal static unsafe dw* Begin(ej* bits, dw* result)
+    {
+        *(int*)result = *(int*)bits;
+        *(int*)((byte*)result + 4) = 0;
+        return result;
+    }
+
+    internal static unsafe dx* Begin(ej* bits, dx* result)
+    {
+        *(int*)result = *(int*)bits;
+        *(int*)((byte*)result + 4) = 0;
+        return result;
+    }
+
+    internal static unsafe void DestroyBitStorage(ep* storage)
+    {
+        axo(storage);
+    }
+
+    internal static unsafe dw* AdvanceBitIterator(dw* iterator, int offset)
+    {
+        int position = offset + *(int*)((byte*)iterator + 4);
+        if (offset < 0 && *(uint*)((byte*)iterator + 4) < (uint)(-offset))
+        {
+            *(byte**)iterator += -4 - ((-1 - position) >> 5 << 2);
+        }
+        else
+        {
+            *(byte**)iterator += position >> 5 << 2;
+        }
+        *(int*)((byte*)iterator + 4) = position & 31;
+        return iterator;
+    }
+}

@@ -1,0 +1,949 @@
+using System.Runtime.InteropServices;
+
+using GAME;
+
+
+internal partial class Module1
+{
+
+    internal static unsafe void* Allocate(uint _Count, uint _Sz, [MarshalAs(UnmanagedType.U1)] bool _Try_aligned_allocation)
+    {
+        if (_Count == 0u)
+            return null;
+
+        if (uint.MaxValue / _Sz < _Count)
+            bei();
+
+        void* _Ptr;
+        var _Bytes = _Count * _Sz;
+        if (_Try_aligned_allocation && 4096u <= _Bytes)
+        {
+            var _Overflow = _Bytes + 35u;
+            if (_Overflow <= _Bytes)
+                bei();
+
+            var _Block = (uint)@new(_Overflow);
+            if (_Block == 0)
+                _invalid_parameter_noinfo_noreturn();
+
+            _Ptr = (void*)((_Block + 35u) & 0xFFFFFFE0u);
+            *((int*)_Ptr - 1) = (int)_Block;
+        }
+        else
+        {
+            _Ptr = @new(_Bytes);
+            if (_Ptr == null)
+                _invalid_parameter_noinfo_noreturn();
+        }
+
+        return _Ptr;
+    }
+
+    internal static unsafe void Deallocate(void* _Ptr, uint _Count, uint _Sz)
+    {
+        if (_Count > uint.MaxValue / _Sz)
+            _invalid_parameter_noinfo_noreturn();
+
+        if (4096u <= _Count * _Sz)
+        {
+            if (((uint)_Ptr & 31u) != 0)
+                _invalid_parameter_noinfo_noreturn();
+
+            var _Ptr_user = (uint)*((int*)_Ptr - 1);
+            if (!(_Ptr_user < (uint)_Ptr))
+                _invalid_parameter_noinfo_noreturn();
+
+            var _Offset = (uint)_Ptr - _Ptr_user;
+            if (4u > _Offset)
+                _invalid_parameter_noinfo_noreturn();
+
+            if (_Offset > 35u)
+                _invalid_parameter_noinfo_noreturn();
+
+            _Ptr = (void*)_Ptr_user;
+        }
+
+        delete(_Ptr);
+    }
+
+    internal static unsafe void DestroyStringListHolder(mem.aq* self)
+    {
+        var tmp0_this = (std.aw*)self;
+        akr(tmp0_this);
+    }
+
+    internal static unsafe std.al* StringVectorEnd(std.aw* self, std.al* result)
+    {
+        *(int*)result = *(int*)((uint)self + 4);
+        return result;
+    }
+
+    internal static unsafe std.al* StringVectorBegin(std.aw* self, std.al* result)
+    {
+        *(int*)result = *(int*)self;
+        return result;
+    }
+
+    internal static unsafe void DestroyStringVector(std.aw* self)
+    {
+        var tmp0_this = self;
+        akr(tmp0_this);
+    }
+
+    internal static unsafe void DestroyStringValue(std.ax* self)
+    {
+    }
+
+    internal static unsafe void DestroyStringBuffer(std.ay._Bxty* self)
+    {
+    }
+
+    internal static unsafe int CompareChars(sbyte* _Left, uint _Left_size, sbyte* _Right, uint _Right_size)
+    {
+        int _Trim;
+        if (_Left_size >= _Right_size)
+        {
+            _Trim = (int)_Right_size;
+        }
+        else
+        {
+            _Trim = (int)_Left_size;
+        }
+
+        uint _Count = (uint)_Trim;
+        if (_Count != 0)
+        {
+            uint _Nx;
+            var ptmp1_Right = _Right;
+            var _Ans = 0;
+            var _Ac_0 = *(byte*)_Left;
+            var _Bc_0 = *(byte*)ptmp1_Right;
+            if (_Ac_0 < _Bc_0)
+            {
+                _Ans = -1;
+            }
+            else if (_Bc_0 < _Ac_0)
+            {
+                _Ans = +1;
+            }
+            else
+            {
+                var _Diff = (int)(_Left - _Right);
+                for (_Nx = _Count;;)
+                {
+                    if (_Nx == 1)
+                    {
+                        _Ans = (_Left_size < _Right_size) ? -1 : 0;
+                        break;
+                    }
+                    else
+                    {
+                        _Nx--;
+                        ++ptmp1_Right;
+                        var _Ac = *(byte*)(_Diff + ptmp1_Right);
+                        var _Bc = *(byte*)ptmp1_Right;
+                        if (_Ac < _Bc)
+                        {
+                            _Ans = -1;
+                            break;
+                        }
+
+                        if (_Bc < _Ac)
+                        {
+                            _Ans = +1;
+                            break;
+                        }
+                    }
+                }
+            }
+            if (_Ans != 0)
+            {
+                return _Ans;
+            }
+        }
+
+        return _Left_size < _Right_size ? -1 : (_Left_size > _Right_size ? 1 : 0);
+    }
+
+    internal static unsafe void SwapStrings(std.ak* self, std.ak* _Right)
+    {
+        if (self != _Right)
+        {
+            akz(self, _Right);
+            uint _Tsize = *(uint*)((uint)self + 16);
+            *(uint*)((uint)self + 16) = *(uint*)((uint)_Right + 16);
+            *(uint*)((uint)_Right + 16) = _Tsize;
+            uint _Tres = *(uint*)((uint)self + 20);
+            *(uint*)((uint)self + 20) = *(uint*)((uint)_Right + 20);
+            *(uint*)((uint)_Right + 20) = _Tres;
+        }
+    }
+
+    internal static unsafe void TakeStringContents(std.ak* self, std.ak* _Right)
+    {
+        if (*(uint*)((uint)_Right + 20) < 16)
+        {
+            var _Len = *(uint*)((uint)_Right + 16) + 1;
+            if (_Len != 0)
+            {
+                memmove((void*)self, (void*)_Right, _Len);
+            }
+        }
+        else
+        {
+            if (self != null)
+            {
+                *(int*)self = *(int*)_Right;
+            }
+            *(int*)_Right = 0;
+        }
+        *(int*)((uint)self + 16) = *(int*)((uint)_Right + 16);
+        *(int*)((uint)self + 20) = *(int*)((uint)_Right + 20);
+        var tmp0_this = _Right;
+        akt(tmp0_this, false, 0u);
+    }
+
+    internal static unsafe std.bh* PartitionByMedianGuess(std.bh* self, std.ak* _First, std.ak* _Last, std.ao* _Pred)
+    {
+        var _Mid = (std.ak*)(((uint)_Last - (uint)_First) / 24 / 2 * 24 + (uint)_First);
+        GuessMedian(_First, _Mid, (std.ak*)((uint)_Last - 24), _Pred);
+
+        var _Pfirst = _Mid;
+        var _Plast = (std.ak*)((uint)_Pfirst + 24);
+
+        if ((uint)_First < (uint)_Pfirst)
+        {
+            while (akl((std.ak*)((uint)_Pfirst - 24), _Pfirst) >= 0 && akl(_Pfirst, (std.ak*)((uint)_Pfirst - 24)) >= 0)
+            {
+                _Pfirst = (std.ak*)((uint)_Pfirst - 24);
+                if ((uint)_First >= (uint)_Pfirst)
+                    break;
+            }
+        }
+
+        if ((uint)_Plast < (uint)_Last)
+        {
+            while (akl(_Plast, _Pfirst) >= 0 && akl(_Pfirst, _Plast) >= 0)
+            {
+                _Plast = (std.ak*)((uint)_Plast + 24);
+                if ((uint)_Plast >= (uint)_Last)
+                    break;
+            }
+        }
+
+        var _Mid2 = _Plast;
+        var _Mid1 = _Pfirst;
+
+        for (;;)
+        {
+            if ((uint)_Mid2 < (uint)_Last)
+            {
+                do
+                {
+                    if (akl(_Pfirst, _Mid2) >= 0)
+                    {
+                        if (akl(_Mid2, _Pfirst) < 0)
+                            break;
+
+                        var _Prev = _Plast;
+                        _Plast = (std.ak*)((uint)_Plast + 24);
+                        if (_Prev != _Mid2)
+                        {
+                            SwapStrings((std.ak*)((uint)_Plast - 24), _Mid2);
+                        }
+                    }
+                    _Mid2 = (std.ak*)((uint)_Mid2 + 24);
+                }
+                while ((uint)_Mid2 < (uint)_Last);
+            }
+
+            if ((uint)_First < (uint)_Mid1)
+            {
+                var _Prev = (std.ak*)((uint)_Mid1 - 24);
+                do
+                {
+                    if (akl(_Prev, _Pfirst) >= 0)
+                    {
+                        if (akl(_Pfirst, _Prev) < 0)
+                            break;
+
+                        _Pfirst = (std.ak*)((uint)_Pfirst - 24);
+                        if (_Pfirst != _Prev)
+                        {
+                            SwapStrings(_Pfirst, _Prev);
+                        }
+                    }
+                    _Mid1 = (std.ak*)((uint)_Mid1 - 24);
+                    _Prev = (std.ak*)((uint)_Prev - 24);
+                }
+                while ((uint)_First < (uint)_Mid1);
+            }
+
+            if (_Mid1 == _First)
+            {
+                if (_Mid2 == _Last)
+                    break;
+
+                if (_Plast != _Mid2)
+                {
+                    SwapStrings(_Pfirst, _Plast);
+                }
+
+                _Plast = (std.ak*)((uint)_Plast + 24);
+                var _Plast_0 = _Mid2;
+                var _Pfirst_0 = _Pfirst;
+                _Pfirst = (std.ak*)((uint)_Pfirst + 24);
+                _Mid2 = (std.ak*)((uint)_Mid2 + 24);
+                SwapStrings(_Pfirst_0, _Plast_0);
+            }
+            else if (_Mid2 == _Last)
+            {
+                _Mid1 = (std.ak*)((uint)_Mid1 - 24);
+                _Pfirst = (std.ak*)((uint)_Pfirst - 24);
+                if (_Mid1 != _Pfirst)
+                {
+                    SwapStrings(_Mid1, _Pfirst);
+                }
+
+                _Plast = (std.ak*)((uint)_Plast - 24);
+                SwapStrings(_Pfirst, _Plast);
+            }
+            else
+            {
+                _Mid1 = (std.ak*)((uint)_Mid1 - 24);
+                SwapStrings(_Mid2, _Mid1);
+                _Mid2 = (std.ak*)((uint)_Mid2 + 24);
+            }
+        }
+
+        *(int*)self = (int)_Pfirst;
+        *(int*)((uint)self + 4) = (int)_Plast;
+        return self;
+    }
+
+    internal static unsafe std.ak* MoveAssignString(std.ak* self, std.ak* _Right)
+    {
+        if (self != _Right)
+        {
+            var tmp0_this = self;
+            akt(tmp0_this, true, 0u);
+            var tmp1_this = self;
+            TakeStringContents(tmp1_this, _Right);
+        }
+        return self;
+    }
+
+    internal static unsafe void GuessMedian(std.ak* _First, std.ak* _Mid, std.ak* _Last, std.ao* _Pred)
+    {
+        var _Size = (int)(((uint)_Last - (uint)_First) / 24);
+        if (40 < _Size)
+        {
+            var _Delta = (uint)((_Size + 1) / 8);
+            var _Deltalo = (int)_Delta * 48;
+            var _Deltahi = (int)_Delta * 24;
+            MedianOfThree(_First, (std.ak*)((uint)_First + _Deltahi), (std.ak*)(_Deltalo + (uint)_First), _Pred);
+            MedianOfThree((std.ak*)((uint)_Mid - _Deltahi), _Mid, (std.ak*)(_Deltahi + (uint)_Mid), _Pred);
+            var _Plast = (std.ak*)((uint)_Last - _Deltahi);
+            MedianOfThree((std.ak*)((uint)_Last - _Deltalo), _Plast, _Last, _Pred);
+            MedianOfThree((std.ak*)((uint)_First + _Deltahi), _Mid, _Plast, _Pred);
+        }
+        else
+        {
+            MedianOfThree(_First, _Mid, _Last, _Pred);
+        }
+    }
+
+    internal static unsafe void PopHeapHole(std.ak* _First, int _Hole, int _Bottom, std.ak* _Val, std.ao* _Pred)
+    {
+        var _Idx = _Hole;
+        var _Bottom0 = _Hole;
+        int _Idx0;
+        for (_Idx0 = (_Bottom - 1) / 2; _Hole < _Idx0;)
+        {
+            _Bottom0 = _Bottom0 * 2 + 2;
+            if (akl((std.ak*)((uint)_First + _Bottom0 * 24), (std.ak*)((uint)_First + _Bottom0 * 24 - 24)) < 0)
+                --_Bottom0;
+
+            var tmp0_this = (std.ak*)((uint)_First + _Hole * 24);
+            var tmp1_this = (std.ak*)((uint)_First + _Bottom0 * 24);
+            MoveAssignString(tmp0_this, tmp1_this);
+            _Hole = _Bottom0;
+        }
+
+        if (_Bottom0 == _Idx0 && _Bottom % 2 == 0)
+        {
+            var tmp2_this = (std.ak*)((uint)_First + _Hole * 24);
+            var tmp3_this = (std.ak*)((uint)_First + _Bottom * 24 - 24);
+            MoveAssignString(tmp2_this, tmp3_this);
+            _Hole = _Bottom - 1;
+        }
+
+        PushHeap(_First, _Hole, _Idx, _Val, _Pred);
+    }
+
+    internal static unsafe void MedianOfThree(std.ak* _First, std.ak* _Mid, std.ak* _Last, std.ao* _Pred)
+    {
+        if (akl(_Mid, _First) < 0)
+        {
+            SwapStrings(_Mid, _First);
+        }
+
+        if (akl(_Last, _Mid) < 0)
+        {
+            SwapStrings(_Last, _Mid);
+            if (akl(_Mid, _First) < 0)
+                SwapStrings(_Mid, _First);
+        }
+    }
+
+    internal static unsafe void PushHeap(std.ak* _First, int _Hole, int _Top, std.ak* _Val, std.ao* _Pred)
+    {
+        for (var _Idx = (_Hole - 1) / 2; _Top < _Hole;)
+        {
+            var _Newval = (std.ak*)((uint)_First + _Idx * 24);
+            if (akl(_Newval, _Val) >= 0)
+                break;
+
+            var tmp0_this = (std.ak*)((uint)_First + _Hole * 24);
+            var tmp1_this = _Newval;
+            MoveAssignString(tmp0_this, tmp1_this);
+            _Hole = _Idx;
+            _Idx = (_Idx - 1) / 2;
+        }
+
+        var tmp2_this = (std.ak*)((uint)_First + _Hole * 24);
+        var tmp3_this = _Val;
+        MoveAssignString(tmp2_this, tmp3_this);
+    }
+
+    internal static unsafe void delete(void* _Ptr, void* _Place)
+    {
+    }
+
+
+    internal static unsafe void DestroyContainerBase(std._Container_base12* self)
+    {
+    }
+
+    internal static unsafe void DestroyIteratorBase(std._Iterator_base12* self)
+    {
+    }
+
+
+    internal static unsafe GAME.Vec3* AddVectors(Vec3* self, Vec3* v, Vec3* w)
+    {
+        var r = (float*)self;
+        var a = (float*)v;
+        var b = (float*)w;
+        r[0] = (float)((double)a[0] + (double)b[0]);
+        r[1] = (float)((double)a[1] + (double)b[1]);
+        r[2] = (float)((double)a[2] + (double)b[2]);
+        return self;
+    }
+
+    internal static unsafe GAME.Vec3* SubtractVectors(Vec3* self, Vec3* v, Vec3* w)
+    {
+        var r = (float*)self;
+        var a = (float*)v;
+        var b = (float*)w;
+        r[0] = (float)((double)a[0] - (double)b[0]);
+        r[1] = (float)((double)a[1] - (double)b[1]);
+        r[2] = (float)((double)a[2] - (double)b[2]);
+        return self;
+    }
+
+    internal static unsafe GAME.Vec3* ScaleVector(Vec3* self, Vec3* v, float x)
+    {
+        var r = (float*)self;
+        var a = (float*)v;
+        r[0] = (float)((double)a[0] * (double)x);
+        r[1] = (float)((double)a[1] * (double)x);
+        r[2] = (float)((double)a[2] * (double)x);
+        return self;
+    }
+
+    internal static unsafe GAME.Coords* MultiplyCoords(Coords* self, Coords* c1, Coords* c2)
+    {
+        bgt(self);
+        var r = (float*)self;
+        var a = (float*)c1;
+        var b = (float*)c2;
+        r[0] = (float)((double)a[0] * (double)b[0] + (double)a[3] * (double)b[1] + (double)a[6] * (double)b[2]);
+        r[1] = (float)((double)a[1] * (double)b[0] + (double)a[4] * (double)b[1] + (double)b[2] * (double)a[7]);
+        r[2] = (float)((double)a[2] * (double)b[0] + (double)a[5] * (double)b[1] + (double)b[2] * (double)a[8]);
+        r[3] = (float)((double)b[4] * (double)a[3] + (double)b[3] * (double)a[0] + (double)a[6] * (double)b[5]);
+        r[4] = (float)((double)a[4] * (double)b[4] + (double)a[1] * (double)b[3] + (double)a[7] * (double)b[5]);
+        r[5] = (float)((double)a[5] * (double)b[4] + (double)a[2] * (double)b[3] + (double)a[8] * (double)b[5]);
+        r[6] = (float)((double)b[7] * (double)a[3] + (double)b[6] * (double)a[0] + (double)a[6] * (double)b[8]);
+        r[7] = (float)((double)a[4] * (double)b[7] + (double)b[6] * (double)a[1] + (double)a[7] * (double)b[8]);
+        r[8] = (float)((double)a[5] * (double)b[7] + (double)a[2] * (double)b[6] + (double)a[8] * (double)b[8]);
+        r[9] = (float)((double)b[10] * (double)a[3] + (double)b[9] * (double)a[0] + (double)a[6] * (double)b[11] + (double)a[9]);
+        r[10] = (float)((double)b[10] * (double)a[4] + (double)b[9] * (double)a[1] + (double)a[7] * (double)b[11] + (double)a[10]);
+        r[11] = (float)((double)b[10] * (double)a[5] + (double)b[9] * (double)a[2] + (double)a[8] * (double)b[11] + (double)a[11]);
+        return self;
+    }
+
+    internal static unsafe GAME.Vec3* TransformPoint(Coords* self, Vec3* result, Vec3* v)
+    {
+        var m = (float*)self;
+        var r = (float*)result;
+        var _Y = ((float*)v)[1];
+        var _X = ((float*)v)[0];
+        var _Z = ((float*)v)[2];
+        r[0] = (float)((double)m[3] * (double)_Y + (double)_X * (double)m[0] + (double)m[6] * (double)_Z + (double)m[9]);
+        r[1] = (float)((double)m[1] * (double)_X + (double)m[4] * (double)_Y + (double)m[7] * (double)_Z + (double)m[10]);
+        r[2] = (float)((double)m[2] * (double)_X + (double)m[5] * (double)_Y + (double)m[8] * (double)_Z + (double)m[11]);
+        return result;
+    }
+
+
+    internal static unsafe void DestroyRigidBodyList(mem.cp* self)
+    {
+        var tmp0_this = (std.dd*)self;
+        apo(tmp0_this);
+    }
+
+    internal static unsafe void DestroyJointList(mem.cq* self)
+    {
+        var tmp0_this = (std.db*)self;
+        apm(tmp0_this);
+    }
+
+    internal static unsafe void SetEntity(MIFManager* self, Entity* entity)
+    {
+        *(int*)((uint)self + 4) = (int)entity;
+    }
+
+    internal static unsafe void DestroyCsVector(mem.cs* self)
+    {
+        var tmp0_this = (std.cz*)self;
+        apl(tmp0_this);
+    }
+
+    internal static unsafe void SetPose(MIFManager* self, SkeletalPose* pose)
+    {
+        bep((SkeletalPose*)((uint)self + 60), pose);
+        anx(self);
+    }
+
+    internal static unsafe int GetAttachPointCount(MIFManager* self)
+    {
+        return (*(int*)((uint)self + 88) - *(int*)((uint)self + 84)) / 120;
+    }
+
+    internal static unsafe GAME.AttachPoint* GetAttachPoint(MIFManager* self, uint index)
+    {
+        var tmp0_this = (std.cy*)((uint)self + 84);
+        if (index >= (uint)((*(int*)((uint)tmp0_this + 4) - *(int*)tmp0_this) / 120))
+            return null;
+
+        return (AttachPoint*)(*(int*)tmp0_this + (int)(index * 120u) + 4);
+    }
+
+    internal static unsafe int GetSelectedAttachPoint(MIFManager* self)
+    {
+        return *(int*)((uint)self + 96);
+    }
+
+    internal static unsafe void SetSelectedAttachPoint(MIFManager* self, int index)
+    {
+        *(int*)((uint)self + 96) = index;
+    }
+
+    internal static unsafe int GetAttachPointEntryCount(MIFManager* self, int attachPoint)
+    {
+        var tmp0_this = (std.df*)(*(int*)((uint)self + 84) + attachPoint * 120 + 108);
+        return (*(int*)((uint)tmp0_this + 4) - *(int*)tmp0_this) / 28;
+    }
+
+    internal static unsafe void DestroyEditorAttachPoint(MIFManager.EditorAttachPoint* self)
+    {
+        var tmp0_this = (AttachPoint*)((uint)self + 4);
+        amr(tmp0_this);
+    }
+
+    internal static unsafe void SetGizmoMode(MIFManager* self, TransformGizmo.Mode mode)
+    {
+        var tmp0_this = (TransformGizmo*)((uint)self + 104);
+        bfv(tmp0_this, mode);
+    }
+
+    internal static unsafe void DestroyCu(GAME.cu* self)
+    {
+        var tmp0_this = (std.aw*)self;
+        akr(tmp0_this);
+    }
+
+    internal static unsafe void ClearAll(MIFManager* self)
+    {
+        var tmp0_this = (std.dd*)((uint)self + 252);
+        ClearRigidBodies(tmp0_this);
+
+        *(int*)((uint)self + 268) = *(int*)((uint)self + 264);
+        while (*(int*)((uint)self + 292) != 0)
+        {
+            var tmp1_this = (std.cw*)((uint)self + 276);
+            apf(tmp1_this);
+        }
+
+        while (*(int*)((uint)self + 312) != 0)
+        {
+            var tmp2_this = (std.cw*)((uint)self + 296);
+            apf(tmp2_this);
+        }
+    }
+
+    internal static unsafe void DestroyRigidBodyUndo(MIFManager.RigidBodyUndo* self)
+    {
+        var tmp0_this = (std.dd*)self;
+        apo(tmp0_this);
+    }
+
+    internal static unsafe uint GetUndoCount(MIFManager* self)
+    {
+        return (uint)*(int*)((uint)self + 292);
+    }
+
+    internal static unsafe uint GetRedoCount(MIFManager* self)
+    {
+        return (uint)*(int*)((uint)self + 312);
+    }
+
+    internal static unsafe uint GetRigidBodyCount(MIFManager* self)
+    {
+        return (uint)((*(int*)((uint)self + 256) - *(int*)((uint)self + 252)) / 204);
+    }
+
+    internal static unsafe GAME.RigidBodyDescription* GetRigidBody(GAME.MIFManager* self, uint _Pos)
+    {
+        return (RigidBodyDescription*)((int)(_Pos * 204u) + *(int*)((uint)self + 252));
+    }
+
+    internal static unsafe GAME.RigidBodyDescription* GetRigidBodyReadOnly(GAME.MIFManager* self, uint _Pos)
+    {
+        return (RigidBodyDescription*)((int)(_Pos * 204u) + *(int*)((uint)self + 252));
+    }
+
+    internal static unsafe mem.cp* GetRigidBodies(MIFManager* self)
+    {
+        return (mem.cp*)((uint)self + 252);
+    }
+
+    internal static unsafe void AddRigidBody(MIFManager* self, RigidBodyDescription* rigidBody)
+    {
+        var tmp0_this = (std.dd*)((uint)self + 252);
+        PushBackRigidBody(tmp0_this, rigidBody);
+    }
+
+    internal static unsafe uint GetJointCount(MIFManager* self)
+    {
+        return (uint)((*(int*)((uint)self + 268) - *(int*)((uint)self + 264)) / 52);
+    }
+
+    internal static unsafe GAME.JointDescription* GetJoint(MIFManager* self, uint _Pos)
+    {
+        return (GAME.JointDescription*)((int)(_Pos * 52u) + *(int*)((uint)self + 264));
+    }
+
+    internal static unsafe GAME.JointDescription* GetJointReadOnly(MIFManager* self, uint _Pos)
+    {
+        return (GAME.JointDescription*)((int)(_Pos * 52u) + *(int*)((uint)self + 264));
+    }
+
+    internal static unsafe mem.cq* GetJoints(MIFManager* self)
+    {
+        return (mem.cq*)((uint)self + 264);
+    }
+
+    internal static unsafe void AddJoint(MIFManager* self, JointDescription* joint)
+    {
+        var tmp0_this = (std.db*)((uint)self + 264);
+        aom(tmp0_this, joint);
+    }
+
+    internal static unsafe CreateEntity* GetCreateEntity(std.cv* self, uint _Pos)
+    {
+        return (CreateEntity*)((int)(_Pos * 48u) + *(int*)self);
+    }
+
+    internal static unsafe uint GetCreateEntityCount(std.cv* self)
+    {
+        return (uint)((*(int*)((uint)self + 4) - *(int*)self) / 48);
+    }
+
+    internal static unsafe void DestroyCreateEntityVector(std.cv* self)
+    {
+        apb(self);
+    }
+
+    internal static unsafe void ClearEditorAttachPoints(std.cy* self)
+    {
+        var _First = *(int*)self;
+        var _Last = *(int*)((uint)self + 4);
+        if (_First != _Last)
+        {
+            do
+            {
+                var tmp0_this = (GAME.AttachPoint*)(_First + 4);
+                amr(tmp0_this);
+                _First += 120;
+            }
+            while (_First != _Last);
+        }
+        *(int*)((uint)self + 4) = *(int*)self;
+    }
+
+    internal static unsafe void PushBackEditorAttachPoint(std.cy* self, GAME.MIFManager.EditorAttachPoint* _Val)
+    {
+        var _Myptr = *(int*)((uint)self + 4);
+        if ((uint)_Val < (uint)_Myptr && !((uint)(*(int*)self) > (uint)_Val))
+        {
+            var _Lo = (*(int*)self);
+            var _Off = ((uint)_Val - (uint)_Lo) / 120;
+            if (_Myptr == *(int*)((uint)self + 8))
+            {
+                apj(self, 1u);
+            }
+
+            var _First = (MIFManager.EditorAttachPoint*)(*(int*)((uint)self + 4));
+            _Lo = (*(int*)self);
+            var _Ptr = (MIFManager.EditorAttachPoint*)(_Off * 120 + (uint)_Lo);
+            var _Constructed = false;
+            try
+            {
+                if (_First != null)
+                {
+                    *(byte*)_First = *(byte*)_Ptr;
+                    amq((GAME.AttachPoint*)((uint)_First + 4), (GAME.AttachPoint*)((uint)_Ptr + 4));
+                }
+                _Constructed = true;
+            }
+            finally
+            {
+                if (!_Constructed)
+                {
+                    delete((void*)_First, (void*)_First);
+                }
+            }
+
+            *(int*)((uint)self + 4) = *(int*)((uint)self + 4) + 120;
+        }
+        else
+        {
+            if (_Myptr == *(int*)((uint)self + 8))
+            {
+                apj(self, 1u);
+            }
+
+            var _First = (MIFManager.EditorAttachPoint*)(*(int*)((uint)self + 4));
+            var _Constructed = false;
+            try
+            {
+                if (_First != null)
+                {
+                    *(byte*)_First = *(byte*)_Val;
+                    amq((GAME.AttachPoint*)((uint)_First + 4), (GAME.AttachPoint*)((uint)_Val + 4));
+                }
+                _Constructed = true;
+            }
+            finally
+            {
+                if (!_Constructed)
+                {
+                    delete((void*)_First, (void*)_First);
+                }
+            }
+
+            *(int*)((uint)self + 4) = *(int*)((uint)self + 4) + 120;
+        }
+    }
+
+    internal static unsafe MIFManager.EditorAttachPoint* GetEditorAttachPoint(std.cy* self, uint _Pos)
+    {
+        return (MIFManager.EditorAttachPoint*)((int)(_Pos * 120u) + *(int*)self);
+    }
+
+    internal static unsafe uint GetEditorAttachPointCount(std.cy* self)
+    {
+        return (uint)((*(int*)((uint)self + 4) - *(int*)self) / 120);
+    }
+
+    internal static unsafe std.cx* EditorAttachPointsEnd(std.cy* self, std.cx* result)
+    {
+        *(int*)result = *(int*)((uint)self + 4);
+        return result;
+    }
+
+    internal static unsafe std.cx* EditorAttachPointsBegin(std.cy* self, std.cx* result)
+    {
+        *(int*)result = *(int*)self;
+        return result;
+    }
+
+    internal static unsafe void DestroyEditorAttachPointVector(std.cy* self)
+    {
+        api(self);
+    }
+
+    internal static unsafe std.da* JointsEnd(std.db* self, std.da* result)
+    {
+        *(int*)result = *(int*)((uint)self + 4);
+        return result;
+    }
+
+    internal static unsafe std.da* JointsBegin(std.db* self, std.da* result)
+    {
+        *(int*)result = *(int*)self;
+        return result;
+    }
+
+    internal static unsafe void ClearRigidBodies(std.dd* self)
+    {
+        var _First = *(int*)self;
+        var _Last = *(int*)((uint)self + 4);
+        if (_First != _Last)
+        {
+            do
+            {
+                beq((RigidBodyDescription*)_First);
+                _First += 204;
+            }
+            while (_First != _Last);
+        }
+        *(int*)((uint)self + 4) = *(int*)self;
+    }
+
+    internal static unsafe void PushBackRigidBody(std.dd* self, RigidBodyDescription* _Val)
+    {
+        var _Myptr = *(int*)((uint)self + 4);
+        if ((uint)_Val < (uint)_Myptr && !((uint)(*(int*)self) > (uint)_Val))
+        {
+            var _Lo = (*(int*)self);
+            var _Off = ((uint)_Val - (uint)_Lo) / 204;
+            if (_Myptr == *(int*)((uint)self + 8))
+            {
+                app(self, 1u);
+            }
+
+            var _First = (RigidBodyDescription*)(*(int*)((uint)self + 4));
+            _Lo = (*(int*)self);
+            var _Ptr = (RigidBodyDescription*)(_Off * 204 + (uint)_Lo);
+            var _Constructed = false;
+            try
+            {
+                if (_First != null)
+                {
+                    beu(_First, _Ptr);
+                }
+                _Constructed = true;
+            }
+            finally
+            {
+                if (!_Constructed)
+                {
+                    delete((void*)_First, (void*)_First);
+                }
+            }
+            *(int*)((uint)self + 4) = *(int*)((uint)self + 4) + 204;
+        }
+        else
+        {
+            if (_Myptr == *(int*)((uint)self + 8))
+            {
+                app(self, 1u);
+            }
+
+            var _First = (RigidBodyDescription*)(*(int*)((uint)self + 4));
+            var _Constructed = false;
+            try
+            {
+                if (_First != null)
+                {
+                    beu(_First, _Val);
+                }
+                _Constructed = true;
+            }
+            finally
+            {
+                if (!_Constructed)
+                {
+                    delete((void*)_First, (void*)_First);
+                }
+            }
+            *(int*)((uint)self + 4) = *(int*)((uint)self + 4) + 204;
+        }
+    }
+
+    internal static unsafe std.dc* RigidBodiesBegin(std.dd* self, std.dc* result)
+    {
+        *(int*)result = *(int*)self;
+        return result;
+    }
+
+    internal static unsafe std.de* AttachPointEntriesBegin(std.df* self, std.de* result)
+    {
+        *(int*)result = *(int*)self;
+        return result;
+    }
+
+    internal static unsafe void PushBackFusedBone(std.dg* self, FusedBone* _Val)
+    {
+        var _Myptr = *(int*)((uint)self + 4);
+        if ((uint)_Val < (uint)_Myptr && !((uint)(*(int*)self) > (uint)_Val))
+        {
+            var _Lo = (*(int*)self);
+            var _Off = ((uint)_Val - (uint)_Lo) / 76;
+            if (_Myptr == *(int*)((uint)self + 8))
+            {
+                apv(self, 1u);
+            }
+
+            var _First = (FusedBone*)(*(int*)((uint)self + 4));
+            _Lo = (*(int*)self);
+            var _Ptr = (FusedBone*)(_Off * 76 + (uint)_Lo);
+            var _Constructed = false;
+            try
+            {
+                if (_First != null)
+                {
+                    ber(_First, _Ptr);
+                }
+                _Constructed = true;
+            }
+            finally
+            {
+                if (!_Constructed)
+                {
+                    delete((void*)_First, (void*)_First);
+                }
+            }
+            *(int*)((uint)self + 4) = *(int*)((uint)self + 4) + 76;
+        }
+        else
+        {
+            if (_Myptr == *(int*)((uint)self + 8))
+            {
+                apv(self, 1u);
+            }
+
+            var _First = (FusedBone*)(*(int*)((uint)self + 4));
+            var _Constructed = false;
+            try
+            {
+                if (_First != null)
+                {
+                    ber(_First, _Val);
+                }
+                _Constructed = true;
+            }
+            finally
+            {
+                if (!_Constructed)
+                {
+                    delete((void*)_First, (void*)_First);
+                }
+            }
+            *(int*)((uint)self + 4) = *(int*)((uint)self + 4) + 76;
+        }
+    }
+}

@@ -1,0 +1,549 @@
+using System;
+using System.Drawing;
+using System.Runtime.CompilerServices;
+using System.Windows.Forms;
+
+namespace Viewer
+{
+	public partial class RigidBodyExtentsForm : Form
+	{
+		private unsafe ViewerBackend* backend;
+
+		private int currentRigidBody;
+
+		private ListBox RigidBodyListBox;
+
+		private Label label1;
+
+		private CheckBox CollidesCheckBox;
+
+		private Label label3;
+
+		private Button RemoveButton;
+
+		private CheckBox FallSoundCheckBox;
+
+		private NumericUpDown ExtentsXUpDown;
+
+		private NumericUpDown ExtentsYUpDown;
+
+		private NumericUpDown ExtentsZUpDown;
+
+		private Label label4;
+
+		private Label label5;
+
+		private Label label7;
+
+		private NumericUpDown PositionAdjUpDown;
+
+		private NumericUpDown RestitutionUpDown;
+
+		private ComboBox ShapeCombo;
+
+		private Label label2;
+
+		private Label label8;
+
+		private Label label9;
+
+		private NumericUpDown FrictionUpDown;
+
+		private NumericUpDown MassUpDown;
+
+		private Label label6;
+
+		private System.ComponentModel.Container components;
+
+		public unsafe RigidBodyExtentsForm(ViewerBackend* _backend)
+		{
+			bool flag = false;
+			try
+			{
+				backend = _backend;
+				InitializeComponent();
+				currentRigidBody = -1;
+				flag = true;
+			}
+			finally
+			{
+				if (!flag)
+				{
+					Dispose(true);
+				}
+			}
+		}
+
+		public void SelectRigidBody(int index)
+		{
+			RigidBodyListBox.SelectedIndex = index;
+		}
+
+		private unsafe void UpdateExtentsBoxes()
+		{
+			if (currentRigidBody != -1)
+			{
+				ShapeCombo.Enabled = true;
+				ExtentsXUpDown.Enabled = true;
+				ExtentsYUpDown.Enabled = true;
+				ExtentsZUpDown.Enabled = true;
+				PositionAdjUpDown.Enabled = true;
+				MassUpDown.Enabled = true;
+				FrictionUpDown.Enabled = true;
+				RestitutionUpDown.Enabled = true;
+				CollidesCheckBox.Enabled = true;
+				FallSoundCheckBox.Enabled = true;
+				RemoveButton.Enabled = true;
+				GAME.RigidBodyDescription* ptr = NativeMethods.GetRigidBody(NativeMethods.GetMifManager(backend), (uint)currentRigidBody);
+				ShapeCombo.SelectedIndex = *(int*)((byte*)ptr + 104);
+				decimal num = Convert.ToDecimal(*(float*)((byte*)ptr + 108));
+				ExtentsXUpDown.Value = num;
+				decimal num2 = Convert.ToDecimal(*(float*)((byte*)ptr + 112));
+				ExtentsYUpDown.Value = num2;
+				decimal num3 = Convert.ToDecimal(*(float*)((byte*)ptr + 116));
+				ExtentsZUpDown.Value = num3;
+				decimal num4 = Convert.ToDecimal(*(float*)((byte*)ptr + 136));
+				PositionAdjUpDown.Value = num4;
+				decimal num5 = Convert.ToDecimal(*(float*)((byte*)ptr + 124));
+				MassUpDown.Value = num5;
+				decimal num6 = Convert.ToDecimal(*(float*)((byte*)ptr + 128));
+				FrictionUpDown.Value = num6;
+				decimal num7 = Convert.ToDecimal(*(float*)((byte*)ptr + 132));
+				RestitutionUpDown.Value = num7;
+			}
+			else
+			{
+				ShapeCombo.Enabled = false;
+				ExtentsXUpDown.Enabled = false;
+				ExtentsYUpDown.Enabled = false;
+				ExtentsZUpDown.Enabled = false;
+				PositionAdjUpDown.Enabled = false;
+				MassUpDown.Enabled = false;
+				FrictionUpDown.Enabled = false;
+				RestitutionUpDown.Enabled = false;
+				CollidesCheckBox.Enabled = false;
+				FallSoundCheckBox.Enabled = false;
+				RemoveButton.Enabled = false;
+			}
+		}
+
+		private void InitializeComponent()
+		{
+			RigidBodyListBox = new System.Windows.Forms.ListBox();
+			label1 = new System.Windows.Forms.Label();
+			CollidesCheckBox = new System.Windows.Forms.CheckBox();
+			label3 = new System.Windows.Forms.Label();
+			RemoveButton = new System.Windows.Forms.Button();
+			FallSoundCheckBox = new System.Windows.Forms.CheckBox();
+			ExtentsXUpDown = new System.Windows.Forms.NumericUpDown();
+			ExtentsYUpDown = new System.Windows.Forms.NumericUpDown();
+			ExtentsZUpDown = new System.Windows.Forms.NumericUpDown();
+			label4 = new System.Windows.Forms.Label();
+			label5 = new System.Windows.Forms.Label();
+			label6 = new System.Windows.Forms.Label();
+			label7 = new System.Windows.Forms.Label();
+			PositionAdjUpDown = new System.Windows.Forms.NumericUpDown();
+			RestitutionUpDown = new System.Windows.Forms.NumericUpDown();
+			ShapeCombo = new System.Windows.Forms.ComboBox();
+			label2 = new System.Windows.Forms.Label();
+			label8 = new System.Windows.Forms.Label();
+			label9 = new System.Windows.Forms.Label();
+			FrictionUpDown = new System.Windows.Forms.NumericUpDown();
+			MassUpDown = new System.Windows.Forms.NumericUpDown();
+			((System.ComponentModel.ISupportInitialize)ExtentsXUpDown).BeginInit();
+			((System.ComponentModel.ISupportInitialize)ExtentsYUpDown).BeginInit();
+			((System.ComponentModel.ISupportInitialize)ExtentsZUpDown).BeginInit();
+			((System.ComponentModel.ISupportInitialize)PositionAdjUpDown).BeginInit();
+			((System.ComponentModel.ISupportInitialize)RestitutionUpDown).BeginInit();
+			((System.ComponentModel.ISupportInitialize)FrictionUpDown).BeginInit();
+			((System.ComponentModel.ISupportInitialize)MassUpDown).BeginInit();
+			SuspendLayout();
+			System.Drawing.Point location = new System.Drawing.Point(16, 14);
+			RigidBodyListBox.Location = location;
+			RigidBodyListBox.Name = "RigidBodyListBox";
+			System.Drawing.Size size = new System.Drawing.Size(256, 407);
+			RigidBodyListBox.Size = size;
+			RigidBodyListBox.TabIndex = 0;
+			RigidBodyListBox.TabStop = false;
+			RigidBodyListBox.UseTabStops = false;
+			RigidBodyListBox.SelectedIndexChanged += RigidBodyListBox_SelectedIndexChanged;
+			System.Drawing.Point location2 = new System.Drawing.Point(286, 61);
+			label1.Location = location2;
+			label1.Name = "label1";
+			System.Drawing.Size size2 = new System.Drawing.Size(48, 16);
+			label1.Size = size2;
+			label1.TabIndex = 4;
+			label1.Text = "Extents";
+			CollidesCheckBox.Enabled = false;
+			System.Drawing.Point location3 = new System.Drawing.Point(289, 338);
+			CollidesCheckBox.Location = location3;
+			CollidesCheckBox.Name = "CollidesCheckBox";
+			System.Drawing.Size size3 = new System.Drawing.Size(64, 24);
+			CollidesCheckBox.Size = size3;
+			CollidesCheckBox.TabIndex = 4;
+			CollidesCheckBox.Text = "Collides";
+			CollidesCheckBox.CheckedChanged += CollidesCheckBox_CheckedChanged;
+			System.Drawing.Point location4 = new System.Drawing.Point(287, 209);
+			label3.Location = location4;
+			label3.Name = "label3";
+			System.Drawing.Size size4 = new System.Drawing.Size(48, 16);
+			label3.Size = size4;
+			label3.TabIndex = 7;
+			label3.Text = "Mass";
+			RemoveButton.Enabled = false;
+			System.Drawing.Point location5 = new System.Drawing.Point(289, 398);
+			RemoveButton.Location = location5;
+			RemoveButton.Name = "RemoveButton";
+			System.Drawing.Size size5 = new System.Drawing.Size(90, 23);
+			RemoveButton.Size = size5;
+			RemoveButton.TabIndex = 7;
+			RemoveButton.Text = "Remove Body";
+			RemoveButton.Click += RemoveButton_Click;
+			FallSoundCheckBox.AutoSize = true;
+			FallSoundCheckBox.Enabled = false;
+			System.Drawing.Point location6 = new System.Drawing.Point(289, 366);
+			FallSoundCheckBox.Location = location6;
+			FallSoundCheckBox.Name = "FallSoundCheckBox";
+			System.Drawing.Size size6 = new System.Drawing.Size(99, 17);
+			FallSoundCheckBox.Size = size6;
+			FallSoundCheckBox.TabIndex = 6;
+			FallSoundCheckBox.Text = "Play Fall Sound";
+			FallSoundCheckBox.CheckedChanged += FallSoundCheckBox_CheckedChanged;
+			ExtentsXUpDown.DecimalPlaces = 2;
+			ExtentsXUpDown.Enabled = false;
+			decimal increment = new decimal(0.01f);
+			ExtentsXUpDown.Increment = increment;
+			System.Drawing.Point location7 = new System.Drawing.Point(289, 80);
+			ExtentsXUpDown.Location = location7;
+			ExtentsXUpDown.Name = "ExtentsXUpDown";
+			System.Drawing.Size size7 = new System.Drawing.Size(90, 20);
+			ExtentsXUpDown.Size = size7;
+			ExtentsXUpDown.TabIndex = 1;
+			ExtentsXUpDown.ValueChanged += ExtentsXUpDown_ValueChanged;
+			ExtentsYUpDown.DecimalPlaces = 2;
+			ExtentsYUpDown.Enabled = false;
+			decimal increment2 = new decimal(0.01f);
+			ExtentsYUpDown.Increment = increment2;
+			System.Drawing.Point location8 = new System.Drawing.Point(289, 106);
+			ExtentsYUpDown.Location = location8;
+			ExtentsYUpDown.Name = "ExtentsYUpDown";
+			System.Drawing.Size size8 = new System.Drawing.Size(90, 20);
+			ExtentsYUpDown.Size = size8;
+			ExtentsYUpDown.TabIndex = 2;
+			ExtentsYUpDown.ValueChanged += ExtentsYUpDown_ValueChanged;
+			ExtentsZUpDown.DecimalPlaces = 2;
+			ExtentsZUpDown.Enabled = false;
+			decimal increment3 = new decimal(0.01f);
+			ExtentsZUpDown.Increment = increment3;
+			System.Drawing.Point location9 = new System.Drawing.Point(289, 132);
+			ExtentsZUpDown.Location = location9;
+			ExtentsZUpDown.Name = "ExtentsZUpDown";
+			System.Drawing.Size size9 = new System.Drawing.Size(90, 20);
+			ExtentsZUpDown.Size = size9;
+			ExtentsZUpDown.TabIndex = 3;
+			ExtentsZUpDown.ValueChanged += ExtentsZUpDown_ValueChanged;
+			System.Drawing.Point location10 = new System.Drawing.Point(385, 84);
+			label4.Location = location10;
+			label4.Name = "label4";
+			System.Drawing.Size size10 = new System.Drawing.Size(16, 16);
+			label4.Size = size10;
+			label4.TabIndex = 14;
+			label4.Text = "X";
+			System.Drawing.Point location11 = new System.Drawing.Point(385, 108);
+			label5.Location = location11;
+			label5.Name = "label5";
+			System.Drawing.Size size11 = new System.Drawing.Size(16, 23);
+			label5.Size = size11;
+			label5.TabIndex = 15;
+			label5.Text = "Y";
+			System.Drawing.Point location12 = new System.Drawing.Point(385, 134);
+			label6.Location = location12;
+			label6.Name = "label6";
+			System.Drawing.Size size12 = new System.Drawing.Size(16, 16);
+			label6.Size = size12;
+			label6.TabIndex = 16;
+			label6.Text = "Z";
+			label7.AutoSize = true;
+			System.Drawing.Point location13 = new System.Drawing.Point(286, 163);
+			label7.Location = location13;
+			label7.Name = "label7";
+			System.Drawing.Size size13 = new System.Drawing.Size(99, 13);
+			label7.Size = size13;
+			label7.TabIndex = 17;
+			label7.Text = "Position Adjustment";
+			PositionAdjUpDown.DecimalPlaces = 2;
+			PositionAdjUpDown.Enabled = false;
+			decimal increment4 = new decimal(0.01f);
+			PositionAdjUpDown.Increment = increment4;
+			System.Drawing.Point location14 = new System.Drawing.Point(289, 179);
+			PositionAdjUpDown.Location = location14;
+			decimal minimum = new decimal(-100f);
+			PositionAdjUpDown.Minimum = minimum;
+			PositionAdjUpDown.Name = "PositionAdjUpDown";
+			System.Drawing.Size size14 = new System.Drawing.Size(90, 20);
+			PositionAdjUpDown.Size = size14;
+			PositionAdjUpDown.TabIndex = 18;
+			PositionAdjUpDown.ValueChanged += PositionAdjUpDown_ValueChanged;
+			RestitutionUpDown.DecimalPlaces = 2;
+			RestitutionUpDown.Enabled = false;
+			decimal increment5 = new decimal(0.01f);
+			RestitutionUpDown.Increment = increment5;
+			System.Drawing.Point location15 = new System.Drawing.Point(289, 310);
+			RestitutionUpDown.Location = location15;
+			RestitutionUpDown.Name = "RestitutionUpDown";
+			System.Drawing.Size size15 = new System.Drawing.Size(90, 20);
+			RestitutionUpDown.Size = size15;
+			RestitutionUpDown.TabIndex = 20;
+			RestitutionUpDown.ValueChanged += RestitutionUpDown_ValueChanged;
+			ShapeCombo.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
+			ShapeCombo.Enabled = false;
+			ShapeCombo.FormattingEnabled = true;
+			System.Drawing.Point location16 = new System.Drawing.Point(289, 33);
+			ShapeCombo.Location = location16;
+			ShapeCombo.Name = "ShapeCombo";
+			System.Drawing.Size size16 = new System.Drawing.Size(90, 21);
+			ShapeCombo.Size = size16;
+			ShapeCombo.TabIndex = 21;
+			ShapeCombo.SelectedIndexChanged += ShapeCombo_SelectedIndexChanged;
+			ShapeCombo.Items.Add("Box");
+			ShapeCombo.Items.Add("Sphere");
+			ShapeCombo.Items.Add("CapsuleX");
+			ShapeCombo.Items.Add("CapsuleY");
+			ShapeCombo.Items.Add("CapsuleZ");
+			System.Drawing.Point location17 = new System.Drawing.Point(286, 14);
+			label2.Location = location17;
+			label2.Name = "label2";
+			System.Drawing.Size size17 = new System.Drawing.Size(48, 16);
+			label2.Size = size17;
+			label2.TabIndex = 22;
+			label2.Text = "Shape";
+			label8.AutoSize = true;
+			System.Drawing.Point location18 = new System.Drawing.Point(287, 251);
+			label8.Location = location18;
+			label8.Name = "label8";
+			System.Drawing.Size size18 = new System.Drawing.Size(41, 13);
+			label8.Size = size18;
+			label8.TabIndex = 23;
+			label8.Text = "Friction";
+			label9.AutoSize = true;
+			System.Drawing.Point location19 = new System.Drawing.Point(287, 293);
+			label9.Location = location19;
+			label9.Name = "label9";
+			System.Drawing.Size size19 = new System.Drawing.Size(57, 13);
+			label9.Size = size19;
+			label9.TabIndex = 24;
+			label9.Text = "Restitution";
+			FrictionUpDown.DecimalPlaces = 2;
+			FrictionUpDown.Enabled = false;
+			decimal increment6 = new decimal(0.01f);
+			FrictionUpDown.Increment = increment6;
+			System.Drawing.Point location20 = new System.Drawing.Point(289, 268);
+			FrictionUpDown.Location = location20;
+			FrictionUpDown.Name = "FrictionUpDown";
+			System.Drawing.Size size20 = new System.Drawing.Size(90, 20);
+			FrictionUpDown.Size = size20;
+			FrictionUpDown.TabIndex = 25;
+			FrictionUpDown.ValueChanged += FrictionUpDown_ValueChanged;
+			MassUpDown.DecimalPlaces = 2;
+			MassUpDown.Enabled = false;
+			decimal increment7 = new decimal(0.01f);
+			MassUpDown.Increment = increment7;
+			System.Drawing.Point location21 = new System.Drawing.Point(289, 227);
+			MassUpDown.Location = location21;
+			MassUpDown.Name = "MassUpDown";
+			System.Drawing.Size size21 = new System.Drawing.Size(90, 20);
+			MassUpDown.Size = size21;
+			MassUpDown.TabIndex = 26;
+			MassUpDown.ValueChanged += MassUpDown_ValueChanged;
+			System.Drawing.Size autoScaleBaseSize = new System.Drawing.Size(5, 13);
+			AutoScaleBaseSize = autoScaleBaseSize;
+			System.Drawing.Size clientSize = new System.Drawing.Size(408, 435);
+			ClientSize = clientSize;
+			Controls.Add(MassUpDown);
+			Controls.Add(FrictionUpDown);
+			Controls.Add(label9);
+			Controls.Add(label8);
+			Controls.Add(label2);
+			Controls.Add(ShapeCombo);
+			Controls.Add(RestitutionUpDown);
+			Controls.Add(PositionAdjUpDown);
+			Controls.Add(label7);
+			Controls.Add(label6);
+			Controls.Add(label5);
+			Controls.Add(label4);
+			Controls.Add(ExtentsZUpDown);
+			Controls.Add(ExtentsYUpDown);
+			Controls.Add(ExtentsXUpDown);
+			Controls.Add(FallSoundCheckBox);
+			Controls.Add(RemoveButton);
+			Controls.Add(label3);
+			Controls.Add(CollidesCheckBox);
+			Controls.Add(label1);
+			Controls.Add(RigidBodyListBox);
+			FormBorderStyle = System.Windows.Forms.FormBorderStyle.Fixed3D;
+			base.Name = "RigidBodyExtentsForm";
+			Text = "Edit Rigid Bodies";
+			base.TopMost = true;
+			Closing += new System.ComponentModel.CancelEventHandler(RigidBodyExtentsForm_Closing);
+			base.Load += new System.EventHandler(RigidBodyExtentsForm_Load);
+			((System.ComponentModel.ISupportInitialize)ExtentsXUpDown).EndInit();
+			((System.ComponentModel.ISupportInitialize)ExtentsYUpDown).EndInit();
+			((System.ComponentModel.ISupportInitialize)ExtentsZUpDown).EndInit();
+			((System.ComponentModel.ISupportInitialize)PositionAdjUpDown).EndInit();
+			((System.ComponentModel.ISupportInitialize)RestitutionUpDown).EndInit();
+			((System.ComponentModel.ISupportInitialize)FrictionUpDown).EndInit();
+			((System.ComponentModel.ISupportInitialize)MassUpDown).EndInit();
+			ResumeLayout(false);
+			PerformLayout();
+		}
+
+		private unsafe void RigidBodyListBox_SelectedIndexChanged(object sender, EventArgs e)
+		{
+			GAME.MIFManager* ptr = NativeMethods.GetMifManager(backend);
+			if (currentRigidBody != -1)
+			{
+				*(sbyte*)((byte*)NativeMethods.GetRigidBody(ptr, (uint)currentRigidBody) + 201) = 0;
+			}
+			if (RigidBodyListBox.SelectedIndex >= 0 && (uint)RigidBodyListBox.SelectedIndex < NativeMethods.GetRigidBodyCount(ptr))
+			{
+				int selectedIndex = RigidBodyListBox.SelectedIndex;
+				currentRigidBody = selectedIndex;
+				int num = selectedIndex;
+				GAME.RigidBodyDescription* ptr2 = NativeMethods.GetRigidBody(ptr, (uint)num);
+				*(sbyte*)((byte*)ptr2 + 201) = 1;
+				UpdateExtentsBoxes();
+				CollidesCheckBox.Checked = *((byte*)ptr2 + 120) != 0;
+				FallSoundCheckBox.Checked = *((byte*)ptr2 + 200) != 0;
+			}
+		}
+
+		private void RigidBodyExtentsForm_Load(object sender, EventArgs e)
+		{
+			FillRigidBodyListBox();
+		}
+
+		private unsafe void CollidesCheckBox_CheckedChanged(object sender, EventArgs e)
+		{
+			if (currentRigidBody != -1)
+			{
+				GAME.RigidBodyDescription* ptr = NativeMethods.GetRigidBody(NativeMethods.GetMifManager(backend), (uint)currentRigidBody);
+				*(bool*)((byte*)ptr + 120) = CollidesCheckBox.Checked;
+			}
+		}
+
+		private unsafe void RigidBodyExtentsForm_Closing(object sender, System.ComponentModel.CancelEventArgs e)
+		{
+			if (currentRigidBody != -1)
+			{
+				*(sbyte*)((byte*)NativeMethods.GetRigidBody(NativeMethods.GetMifManager(backend), (uint)currentRigidBody) + 201) = 0;
+			}
+		}
+
+		private unsafe void RemoveButton_Click(object sender, EventArgs e)
+		{
+			if (currentRigidBody != -1)
+			{
+				GAME.MIFManager* ptr = NativeMethods.GetMifManager(backend);
+				if (!NativeMethods.RemoveRigidBody(ptr, (uint)currentRigidBody, true))
+				{
+					if (MessageBox.Show("Rigid body has children. Are you sure you want to remove it?", "Confirm Remove", MessageBoxButtons.YesNo, MessageBoxIcon.Hand) == DialogResult.No)
+					{
+						return;
+					}
+					NativeMethods.RemoveRigidBody(ptr, (uint)currentRigidBody, false);
+				}
+				NativeMethods.UpdateRigidBodies(backend);
+				currentRigidBody = -1;
+				FillRigidBodyListBox();
+				UpdateExtentsBoxes();
+			}
+		}
+
+		private unsafe void FallSoundCheckBox_CheckedChanged(object sender, EventArgs e)
+		{
+			if (currentRigidBody != -1)
+			{
+				*(bool*)((byte*)NativeMethods.GetRigidBody(NativeMethods.GetMifManager(backend), (uint)currentRigidBody) + 200) = FallSoundCheckBox.Checked;
+			}
+		}
+
+		private unsafe void ExtentsXUpDown_ValueChanged(object sender, EventArgs e)
+		{
+			if (currentRigidBody != -1)
+			{
+				float num = Convert.ToSingle(ExtentsXUpDown.Value);
+				GAME.RigidBodyDescription* ptr = NativeMethods.GetRigidBody(NativeMethods.GetMifManager(backend), (uint)currentRigidBody);
+				*(float*)((byte*)ptr + 108) = num;
+			}
+		}
+
+		private unsafe void ExtentsYUpDown_ValueChanged(object sender, EventArgs e)
+		{
+			if (currentRigidBody != -1)
+			{
+				float num = Convert.ToSingle(ExtentsYUpDown.Value);
+				GAME.RigidBodyDescription* ptr = NativeMethods.GetRigidBody(NativeMethods.GetMifManager(backend), (uint)currentRigidBody);
+				*(float*)((byte*)ptr + 112) = num;
+			}
+		}
+
+		private unsafe void ExtentsZUpDown_ValueChanged(object sender, EventArgs e)
+		{
+			if (currentRigidBody != -1)
+			{
+				float num = Convert.ToSingle(ExtentsZUpDown.Value);
+				GAME.RigidBodyDescription* ptr = NativeMethods.GetRigidBody(NativeMethods.GetMifManager(backend), (uint)currentRigidBody);
+				*(float*)((byte*)ptr + 116) = num;
+			}
+		}
+
+		private unsafe void PositionAdjUpDown_ValueChanged(object sender, EventArgs e)
+		{
+			if (currentRigidBody != -1)
+			{
+				GAME.RigidBodyDescription* ptr = NativeMethods.GetRigidBody(NativeMethods.GetMifManager(backend), (uint)currentRigidBody);
+				decimal value = PositionAdjUpDown.Value;
+				*(float*)((byte*)ptr + 136) = Convert.ToSingle(value);
+			}
+		}
+
+		private unsafe void ShapeCombo_SelectedIndexChanged(object sender, EventArgs e)
+		{
+			if (currentRigidBody != -1)
+			{
+				GAME.RigidBodyDescription* ptr = NativeMethods.GetRigidBody(NativeMethods.GetMifManager(backend), (uint)currentRigidBody);
+				*(int*)((byte*)ptr + 104) = ShapeCombo.SelectedIndex;
+			}
+		}
+
+		private unsafe void MassUpDown_ValueChanged(object sender, EventArgs e)
+		{
+			if (currentRigidBody != -1)
+			{
+				GAME.RigidBodyDescription* ptr = NativeMethods.GetRigidBody(NativeMethods.GetMifManager(backend), (uint)currentRigidBody);
+				decimal value = MassUpDown.Value;
+				*(float*)((byte*)ptr + 124) = Convert.ToSingle(value);
+			}
+		}
+
+		private unsafe void FrictionUpDown_ValueChanged(object sender, EventArgs e)
+		{
+			if (currentRigidBody != -1)
+			{
+				GAME.RigidBodyDescription* ptr = NativeMethods.GetRigidBody(NativeMethods.GetMifManager(backend), (uint)currentRigidBody);
+				decimal value = FrictionUpDown.Value;
+				*(float*)((byte*)ptr + 128) = Convert.ToSingle(value);
+			}
+		}
+
+		private unsafe void RestitutionUpDown_ValueChanged(object sender, EventArgs e)
+		{
+			if (currentRigidBody != -1)
+			{
+				GAME.RigidBodyDescription* ptr = NativeMethods.GetRigidBody(NativeMethods.GetMifManager(backend), (uint)currentRigidBody);
+				decimal value = RestitutionUpDown.Value;
+				*(float*)((byte*)ptr + 132) = Convert.ToSingle(value);
+			}
+		}
+	}
+}
