@@ -12,7 +12,7 @@ using System.Runtime.InteropServices;
 using System.Runtime.Versioning;
 using System.Security.Permissions;
 
-namespace f
+namespace PSEditor
 {
 	internal partial class Module1
 	{
