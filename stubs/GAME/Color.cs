@@ -3,7 +3,7 @@ using System.Runtime.InteropServices;
 namespace GAME
 {
 	[StructLayout(LayoutKind.Sequential, Size = 16)]
-	internal struct Color
+	public struct Color
 	{
 		public static unsafe void Assign(Color* destination, Color* source)
 		{
