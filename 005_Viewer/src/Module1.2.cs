@@ -3,6 +3,8 @@ using System;
 using mem;
 using std;
 using System.Runtime.InteropServices;
+using static std.Crt;
+using static GAME.ViewerEngine;
 
 internal partial class Module1
 {
@@ -53,7 +55,7 @@ internal partial class Module1
                 ask((GAME.CreateEntity*)item, 0u);
             }
             first = *(byte**)vector;
-            akg(first, (uint)((*(byte**)((byte*)vector + 8) - first) / 48), 48u);
+            Deallocate(first, (uint)((*(byte**)((byte*)vector + 8) - first) / 48), 48u);
             *(byte**)vector = null;
             *(byte**)((byte*)vector + 4) = null;
             *(byte**)((byte*)vector + 8) = null;
@@ -71,7 +73,7 @@ internal partial class Module1
                 amr((GAME.AttachPoint*)(item + 4));
             }
             first = *(byte**)vector;
-            akg(first, (uint)((*(byte**)((byte*)vector + 8) - first) / 120), 120u);
+            Deallocate(first, (uint)((*(byte**)((byte*)vector + 8) - first) / 120), 120u);
             *(byte**)vector = null;
             *(byte**)((byte*)vector + 4) = null;
             *(byte**)((byte*)vector + 8) = null;
@@ -94,7 +96,7 @@ internal partial class Module1
         byte* first = *(byte**)vector;
         if (first != null)
         {
-            akg(first, (uint)((*(byte**)((byte*)vector + 8) - first) >> 2), 4u);
+            Deallocate(first, (uint)((*(byte**)((byte*)vector + 8) - first) >> 2), 4u);
             *(byte**)vector = null;
             *(byte**)((byte*)vector + 4) = null;
             *(byte**)((byte*)vector + 8) = null;
@@ -106,7 +108,7 @@ internal partial class Module1
         byte* first = *(byte**)vector;
         if (first != null)
         {
-            akg(first, (uint)((*(byte**)((byte*)vector + 8) - first) / 52), 52u);
+            Deallocate(first, (uint)((*(byte**)((byte*)vector + 8) - first) / 52), 52u);
             *(byte**)vector = null;
             *(byte**)((byte*)vector + 4) = null;
             *(byte**)((byte*)vector + 8) = null;
@@ -124,7 +126,7 @@ internal partial class Module1
                 beq((GAME.RigidBodyDescription*)item);
             }
             first = *(byte**)vector;
-            akg(first, (uint)((*(byte**)((byte*)vector + 8) - first) / 204), 204u);
+            Deallocate(first, (uint)((*(byte**)((byte*)vector + 8) - first) / 204), 204u);
             *(byte**)vector = null;
             *(byte**)((byte*)vector + 4) = null;
             *(byte**)((byte*)vector + 8) = null;
@@ -141,7 +143,7 @@ internal partial class Module1
 
     internal static unsafe void ReleaseSingleNode(di* holder)
     {
-        akg(*(void**)holder, 1u, 8u);
+        Deallocate(*(void**)holder, 1u, 8u);
         *(void**)holder = null;
     }
 
@@ -167,7 +169,7 @@ internal partial class Module1
         byte* target = (byte*)dest;
         for (byte* source = (byte*)first; source != (byte*)last; source += 28, target += 28)
         {
-            alf((ak*)target, (ak*)source);
+            MoveAssignString((ak*)target, (ak*)source);
             *(int*)(target + 24) = *(int*)(source + 24);
         }
         return (GAME.AttachedEntity*)target;
@@ -473,48 +475,48 @@ internal partial class Module1
 
     internal static unsafe int GetAttachPointCount(Viewer.ViewerBackend* backend)
     {
-        return amd((GAME.MIFManager*)((byte*)backend + 60));
+        return GetAttachPointCount((GAME.MIFManager*)((byte*)backend + 60));
     }
 
     internal static unsafe GAME.AttachPoint* GetAttachPoint(Viewer.ViewerBackend* backend, uint i)
     {
-        return ame((GAME.MIFManager*)((byte*)backend + 60), i);
+        return GetAttachPoint((GAME.MIFManager*)((byte*)backend + 60), i);
     }
 
     internal static unsafe void SelectAttachPoint(Viewer.ViewerBackend* backend, int i)
     {
-        amg((GAME.MIFManager*)((byte*)backend + 60), i);
+        SetSelectedAttachPoint((GAME.MIFManager*)((byte*)backend + 60), i);
     }
 
     internal static unsafe GAME.AttachPoint* GetSelectedAttachPoint(Viewer.ViewerBackend* backend)
     {
         GAME.MIFManager* manager = (GAME.MIFManager*)((byte*)backend + 60);
-        int selected = amf(manager);
+        int selected = GetSelectedAttachPoint(manager);
         if (selected == -1)
         {
             return null;
         }
-        return ame(manager, (uint)selected);
+        return GetAttachPoint(manager, (uint)selected);
     }
 
     internal static unsafe void RenameSelectedAttachPoint(Viewer.ViewerBackend* backend, sbyte* newName)
     {
         GAME.MIFManager* manager = (GAME.MIFManager*)((byte*)backend + 60);
-        int selected = amf(manager);
+        int selected = GetSelectedAttachPoint(manager);
         amh(manager, selected, newName);
     }
 
     internal static unsafe void SetSelectedAttachPointBone(Viewer.ViewerBackend* backend, sbyte* newBone)
     {
         GAME.MIFManager* manager = (GAME.MIFManager*)((byte*)backend + 60);
-        int selected = amf(manager);
+        int selected = GetSelectedAttachPoint(manager);
         ami(manager, selected, newBone);
     }
 
     internal static unsafe void SetSelectedAttachPointRecord(Viewer.ViewerBackend* backend, ak* recordName)
     {
         GAME.MIFManager* manager = (GAME.MIFManager*)((byte*)backend + 60);
-        int selected = amf(manager);
+        int selected = GetSelectedAttachPoint(manager);
         amj(manager, selected, recordName);
     }
 
@@ -526,21 +528,21 @@ internal partial class Module1
     internal static unsafe void SetSelectedAttachPointOption(Viewer.ViewerBackend* backend, int i)
     {
         GAME.MIFManager* manager = (GAME.MIFManager*)((byte*)backend + 60);
-        int selected = amf(manager);
+        int selected = GetSelectedAttachPoint(manager);
         aml(manager, selected, i);
     }
 
     internal static unsafe int GetSelectedAttachPointOptionCount(Viewer.ViewerBackend* backend)
     {
         GAME.MIFManager* manager = (GAME.MIFManager*)((byte*)backend + 60);
-        int selected = amf(manager);
-        return amm(manager, selected);
+        int selected = GetSelectedAttachPoint(manager);
+        return GetAttachPointEntryCount(manager, selected);
     }
 
     internal static unsafe ak* GetSelectedAttachPointOption(Viewer.ViewerBackend* backend, int i)
     {
         GAME.MIFManager* manager = (GAME.MIFManager*)((byte*)backend + 60);
-        int selected = amf(manager);
+        int selected = GetSelectedAttachPoint(manager);
         return amn(manager, selected, i);
     }
 
@@ -556,7 +558,7 @@ internal partial class Module1
 
     internal static unsafe void SetGizmoMode(Viewer.ViewerBackend* backend, GAME.TransformGizmo.Mode mode)
     {
-        amv((GAME.MIFManager*)((byte*)backend + 60), mode);
+        SetGizmoMode((GAME.MIFManager*)((byte*)backend + 60), mode);
     }
 
     internal static unsafe GAME.MIFManager* GetMifManager(Viewer.ViewerBackend* backend)
@@ -754,7 +756,7 @@ internal partial class Module1
 
     internal static unsafe void FreeTreeHead(em* tree)
     {
-        akg(*(void**)tree, 1u, 104u);
+        Deallocate(*(void**)tree, 1u, 104u);
     }
 
     internal static unsafe void EraseSubtree(eg* tree, el* node)
@@ -764,7 +766,7 @@ internal partial class Module1
             EraseSubtree(tree, *(el**)((byte*)node + 8));
             el* next = *(el**)node;
             bhl((GAME.SoundDescriptor*)((byte*)node + 20));
-            akg(node, 1u, 104u);
+            Deallocate(node, 1u, 104u);
             node = next;
         }
     }
@@ -774,7 +776,7 @@ internal partial class Module1
         byte* first = *(byte**)vector;
         if (first != null)
         {
-            akg(first, (uint)((*(byte**)((byte*)vector + 8) - first) / 48), 48u);
+            Deallocate(first, (uint)((*(byte**)((byte*)vector + 8) - first) / 48), 48u);
             *(byte**)vector = null;
             *(byte**)((byte*)vector + 4) = null;
             *(byte**)((byte*)vector + 8) = null;

@@ -1,6 +1,8 @@
 using System.Runtime.InteropServices;
 
 using GAME;
+using static std.Crt;
+using static GAME.ViewerEngine;
 
 
 internal partial class Module1
@@ -500,13 +502,13 @@ internal partial class Module1
     internal static unsafe void DestroyRigidBodyList(mem.cp* self)
     {
         var tmp0_this = (std.dd*)self;
-        apo(tmp0_this);
+        TidyRigidBodyDescriptions(tmp0_this);
     }
 
     internal static unsafe void DestroyJointList(mem.cq* self)
     {
         var tmp0_this = (std.db*)self;
-        apm(tmp0_this);
+        Tidy52ByteVector(tmp0_this);
     }
 
     internal static unsafe void SetEntity(MIFManager* self, Entity* entity)
@@ -517,7 +519,7 @@ internal partial class Module1
     internal static unsafe void DestroyCsVector(mem.cs* self)
     {
         var tmp0_this = (std.cz*)self;
-        apl(tmp0_this);
+        TidyPointerVector(tmp0_this);
     }
 
     internal static unsafe void SetPose(MIFManager* self, SkeletalPose* pose)
@@ -596,7 +598,7 @@ internal partial class Module1
     internal static unsafe void DestroyRigidBodyUndo(MIFManager.RigidBodyUndo* self)
     {
         var tmp0_this = (std.dd*)self;
-        apo(tmp0_this);
+        TidyRigidBodyDescriptions(tmp0_this);
     }
 
     internal static unsafe uint GetUndoCount(MIFManager* self)
@@ -673,7 +675,7 @@ internal partial class Module1
 
     internal static unsafe void DestroyCreateEntityVector(std.cv* self)
     {
-        apb(self);
+        TidyCreateEntities(self);
     }
 
     internal static unsafe void ClearEditorAttachPoints(std.cy* self)
@@ -782,7 +784,7 @@ internal partial class Module1
 
     internal static unsafe void DestroyEditorAttachPointVector(std.cy* self)
     {
-        api(self);
+        TidyEditorAttachPoints(self);
     }
 
     internal static unsafe std.da* JointsEnd(std.db* self, std.da* result)

@@ -4,6 +4,8 @@ using System.Drawing;
 using System.ComponentModel;
 using System.Windows.Forms;
 using System.Runtime.InteropServices;
+using Native = Module1;
+using ProcRagdollObject = GAME.MIFManager;
 
 namespace Viewer
 {
@@ -936,7 +938,7 @@ namespace Viewer
 		private unsafe void menuItemViewMesh_Click(object sender, System.EventArgs e)
 		{
             this.menuItemViewMesh.Checked = !this.menuItemViewMesh.Checked;
-            Native.SetShowMesh(this.backend, this.menuItemViewMesh.Checked);
+            Native.SetViewMesh(this.backend, this.menuItemViewMesh.Checked);
 		}
 		
 		private unsafe void menuItemViewBones_Click(object sender, System.EventArgs e)
@@ -948,7 +950,7 @@ namespace Viewer
 		private unsafe void menuItemViewAnimation_Click(object sender, System.EventArgs e)
 		{
             this.menuItemViewAnimation.Checked = !this.menuItemViewAnimation.Checked;
-            Native.SetShowAnimation(this.backend, this.menuItemViewAnimation.Checked);
+            Native.SetViewAnimation(this.backend, this.menuItemViewAnimation.Checked);
 		}
 		
 		private unsafe void keyFrameBar_FrameChanged(object sender, System.EventArgs e)
@@ -963,7 +965,7 @@ namespace Viewer
                 num2 = this.keyFrameBar.CurrentFrame;
                 num3 = Native.GetDuration(anim);
                 num = (int)Math.Floor((float)((((float) num2) * 1000.0) / ((float) num3)) + 0.5f);
-                Native.SetAnimationTime(this.backend, num);
+                Native.SetTime(this.backend, num);
             }
             this.UpdateInterfaceForFrame(this.keyFrameBar.CurrentFrame);
         }
@@ -1030,7 +1032,7 @@ namespace Viewer
             {
                 num2 = this.keyFrameBar.CurrentFrame;
                 num = (num2 * 1000) / Native.GetDuration(anim);
-                Native.SetAnimationTime(this.backend, num);
+                Native.SetTime(this.backend, num);
                 this.SetCurrentFrame(this.keyFrameBar.CurrentFrame + numFrames);
             }
         }
@@ -1093,25 +1095,25 @@ namespace Viewer
 		private unsafe void menuItemViewHitBoxes_Click(object sender, System.EventArgs e)
 		{
             this.menuItemViewHitBoxes.Checked = !this.menuItemViewHitBoxes.Checked;
-            Native.SetShowHitBoxes(this.backend, this.menuItemViewHitBoxes.Checked);
+            Native.SetViewHitBoxes(this.backend, this.menuItemViewHitBoxes.Checked);
 		}
 		
 		private unsafe void menuItemViewAttachments_Click(object sender, System.EventArgs e)
 		{
             this.menuItemViewAttachments.Checked = !this.menuItemViewAttachments.Checked;
-            Native.SetShowAttachments(this.backend, this.menuItemViewAttachments.Checked);
+            Native.SetViewAttachments(this.backend, this.menuItemViewAttachments.Checked);
 		}
 		
 		private unsafe void viewFFDGizmoMenu_Click(object sender, System.EventArgs e)
 		{
             this.viewFFDGizmoMenu.Checked = !this.viewFFDGizmoMenu.Checked;
-            Native.SetShowFFDGizmo(this.backend, this.viewFFDGizmoMenu.Checked);
+            Native.SetFfdMode(this.backend, this.viewFFDGizmoMenu.Checked);
 		}
 		
 		private unsafe void lockRootBone_Click(object sender, System.EventArgs e)
 		{
             this.lockRootBoneCheck.Checked = !this.lockRootBoneCheck.Checked;
-            Native.SetLockRootBone(this.backend, this.lockRootBoneCheck.Checked);
+            Native.SetEntityOption(this.backend, this.lockRootBoneCheck.Checked);
 		}
 		
 		private unsafe void menuItemAttachPointDelete_Click(object sender, System.EventArgs e)
@@ -1165,14 +1167,14 @@ namespace Viewer
 		{
 			ProcRagdollObject *  ragdoll;
 			
-            if (Native.GetRigidBodyCount(Native.GetRagdoll(this.backend)) == 0)
+            if (Native.GetRigidBodyCount(Native.GetMifManager(this.backend)) == 0)
             {
                 MessageBox.Show("This object has no physics data to clear.", "Nice one.", MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
             }
             else if (MessageBox.Show("This operation will clear out all physics data that was edited earlier.", "Are you sure?", MessageBoxButtons.OKCancel, MessageBoxIcon.Exclamation) != DialogResult.Cancel)
             {
-                ragdoll = Native.GetRagdoll(this.backend);
-                Native.ClearPhysicsData(ragdoll);
+                ragdoll = Native.GetMifManager(this.backend);
+                Native.ClearAll(ragdoll);
             }    
 		}
 		
@@ -1183,9 +1185,9 @@ namespace Viewer
 			
             this.rigidBodiesExtentsForm = null;
 			
-			for(body = 0; body < Native.GetRigidBodyCount(Native.GetRagdoll(this.backend)); ++body)
+			for(body = 0; body < Native.GetRigidBodyCount(Native.GetMifManager(this.backend)); ++body)
 			{
-                ragdoll = Native.GetRagdoll(this.backend);
+                ragdoll = Native.GetMifManager(this.backend);
                 ((byte*)Native.GetRigidBody(ragdoll, body))[201] = 0;
 			}
 		}
@@ -1197,9 +1199,9 @@ namespace Viewer
 			
 			this.rigidBodyFusionForm = null;
 			
-			for(body = 0; body < Native.GetRigidBodyCount(Native.GetRagdoll(this.backend)); ++body)
+			for(body = 0; body < Native.GetRigidBodyCount(Native.GetMifManager(this.backend)); ++body)
 			{
-                ragdoll = Native.GetRagdoll(this.backend);
+                ragdoll = Native.GetMifManager(this.backend);
                 ((byte*)Native.GetRigidBody(ragdoll, body))[201] = 0;
 			}
 		}
@@ -1230,12 +1232,12 @@ namespace Viewer
 		private unsafe void menuItemViewJoints_Click(object sender, System.EventArgs e)
 		{
             this.menuItemViewJoints.Checked = !this.menuItemViewJoints.Checked;
-            Native.SetShowJoints(this.backend, this.menuItemViewJoints.Checked);
+            Native.SetAuxiliaryView(this.backend, this.menuItemViewJoints.Checked);
 		}
 		
 		private unsafe void menuItemSetAutoJoints_Click(object sender, System.EventArgs e)
 		{
-            if (Native.GetJointCount(Native.GetRagdoll(this.backend)) > 0)
+            if (Native.GetJointCount(Native.GetMifManager(this.backend)) > 0)
             {
                 MessageBox.Show("This object already has joint data.  This will clear any data that has already been set.", "Are you sure?", MessageBoxButtons.OKCancel, MessageBoxIcon.Exclamation);
             }
@@ -1243,7 +1245,7 @@ namespace Viewer
 		
 		private unsafe void menuItemSetFixedJoints_Click(object sender, System.EventArgs e)
 		{
-            if (Native.GetJointCount(Native.GetRagdoll(this.backend)) > 0)
+            if (Native.GetJointCount(Native.GetMifManager(this.backend)) > 0)
             {
                 MessageBox.Show("This object already has joint data.  This will clear any data that has already been set.", "Are you sure?", MessageBoxButtons.OKCancel, MessageBoxIcon.Exclamation);
             }
@@ -1251,18 +1253,18 @@ namespace Viewer
 		
 		private unsafe void menuItemViewConstraints_Click(object sender, System.EventArgs e)
 		{
-            if (Native.GetJointCount(Native.GetRagdoll(this.backend)) == 0)
+            if (Native.GetJointCount(Native.GetMifManager(this.backend)) == 0)
             {
                 if (MessageBox.Show("This object does not have joint data.  Do you want to compute default joint data?", "Let me know!", MessageBoxButtons.OKCancel, MessageBoxIcon.Exclamation) == DialogResult.Cancel)
                 {
                     return;
                 }
-                if (Native.GetRigidBodyCount(Native.GetRagdoll(this.backend)) == 0)
+                if (Native.GetRigidBodyCount(Native.GetMifManager(this.backend)) == 0)
                 {
-                    Native.BuildDefaultRigidBodies(Native.GetRagdoll(this.backend));
+                    Native.BuildDefaultRigidBodies(Native.GetMifManager(this.backend));
                     Native.RefreshRagdoll(this.backend);
                 }
-                Native.BuildDefaultJoints(Native.GetRagdoll(this.backend));
+                Native.BuildDefaultJoints(Native.GetMifManager(this.backend));
             }
             ViewJointsForm form = new ViewJointsForm(this.backend);
             form.Show(this);
@@ -1270,14 +1272,14 @@ namespace Viewer
 		
 		private unsafe void menuItemRagdoll_Click(object sender, System.EventArgs e)
 		{
-            if (Native.GetJointCount(Native.GetRagdoll(this.backend)) == 0)
+            if (Native.GetJointCount(Native.GetMifManager(this.backend)) == 0)
             {
                 MessageBox.Show("The current object does not have joint data!", "Error!", MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
             }
             else
             {
                 this.menuItemRagdoll.Checked = !this.menuItemRagdoll.Checked;
-                Native.SetRagdollMode(this.backend, this.menuItemRagdoll.Checked);
+                Native.SetSimulationEnabled(this.backend, this.menuItemRagdoll.Checked);
             }
         }
 		
@@ -1285,7 +1287,7 @@ namespace Viewer
 		{
             this.menuItemDisableBreaking.Checked = !this.menuItemDisableBreaking.Checked;
             bool enable = !this.menuItemDisableBreaking.Checked;
-            Native.SetJointBreaking(this.backend, enable);
+            Native.SetSimulationVariant(this.backend, enable);
 		}
 		
 		private unsafe void menuItemPauseSimulation_Click(object sender, System.EventArgs e)
@@ -1297,10 +1299,10 @@ namespace Viewer
 		private unsafe void menuItemBuildDefaultPhysicsData_Click(object sender, System.EventArgs e)
 		{
             ProcRagdollObject* ragdoll;
-            ragdoll = Native.GetRagdoll(this.backend);
+            ragdoll = Native.GetMifManager(this.backend);
             if (Native.GetRigidBodyCount(ragdoll) <= 0 || MessageBox.Show("This object already has physics data. Overwrite?", "Are you sure?", MessageBoxButtons.OKCancel, MessageBoxIcon.Exclamation) != DialogResult.Cancel)
             {
-                Native.ClearPhysicsData(ragdoll);
+                Native.ClearAll(ragdoll);
                 Native.BuildDefaultRigidBodies(ragdoll);
                 Native.BuildDefaultJoints(ragdoll);
                 Native.RefreshRagdoll(this.backend);
@@ -1309,7 +1311,7 @@ namespace Viewer
 		
 		private unsafe void menuItemFuseRigidBodies_Click(object sender, System.EventArgs e)
 		{
-			if(Native.GetRigidBodyCount(Native.GetRagdoll(this.backend)) == 0) 
+			if(Native.GetRigidBodyCount(Native.GetMifManager(this.backend)) == 0) 
 			{
 				MessageBox.Show("This object doesn't have any rigid bodies (yet).", "Punk.", MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
 			} 
@@ -1340,7 +1342,7 @@ namespace Viewer
 		private unsafe void menuItemViewGroundPlane_Click(object sender, System.EventArgs e)
 		{
             this.menuItemViewGroundPlane.Checked = !this.menuItemViewGroundPlane.Checked;
-            Native.SetShowGroundPlane(this.backend, this.menuItemViewGroundPlane.Checked);
+            Native.SetEnabled(this.backend, this.menuItemViewGroundPlane.Checked);
 		}
 
 		private void ViewerForm_ResizeBegin(object sender, System.EventArgs e)
@@ -1350,11 +1352,11 @@ namespace Viewer
 		
 		private unsafe void miActionToggleBodies_Click(object sender, System.EventArgs e)
 		{
-			uint count = Native.GetRigidBodyCount(Native.GetRagdoll(this.backend));
+			uint count = Native.GetRigidBodyCount(Native.GetMifManager(this.backend));
 			uint index;
 			for (index = 0; index < count; ++index)
 			{
-                bool enabled = !Native.GetRigidBodyEnabled(this.backend, (int)index);
+                bool enabled = !Native.IsPrimaryMaskBitSet(this.backend, (int)index);
                 Native.SetRigidBodyEnabled(this.backend, (int)index, enabled);
 			}
 		}
