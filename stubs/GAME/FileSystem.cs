@@ -40,9 +40,16 @@ namespace GAME
 			return names;
 		}
 
+		// Like the engine's, names are matched without regard to case.
 		public string GetFullPath(string relativePath)
 		{
-			return Path.Combine(GetRoot(), relativePath.Replace('\\', '/').TrimStart('/'));
+			relativePath = relativePath.Replace('\\', '/').TrimStart('/');
+			if (File.Exists(Path.Combine(GetRoot(), relativePath)))
+				return Path.Combine(GetRoot(), relativePath);
+			foreach (string name in GetFileNames())
+				if (string.Compare(name, relativePath, true) == 0)
+					return Path.Combine(GetRoot(), name);
+			return Path.Combine(GetRoot(), relativePath);
 		}
 
 		public bool Exists(string relativePath)

@@ -54,11 +54,18 @@ namespace GAME
 			return Math.Max(0.001f, (float)Math.Sqrt(Dot(d, d)));
 		}
 
-		// Camera distance at which the mesh's bounds fit a width x height view.
-		public static float FitDistance(MeshFile mesh, int width, int height)
+		// Camera distance at which the mesh's bounds (and the bones' thickness) fit a width x height view.
+		public static float FitDistance(MeshFile mesh, float yaw, float pitch, int width, int height)
 		{
-			double half = Math.Atan(TanHalfFov * Math.Min(width, height) / Math.Max(1, height));
-			return (float)(Size(mesh) * 0.6 / Math.Sin(half));
+			float f = height * 0.5f / TanHalfFov, pad = Size(mesh) * 0.06f, distance = 0.05f;
+			Vec3 a = mesh.BoundsMin, b = mesh.BoundsMax;
+			for (int i = 0; i < 8; i++)
+			{
+				Vec3 v = ToView(new Vec3((i & 1) == 0 ? a.x : b.x, (i & 2) == 0 ? a.y : b.y, (i & 4) == 0 ? a.z : b.z), Center(mesh), yaw, pitch);
+				distance = Math.Max(distance, v.z + (Math.Abs(v.x) + pad) * f / (width * 0.45f));
+				distance = Math.Max(distance, v.z + (Math.Abs(v.y) + pad) * f / (height * 0.45f));
+			}
+			return distance;
 		}
 
 		static System.Drawing.Color Shade(Vec3 n, IList<Vec3> lightDirections, IList<System.Drawing.Color> lightColors)
