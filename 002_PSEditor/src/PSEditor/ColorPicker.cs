@@ -3,6 +3,7 @@ using System.Drawing;
 using System.ComponentModel;
 using System.Windows.Forms;
 using GAME;
+using Color = System.Drawing.Color;
 
 namespace PSEditor
 {
@@ -435,6 +436,10 @@ namespace PSEditor
 			externalBlue = b;
 			externalAlpha = a;
 			cDisplay = _cDisplay;
+			// Start from the point's colour (the first paint writes the picker's colour back).
+			this.color = this.exactBase = Color.FromArgb((int)(Math.Min(Math.Max(*r, 0), 1) * 255), (int)(Math.Min(Math.Max(*g, 0), 1) * 255), (int)(Math.Min(Math.Max(*b, 0), 1) * 255));
+			if (a != null)
+				alpha = *a;
 		}
 
 		private unsafe void SetExternalValues()
