@@ -86,7 +86,9 @@ namespace TexViewer
       // Resetting first means a file that fails to parse leaves an empty viewer rather than the
       // previous texture.
       DoClose();
-      BinaryReader reader = new BinaryReader(new FileStream(filename, FileMode.Open));
+      // Kept in the dialog so Reload and Info also work after a command-line open.
+      dialogOpen.FileName = filename;
+      BinaryReader reader = new BinaryReader(new FileStream(filename, FileMode.Open, FileAccess.Read));
 
       fileMagic = reader.ReadUInt32();
       // The low 24 bits hold the type tag and the top byte selects the header layout parsed below.
@@ -151,8 +153,11 @@ namespace TexViewer
             if (!headerValid) break;
 
             // The whole block goes to the collection, so it is assumed to hold both the header and
-            // the pixel data for that frame.
-            var bitmaps = new DDSBitmapCollection(info, header, reversed);
+            // the pixel data for that frame. A block whose data doesn't fit its header also ends the
+            // reading.
+            DDSBitmapCollection bitmaps;
+            try { bitmaps = new DDSBitmapCollection(info, header, reversed); }
+            catch (InvalidDataException) { break; }
             frames.Add(new Frame() { reversed = reversed, info = info, bitmaps = bitmaps, frameSize = headerSize });
           };
         }
@@ -215,6 +220,14 @@ namespace TexViewer
     {
       dialogSaveAs.FileName = Path.GetFileNameWithoutExtension(openFileName);
       if (dialogSaveAs.ShowDialog() == DialogResult.OK)
+        SaveAs();
+    }
+
+    /// <summary>
+    /// Writes the displayed bitmap to the file chosen in the Save As dialog.
+    /// </summary>
+    void SaveAs()
+    {
       {
         // Get Devil Format:
         int format = GetDevilFormatForFilter(dialogSaveAs.FilterIndex);
@@ -464,6 +477,8 @@ namespace TexViewer
         imageTexture.Size = new Size(0, 0);
 
       imageTexture.Image = bitmap;
+      // There is nothing to save while an empty alpha view is shown.
+      tbSaveAs.Enabled = miFileSaveAs.Enabled = bitmap != null;
     }
 
     void OnResize()
@@ -509,7 +524,7 @@ namespace TexViewer
 
     private void miFileReload_Click(object sender, EventArgs e)
     {
-      // Reload reopens the last file chosen in the open dialog.
+      // Reload reopens the last file opened.
       if (!String.IsNullOrEmpty(dialogOpen.FileName))
         Open(dialogOpen.FileName);
     }
