@@ -954,7 +954,7 @@ namespace QuestEditor
 			// 
 			// imageList
 			// 
-			this.imageList.ImageStream = ((System.Windows.Forms.ImageListStreamer)(resources.GetObject("imageList.ImageStream")));
+			this.imageList.Images.AddStrip(((System.Drawing.Image)(resources.GetObject("imageList.Strip")))); // one 128x16 strip of the 8 images: Mono can't produce an ImageListStreamer
 			this.imageList.TransparentColor = System.Drawing.Color.Transparent;
 			this.imageList.Images.SetKeyName(0, "quest.ico");
 			this.imageList.Images.SetKeyName(1, "task.png");

@@ -358,7 +358,7 @@ namespace QuestEditor
             else if (x is Common.QuestNode_Description)
                 return 2;
             else if (x is Common.QuestNode_ScriptableContainer)
-                return ((((Common.QuestNode_ScriptableContainer)x).GetContainerType() == Common.QuestNodeContainer_Scriptable.Type.Objective)) ? 3 : 4;
+                return ((((Common.QuestNode_ScriptableContainer)x).GetContainerType() == Common.QuestNode_ScriptableContainer.Type.Objective)) ? 3 : 4;
             else if (x is Common.QuestNode_Objective)
                 return 5;
             else if (x is Common.QuestNode_Event)
@@ -820,7 +820,7 @@ namespace QuestEditor
 
         /// <summary>
         /// The status text has the form file | "quest name" (language). For example, a quest at
-        /// C:\q\intro.qst named Intro and edited in English shows intro.qst | "Intro" (English). A
+        /// C:\q\intro.qst named Intro and edited in English shows intro.qst | "Intro" (enUS). A
         /// quest with no path shows [Unsaved] in place of the file name.
         /// </summary>
         private void UpdateStatus()
@@ -1516,7 +1516,7 @@ namespace QuestEditor
             if (miOptionsCheckSpelling.Checked == false)
                 return;
 
-            if (App.GetLanguage() != Language.English)
+            if (App.GetLanguage() != Common.Language.enUS)
                 return;
 
             spellChecker.Check(boxText);
