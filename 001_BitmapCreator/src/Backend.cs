@@ -10,7 +10,7 @@ using GAME;
 namespace BitmapCreator
 {
 	// What can't live in the unmanaged Backend: the mesh, lights, old icon and the batch list.
-	internal class BackendState
+	public class BackendState
 	{
 		public MeshFile mesh;
 		public AnimFile anim;
@@ -35,7 +35,7 @@ namespace BitmapCreator
 		bool shadows, autoZoom, dirty;
 		int viewWidth, viewHeight;
 
-		internal BackendState State
+		public BackendState State
 		{
 			get { return (BackendState)GCHandle.FromIntPtr(handle).Target; }
 		}

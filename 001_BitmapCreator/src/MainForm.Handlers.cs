@@ -85,7 +85,7 @@ namespace BitmapCreator
 		}
 
 		// Loads the file of a tree node: a mesh (with its old icon) or an animation for the loaded mesh.
-		internal unsafe bool LoadNode(TreeNode node)
+		public unsafe bool LoadNode(TreeNode node)
 		{
 			string name = node == null ? null : node.Tag as string;
 			if (name == null)
@@ -183,7 +183,7 @@ namespace BitmapCreator
 		}
 
 		// Loads a layout into the backend and sets the controls to its values.
-		internal unsafe bool LoadLayout(string path)
+		public unsafe bool LoadLayout(string path)
 		{
 			if (!backend->LoadLayout(path))
 				return false;

@@ -7,7 +7,7 @@ using System.Runtime.InteropServices;
 namespace BitmapCreator
 {
 	// The tool's own TGA writer (32-bit with alpha, top row first) and reader (true colour, raw or RLE); GDI+ has none.
-	internal static class Tga
+	public static class Tga
 	{
 		public static void Save(Bitmap bitmap, string path)
 		{

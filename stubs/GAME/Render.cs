@@ -92,6 +92,7 @@ namespace GAME
 			blend.Colors = new System.Drawing.Color[] { Shade(Normalize(Add(facing, side, 1)), dirs, colors), mid, Shade(Normalize(Add(facing, side, -1)), dirs, colors) };
 			blend.Positions = new float[] { 0, 0.5f, 1 };
 			brush.InterpolationColors = blend;
+			brush.WrapMode = WrapMode.TileFlipX;
 			return brush;
 		}
 
