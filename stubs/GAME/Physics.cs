@@ -28,7 +28,7 @@ namespace GAME
 	public class RagdollBody
 	{
 		public int Bone;
-		public Vec3 Position, Previous, Extents;
+		public Vec3 Rest, Position, Previous, Extents, BoneOffset;
 		public float Mass;
 		public bool Enabled;
 	}
@@ -77,7 +77,7 @@ namespace GAME
 			if (!ragdolls.TryGetValue(entity, out r))
 				return;
 			foreach (RagdollBody b in r.Bodies)
-				b.Previous = b.Position;
+				b.Position = b.Previous = b.Rest;
 			foreach (RagdollJoint j in r.Joints)
 				j.Broken = false;
 			r.Running = true;
@@ -87,7 +87,9 @@ namespace GAME
 
 		public static void Stop(IntPtr entity)
 		{
-			ragdolls.Remove(entity);
+			Ragdoll r;
+			if (ragdolls.TryGetValue(entity, out r))
+				r.Running = false;
 		}
 
 		public static bool IsRunning(IntPtr entity)
@@ -117,7 +119,7 @@ namespace GAME
 				foreach (RagdollBody b in bodies)
 					if (b.Bone == bone)
 					{
-						position = b.Position;
+						position = new Vec3(b.Position.x + b.BoneOffset.x, b.Position.y + b.BoneOffset.y, b.Position.z + b.BoneOffset.z);
 						return true;
 					}
 			return false;

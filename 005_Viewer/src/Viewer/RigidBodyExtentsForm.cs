@@ -453,7 +453,7 @@ namespace Viewer
 					}
 					NativeMethods.RemoveRigidBody(ptr, (uint)currentRigidBody, false);
 				}
-				NativeMethods.UpdateRigidBodies(backend);
+				NativeMethods.RefreshRagdoll(backend);
 				currentRigidBody = -1;
 				FillRigidBodyListBox();
 				UpdateExtentsBoxes();

@@ -1119,6 +1119,7 @@ namespace Viewer
 		private unsafe void menuItemAttachPointDelete_Click(object sender, System.EventArgs e)
 		{
             Native.DeleteAttachPoint(this.backend);
+            this.OnAttachPointSelectionChanged();
         }
 		
 		private void menuItemAttachPointProperties_Click(object sender, System.EventArgs e)
@@ -1129,6 +1130,7 @@ namespace Viewer
 		private unsafe void menuItemAttachPointNew_Click(object sender, System.EventArgs e)
 		{
             Native.NewAttachPoint(this.backend);
+            this.OnAttachPointSelectionChanged();
             this.attachPointForm.Show();
         }
 		
@@ -1160,6 +1162,7 @@ namespace Viewer
 			if(selectForm.ShowDialog() == DialogResult.OK)
 			{
 				Native.SelectAttachPoint(this.backend, selectForm.GetSelectedIndex());
+				this.OnAttachPointSelectionChanged();
 			}
 		}
 		
@@ -1265,6 +1268,7 @@ namespace Viewer
                     Native.RefreshRagdoll(this.backend);
                 }
                 Native.BuildDefaultJoints(Native.GetMifManager(this.backend));
+                Native.RefreshRagdoll(this.backend);
             }
             ViewJointsForm form = new ViewJointsForm(this.backend);
             form.Show(this);
