@@ -25,6 +25,20 @@ namespace Viewer
 			this.Controls.SetChildIndex(this.keyFrameBar, 1);
 		}
 
+		// Blank placeholders for the tree and toolbar images (magenta is their transparent colour).
+		private static System.Drawing.Image[] BlankImages(int count)
+		{
+			System.Drawing.Image[] images = new System.Drawing.Image[count];
+			for (int i = 0; i < count; i++)
+			{
+				System.Drawing.Bitmap image = new System.Drawing.Bitmap(16, 16);
+				using (System.Drawing.Graphics g = System.Drawing.Graphics.FromImage(image))
+					g.Clear(System.Drawing.Color.Magenta);
+				images[i] = image;
+			}
+			return images;
+		}
+
 		private unsafe void ViewerForm_Load(object sender, EventArgs e)
 		{
 			this.fileSystem = GAME.FileSystem.Create(Environment.CurrentDirectory);

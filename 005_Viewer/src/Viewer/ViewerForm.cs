@@ -648,7 +648,7 @@ namespace Viewer
 			// 
 			// treeImageList1
 			// 
-			this.treeImageList1.ImageStream = ((System.Windows.Forms.ImageListStreamer)(resources.GetObject("treeImageList1.ImageStream")));
+			this.treeImageList1.Images.AddRange(BlankImages(5));	// Mono can neither write nor read an ImageListStreamer resource
 			this.treeImageList1.TransparentColor = System.Drawing.Color.Magenta;
 			this.treeImageList1.Images.SetKeyName(0, "");
 			this.treeImageList1.Images.SetKeyName(1, "");
@@ -759,7 +759,7 @@ namespace Viewer
 			// 
 			// toolbarImageList
 			// 
-			this.toolbarImageList.ImageStream = ((System.Windows.Forms.ImageListStreamer)(resources.GetObject("toolbarImageList.ImageStream")));
+			this.toolbarImageList.Images.AddRange(BlankImages(13));
 			this.toolbarImageList.TransparentColor = System.Drawing.Color.Magenta;
 			this.toolbarImageList.Images.SetKeyName(0, "");
 			this.toolbarImageList.Images.SetKeyName(1, "");
