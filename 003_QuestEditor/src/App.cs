@@ -45,8 +45,8 @@ namespace QuestEditor
 
     public static void New()
     {
-      // New sets no path and leaves saved as it was, so Save returns false until SaveAs supplies a
-      // path.
+      // New drops the old path through Close, so Save returns false until SaveAs supplies a path.
+      Close();
       quest = new Quest( random.UInt() );
       quest.AddTask( random.UInt() );
     }

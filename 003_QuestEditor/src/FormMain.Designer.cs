@@ -621,6 +621,7 @@ namespace QuestEditor
 			this.miOptionsCheckSpelling.Name = "miOptionsCheckSpelling";
 			this.miOptionsCheckSpelling.Size = new System.Drawing.Size(152, 22);
 			this.miOptionsCheckSpelling.Text = "Check Spelling";
+			this.miOptionsCheckSpelling.CheckedChanged += new System.EventHandler(this.boxCheckSpelling_CheckedChanged);
 			// 
 			// miTools
 			// 
@@ -890,7 +891,7 @@ namespace QuestEditor
 			this.tbMoveDown.Name = "tbMoveDown";
 			this.tbMoveDown.Overflow = System.Windows.Forms.ToolStripItemOverflow.Never;
 			this.tbMoveDown.Size = new System.Drawing.Size(23, 22);
-			this.tbMoveDown.Text = "Hint";
+			this.tbMoveDown.Text = "Move Down";
 			this.tbMoveDown.Click += new System.EventHandler(this.miQuestMoveDown_Click);
 			// 
 			// treeQuest

@@ -40,8 +40,8 @@ namespace QuestEditor
         /// </summary>
         private string[] functionNames;
         /// <summary>
-        /// Built once in FormMain_Load from the resource path known at that moment; a build
-        /// directory chosen later is not handed to it.
+        /// Built in FormMain_Load from the resource path known at that moment, and again by
+        /// UpdateBuildDirectory when a build directory is chosen later.
         /// </summary>
         private Common.ScriptViewer scriptViewer;
         /// <summary>
@@ -395,7 +395,10 @@ namespace QuestEditor
 
                 if (PromptUnsaved() == true)
                 {
-                    if (App.Open(item.Text) == true)
+                    bool opened = App.Open(item.Text);
+                    UpdateOpen(); // a failed open has closed the old quest too
+
+                    if (opened == true)
                     {
                         undoList.Clear(); // clear undo / redo lists
 
@@ -453,7 +456,10 @@ namespace QuestEditor
         {
             if (openDialog.ShowDialog() == DialogResult.OK)
             {
-                if (App.Open(openDialog.FileName) == true)
+                bool opened = App.Open(openDialog.FileName);
+                UpdateOpen(); // a failed open has closed the old quest too
+
+                if (opened == true)
                 {
                     UpdateOpen(); // enable / disable controls
                     
@@ -500,6 +506,7 @@ namespace QuestEditor
             treeQuest.RefreshObject(App.GetQuest().GetGroup().GetRoot()); // refreshes description of quest task
             treeQuest.Expand(App.GetQuest().GetGroup().GetRoot()); // expands quest
             treeQuest.Expand(task); // expands task
+            SetChanged();
         }
 
         /// <summary>
@@ -574,7 +581,7 @@ namespace QuestEditor
         private void miFileExit_Click(object sender, EventArgs e)
         {
             if (PromptUnsaved() == true)
-                Application.Exit();
+                Close(); // ends the program like Application.Exit, which under Mono skips FormClosed
         }
 
         #endregion
@@ -683,6 +690,8 @@ namespace QuestEditor
                 treeQuest.HeaderStyle = ColumnHeaderStyle.None;
 
                 miQuestRegenerateIDs.Enabled = false;
+
+                UpdateSaved();
             }
         }
 
@@ -888,6 +897,7 @@ namespace QuestEditor
                     treeQuest.RefreshObject(quest); // refreshes description of quest task
                     treeQuest.Expand(quest); // expands quest
                     treeQuest.Expand(task); // expands task
+                    SetChanged();
                 }
                 // spawns new event object to container type
                 else if (node is Common.QuestNode_ScriptableContainer)
@@ -897,6 +907,7 @@ namespace QuestEditor
 
                     treeQuest.RefreshObject(container);
                     treeQuest.Expand(container);
+                    SetChanged();
                 }
             }
         }
@@ -921,6 +932,7 @@ namespace QuestEditor
                     container.Remove(node as Common.QuestNode_Scriptable);
 
                     treeQuest.RefreshObject(container);
+                    SetChanged();
                 }
                 // entry object - task
                 else if (node is Common.QuestNode_Task)
@@ -934,6 +946,7 @@ namespace QuestEditor
                     App.GetQuest().RemoveTask(task); // remove from quest
 
                     treeQuest.RefreshObject(App.GetQuest().GetGroup().GetRoot()); // refresh quest
+                    SetChanged();
                 }
                 // clear tasks
                 else if (node is Common.QuestNode_Quest)
@@ -948,6 +961,7 @@ namespace QuestEditor
                         App.GetQuest().ClearTasks(); // remove all tasks from quest
 
                         treeQuest.RefreshObject(App.GetQuest().GetGroup().GetRoot()); // refresh quest
+                        SetChanged();
                     }
                 }
             }
@@ -1041,6 +1055,8 @@ namespace QuestEditor
 
                 treeQuest.RefreshObject(node.GetParent());
                 treeQuest.Refresh();
+                if (CanMove(node) == true)
+                    SetChanged();
             }
         }
 
@@ -1057,6 +1073,8 @@ namespace QuestEditor
                 
                 treeQuest.RefreshObject(node.GetParent());
                 treeQuest.Refresh();
+                if (CanMove(node) == true)
+                    SetChanged();
             }
         }
 
@@ -1137,6 +1155,11 @@ namespace QuestEditor
         {
             FormLocalization localizationManager = new FormLocalization();
             localizationManager.ShowDialog();
+
+            // the tree, the text box and the status line show the chosen language
+            treeQuest.BuildList();
+            UpdateEditor();
+            UpdateStatus();
         }
         
         /// <summary>
@@ -1474,6 +1497,7 @@ namespace QuestEditor
 
                     treeQuest.RefreshObject(container);
                     treeQuest.Expand(container);
+                    SetChanged();
                 }
                 // spawns a new task
                 else if (node is Common.QuestNode_Quest)
@@ -1484,6 +1508,7 @@ namespace QuestEditor
                     treeQuest.RefreshObject(quest); // refreshes description of quest task
                     treeQuest.Expand(quest); // expands quest
                     treeQuest.Expand(task); // expands task
+                    SetChanged();
                 }
             }
         }
@@ -1568,8 +1593,8 @@ namespace QuestEditor
         #region System/Utility Functions
 
         /// <summary>
-        /// Only resourcePath changes here. It is written to the config on close, while scriptViewer
-        /// keeps the path it was built with.
+        /// The chosen resourcePath is written to the config on close; the script viewer and the
+        /// mod list switch to it at once.
         /// </summary>
         private void miToolsSetWorkingDirectory_Click(object sender, EventArgs e)
         {
@@ -1578,7 +1603,27 @@ namespace QuestEditor
             if (dialogResourcePath.ShowDialog() == DialogResult.OK)
             {
                 resourcePath = dialogResourcePath.SelectedPath;
+                UpdateBuildDirectory();
             }
+        }
+
+        /// <summary>
+        /// Points the script viewer and the mod list at a newly chosen build directory, with the
+        /// base game selected.
+        /// </summary>
+        private void UpdateBuildDirectory()
+        {
+            scriptViewer = new Common.ScriptViewer(resourcePath, "scripts\\main.lua");
+
+            tbMod.Items.Clear();
+            tbMod.Items.Add("Grim Dawn");
+
+            DirectoryInfo mods = new DirectoryInfo(Path.Combine(resourcePath, "mods"));
+            if (mods.Exists == true)
+                foreach (DirectoryInfo mod in mods.GetDirectories())
+                    tbMod.Items.Add(mod.Name);
+
+            tbMod.SelectedIndex = 0;
         }
 
         /// <summary>
@@ -1607,6 +1652,8 @@ namespace QuestEditor
                         resourcePath = dialogResourcePath.SelectedPath;
                     }
                 }
+
+                UpdateBuildDirectory();
             }
 
             // if it's already open by argv
@@ -1618,7 +1665,7 @@ namespace QuestEditor
 
                 treeQuest.ExpandAll();
 
-                AddToHistory(openDialog.FileName);
+                AddToHistory(App.GetQuestPath());
             }
         }
         
@@ -1865,6 +1912,7 @@ namespace QuestEditor
 
                     UpdateSelected();
                     RefreshNode(entry);
+                    SetChanged();
                 }
             }
         }
@@ -1886,6 +1934,7 @@ namespace QuestEditor
 
                     UpdateSelected();
                     RefreshNode(entry);
+                    SetChanged();
                 }
             }
         }
@@ -1926,6 +1975,7 @@ namespace QuestEditor
 
         private void miEditCut_Click(object sender, EventArgs e)
         {
+            editorKeyPressed = true; // the cut text is written back like a typed change
             if (boxText.Focused == true)
                 boxText.Cut();
             
@@ -1934,6 +1984,7 @@ namespace QuestEditor
 
         private void miEditPaste_Click(object sender, EventArgs e)
         {
+            editorKeyPressed = true; // the pasted text is written back like a typed change
             if (boxText.Focused == true)
                 boxText.Paste();
         }
@@ -2044,7 +2095,7 @@ namespace QuestEditor
                 else if (e.Model is Common.QuestNode_Event)
                 {
                     e.StandardIcon = ToolTipControl.StandardIcons.Info;
-                    e.Title = "Actions";
+                    e.Title = "Conditions";
                     e.Text = ((Common.QuestNode_Event)e.Model).GetConditions().GetDescription(App.GetLanguage(), resourcePath, modName, true);
                 }
             }
