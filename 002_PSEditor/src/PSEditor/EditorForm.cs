@@ -1132,13 +1132,13 @@ namespace PSEditor
         {
             if (rotatingCamera)
             {
-                PSBackend.rotateCameraHorizontal(backend, (e.Y - oldMouseY));
-                PSBackend.rotateCameraVertical(backend, (e.X - oldMouseX));
+                Module1.RotatePitch(backend, Module1.DegreesToRadians(e.Y - oldMouseY));
+                Module1.RotateYaw(backend, Module1.DegreesToRadians(e.X - oldMouseX));
             }
             if (movingCamera)
             {
-                PSBackend.moveCameraForward(backend, (e.Y - oldMouseY));
-                PSBackend.moveCameraRight(backend, (e.X - oldMouseX));
+                Module1.PanVertical(backend, (e.Y - oldMouseY));
+                Module1.PanHorizontal(backend, (e.X - oldMouseX));
             }
 
 
@@ -1148,7 +1148,7 @@ namespace PSEditor
 
         private unsafe void renderBox_MouseWheel(object sender, System.Windows.Forms.MouseEventArgs e)
         {
-            PSBackend.zoomCamera(backend, e.Delta);
+            Module1.Zoom(backend, e.Delta);
         }
 
         private unsafe void particleSizeButton_Click(object sender, System.EventArgs e)
@@ -1261,6 +1261,8 @@ namespace PSEditor
 			this.yRotButton.Enabled = !v;
 			this.zRotButton.Enabled = !v;
 			this.texturePickButton.Enabled = !v;
+			this.shaderPickButton.Enabled = !v;
+			this.dropDecalPickButton.Enabled = !v;
 			this.emissionSpeedButton.Enabled = !v;
 			this.particleColorButton.Enabled = !v;
 			this.rotationSpeedButton.Enabled = !v;
@@ -1648,7 +1650,7 @@ namespace PSEditor
 
         private unsafe void simFlightBox_CheckedChanged(object sender, System.EventArgs e)
         {
-            PSBackend.toggleSimulateFly(backend, simFlightBox.Checked);
+            Module1.SetFlag(backend, simFlightBox.Checked);
         }
 
         private unsafe void menuItem4_Click(object sender, System.EventArgs e)
@@ -1658,7 +1660,7 @@ namespace PSEditor
 
         private unsafe void pauseCheckBox_CheckedChanged(object sender, System.EventArgs e)
         {
-            PSBackend.togglePause(backend, pauseCheckBox.Checked);
+            Module1.SetEffectFlag(backend, pauseCheckBox.Checked);
         }
 
         private unsafe void randomOrientationBox_CheckedChanged(object sender, System.EventArgs e)
@@ -1694,7 +1696,7 @@ namespace PSEditor
 
         private unsafe void dropDecalClearButton_Click(object sender, System.EventArgs e)
         {
-            PSBackend.clearDropDecal(backend);
+            Module1.ClearDecals(backend);
         }
 
         private unsafe void lightColorButton_Click(object sender, System.EventArgs e)
@@ -1756,7 +1758,7 @@ namespace PSEditor
 
         private unsafe void resetCameraButton_Click(object sender, System.EventArgs e)
         {
-            PSBackend.ResetCamera(backend);
+            Module1.ResetCamera(backend);
         }
 
         private unsafe void orientVerticallyBox_CheckedChanged(object sender, System.EventArgs e)

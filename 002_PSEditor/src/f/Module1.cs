@@ -224,7 +224,6 @@ namespace PSEditor
 		[STAThread]
 		internal static unsafe int WinMain(HINSTANCE__* hInstance, HINSTANCE__* hPrevInstance, sbyte* lpCmdLine, int nCmdShow)
 		{
-			Thread.CurrentThread.ApartmentState = ApartmentState.STA;
 			Application.Run(new PSEditor.Form1());
 			return 0;
 		}

@@ -1,0 +1,11 @@
+namespace PSEditor
+{
+	internal static class Program
+	{
+		[System.STAThread]
+		static unsafe int Main()
+		{
+			return Module1.WinMain(null, null, null, 1);
+		}
+	}
+}
