@@ -161,7 +161,7 @@ namespace BitmapCreator
 		{
 			saveFileDialog.Filter = "Targa images (*.tga)|*.tga|All files (*.*)|*.*";
 			saveFileDialog.DefaultExt = "tga";
-			saveFileDialog.FileName = fileView.SelectedNode != null && fileView.SelectedNode.Tag != null ? Path.GetFileNameWithoutExtension((string)fileView.SelectedNode.Tag) + ".tga" : "";
+			saveFileDialog.FileName = fileView.SelectedNode != null && fileView.SelectedNode.Tag != null ? Path.GetFileNameWithoutExtension(fileView.SelectedNode.Text) + ".tga" : "";
 			if (saveFileDialog.ShowDialog(this) == DialogResult.OK)
 				backend->SaveIcon(saveFileDialog.FileName);
 		}
@@ -204,6 +204,8 @@ namespace BitmapCreator
 
 		private unsafe void batchButton_Click(object sender, EventArgs e)
 		{
+			if (folderDialog.SelectedPath == "")
+				folderDialog.SelectedPath = fileSystem->GetRoot();
 			if (folderDialog.ShowDialog(this) == DialogResult.OK && backend->StartBatch(folderDialog.SelectedPath) > 0)
 				batchUpdateTimer.Start();
 		}
