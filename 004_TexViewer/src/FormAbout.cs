@@ -1,6 +1,5 @@
 using System;
 using System.Drawing;
-using System.Reflection;
 using System.Windows.Forms;
 
 namespace TexViewer
@@ -20,18 +19,17 @@ namespace TexViewer
       MinimizeBox = false;
       ShowInTaskbar = false;
       StartPosition = FormStartPosition.CenterParent;
-      ClientSize = new Size(280, 110);
+      ClientSize = new Size(360, 110);
 
       labelText = new Label();
       labelText.Location = new Point(12, 12);
-      labelText.Size = new Size(256, 50);
-      labelText.Text = String.Format("Texture Viewer\nVersion {0}\nViews .tex textures and saves their images.",
-                                     Assembly.GetExecutingAssembly().GetName().Version);
+      labelText.Size = new Size(336, 56);
+      labelText.Text = "Texture Viewer\n\nViews the frames, faces, mip levels and alpha of .tex textures\nand saves the shown image as PSD, BMP, JPG, TGA or PNG.";
 
       Button buttonOK = new Button();
       buttonOK.Text = "OK";
       buttonOK.DialogResult = DialogResult.OK;
-      buttonOK.Location = new Point(193, 75);
+      buttonOK.Location = new Point(273, 75);
 
       Controls.Add(labelText);
       Controls.Add(buttonOK);

@@ -476,7 +476,8 @@ namespace TexViewer
       else
         imageTexture.Size = new Size(0, 0);
 
-      imageTexture.Image = bitmap;
+      // Mono's libgdiplus paints no 24-bit bitmap on a window, so the picture box gets a 32-bit copy.
+      imageTexture.Image = (bitmap != null && bitmap.PixelFormat == System.Drawing.Imaging.PixelFormat.Format24bppRgb) ? new Bitmap(bitmap) : bitmap;
       // There is nothing to save while an empty alpha view is shown.
       tbSaveAs.Enabled = miFileSaveAs.Enabled = bitmap != null;
     }
