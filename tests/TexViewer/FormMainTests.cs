@@ -36,15 +36,16 @@ namespace Tests.TexViewer
 			Assert.Equal("mips.tex (2d)", Get<ToolStripStatusLabel>(form, "labelStatus").Text);
 		}
 
-		// Job 1, layout 2: a DXT1 cubemap gives six named faces of two mips
+		// Job 1, layout 2: a DXT1 cubemap gives six named faces, each with mips down to 1x1
 		[Fact]
 		public void OpenReadsDxt1Cubemap()
 		{
-			var form = OpenForm(Write("cube.tex", 2, 10, Dds(16, 16, 2, Fmt.Dxt1, cube: true)));
+			var form = OpenForm(Write("cube.tex", 2, 10, Dds(16, 16, 5, Fmt.Dxt1, cube: true)));
 			var faces = Get<List<Frame>>(form, "frames")[0].bitmaps.GetFaces();
 			Assert.Equal(6, faces.Count);
 			Assert.Equal(Color.FromArgb(255, 0, 0, 255), faces[2].mips[1].color.GetPixel(0, 0));
-			Assert.Equal(8, faces[5].mips[1].color.Width);
+			Assert.Equal(Color.FromArgb(255, 255, 0, 255), faces[5].mips[4].color.GetPixel(0, 0));
+			Assert.Equal(1, faces[5].mips[4].color.Width);
 			Assert.Equal("Bottom", Get<ToolStripComboBox>(form, "tbcSubImage").Items[3]);
 			Assert.Equal("cube.tex (cubemap)", Get<ToolStripStatusLabel>(form, "labelStatus").Text);
 		}
