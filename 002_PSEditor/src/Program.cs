@@ -1,3 +1,5 @@
+[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("Tests")]
+
 namespace PSEditor
 {
 	internal static class Program

@@ -1,0 +1,177 @@
+using System;
+using System.Drawing;
+using System.IO;
+using System.Reflection;
+using System.Reflection.Emit;
+using System.Threading;
+using System.Windows.Forms;
+using GAME;
+using PSEditor;
+using Xunit;
+
+namespace Tests.PSEditor
+{
+	// PSEditor's jobs through EditorForm and Module1, started in a folder with a texture, a shader and meshes.
+	public unsafe class EditorTests : IDisposable
+	{
+		readonly string dir = Path.Combine(Path.GetTempPath(), "ps" + Guid.NewGuid().ToString("N"));
+		readonly EditorForm form;
+
+		public EditorTests()
+		{
+			Directory.CreateDirectory(Path.Combine(dir, "meshes"));
+			File.WriteAllText(Path.Combine(dir, "spark.png"), "");
+			File.WriteAllText(Path.Combine(dir, "particle.fx"), "");
+			File.WriteAllText(Path.Combine(dir, "meshes", "man.msh"), "bone root -1 0 0 0\nbone head 0 0 1.8 0\n");
+			File.WriteAllText(Path.Combine(dir, "bad.msh"), "nothing\n");
+			string cwd = Environment.CurrentDirectory;
+			Environment.CurrentDirectory = dir;
+			try
+			{
+				form = new EditorForm();
+				form.Show();
+			}
+			finally
+			{
+				Environment.CurrentDirectory = cwd;
+			}
+		}
+
+		public void Dispose()
+		{
+			form.Dispose();
+			Directory.Delete(dir, true);
+		}
+
+		T Get<T>(string field)
+		{
+			return (T)typeof(EditorForm).GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
+		}
+
+		// A pointer field's value (Mono's reflection reads pointer fields as null).
+		IntPtr Pointer(string field)
+		{
+			DynamicMethod read = new DynamicMethod(field, typeof(IntPtr), new[] { typeof(EditorForm) }, typeof(EditorForm), true);
+			ILGenerator il = read.GetILGenerator();
+			il.Emit(OpCodes.Ldarg_0);
+			il.Emit(OpCodes.Ldfld, typeof(EditorForm).GetField(field, BindingFlags.NonPublic | BindingFlags.Instance));
+			il.Emit(OpCodes.Ret);
+			return (IntPtr)read.Invoke(null, new object[] { form });
+		}
+
+		void Call(string handler, EventArgs e = null)
+		{
+			typeof(EditorForm).GetMethod(handler, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, new object[] { form, e ?? EventArgs.Empty });
+		}
+
+		PSBackend* Backend { get { return (PSBackend*)Pointer("backend"); } }
+		EffectData* Data { get { return (EffectData*)Pointer("effectData"); } }
+		ListView List { get { return Get<ListView>("emitterList"); } }
+
+		void Select(int i)
+		{
+			List.Items[i].Selected = true;
+			Call("emitterList_SelectedIndexChanged");
+		}
+
+		void Tick(int n)
+		{
+			for (int i = 0; i < n; i++)
+			{
+				Thread.Sleep(30);
+				Call("timer1_Tick_1");
+			}
+		}
+
+		[Fact]
+		public void EmittersAreCreatedClonedRenamedAndDeleted()
+		{
+			Assert.False(Get<Button>("cloneButton").Enabled);
+			Call("createButton_Click_1");
+			Call("createButton_Click_1");
+			Select(0);
+			Assert.True(Get<Button>("cloneButton").Enabled);
+			Get<TextBox>("emitterNameBox").Text = "Smoke";
+			Assert.Equal("Smoke", List.Items[0].Text);
+			Assert.Equal("Smoke", RSDK.GetEmitterString(RSDK.GetEmitterPointer(Data, 0), 0));
+			Call("cloneButton_Click");
+			Assert.Equal(new[] { "Smoke", "New Emitter", "New Smoke" }, new[] { List.Items[0].Text, List.Items[1].Text, List.Items[2].Text });
+			Assert.Equal(3, RSDK.GetNumEmitters(Data));
+			EmitterData* clone = RSDK.GetEmitterPointer(Data, 2);
+			Assert.True(clone->sizeCurve0 != RSDK.GetEmitterPointer(Data, 0)->sizeCurve0);
+			Select(1);
+			Call("deleteEmittorButton_Click");
+			Assert.Equal(2, RSDK.GetNumEmitters(Data));
+			Assert.Equal("Smoke", List.Items[0].Text);
+			Assert.False(Get<Button>("deleteEmittorButton").Enabled);
+			Assert.False(Get<Button>("shaderPickButton").Enabled);
+		}
+
+		[Fact]
+		public void SettingsAreStoredAndSelectionFillsTheControls()
+		{
+			Call("createButton_Click_1");
+			Call("createButton_Click_1");
+			Select(0);
+			Get<ComboBox>("emitterTypeBox").SelectedIndex = 3;
+			Get<NumericUpDown>("FPSUpDown").Value = 25;
+			Get<NumericUpDown>("emitterLifeSpanUpDown").Value = 4;
+			Get<NumericUpDown>("particleLifeSpanUpDown").Value = 2.5m;
+			Get<NumericUpDown>("initialYRotUpDown").Value = 90;
+			Get<CheckBox>("loopingBox").Checked = false;
+			Get<CheckBox>("checkBox1").Checked = true;
+			Get<CheckBox>("renderCheckBox").Checked = false;
+			foreach (string box in new[] { "emitLocallyBox", "flattenMotionBox", "orientVerticallyBox", "randomOrientationBox", "motionOrientBox", "lightEnabledCheckBox", "lightShadowsCheckBox", "offDuringDayCheckbox", "lightSimpleCheckBox" })
+				Get<CheckBox>(box).Checked = true;
+			EmitterData* e = RSDK.GetEmitterPointer(Data, 0);
+			Assert.Equal(3, RSDK.GetEmitterInt(e, 0));
+			Assert.Equal(25, RSDK.GetEmitterInt(e, 1));
+			Assert.Equal(4, e->rateCurve->domain);
+			Assert.Equal(2.5f, e->alphaCurve->domain);
+			Assert.Equal(10, RSDK.GetEmitterPointer(Data, 1)->rateCurve->domain);
+			Assert.Equal(2.5f, RSDK.GetParticleValue(Data, 0, 0));
+			Assert.Equal(90, RSDK.GetEmitterFloat(e, 2));
+			Assert.False(RSDK.GetEmitterLooping(Data, 0));
+			Assert.True(RSDK.GetBoolParticleValue(Data, 0, 3));
+			Assert.False(RSDK.GetEmitterBool(e, 17));
+			foreach (int i in new[] { 1, 2, 4, 5, 6, 7, 8, 10, 11 })
+				Assert.True(RSDK.GetEmitterBool(e, i));
+
+			Select(1);
+			Assert.Equal(0, Get<ComboBox>("emitterTypeBox").SelectedIndex);
+			Assert.Equal(10, Get<NumericUpDown>("particleLifeSpanUpDown").Value);
+			Assert.False(Get<CheckBox>("lightSimpleCheckBox").Checked);
+			Select(0);
+			Assert.Equal(3, Get<ComboBox>("emitterTypeBox").SelectedIndex);
+			Assert.Equal(4, Get<NumericUpDown>("emitterLifeSpanUpDown").Value);
+			Assert.Equal(2.5m, Get<NumericUpDown>("particleLifeSpanUpDown").Value);
+			Assert.Equal(90, Get<NumericUpDown>("initialYRotUpDown").Value);
+			Assert.False(Get<CheckBox>("loopingBox").Checked);
+			Assert.True(Get<CheckBox>("lightSimpleCheckBox").Checked);
+			Assert.False(Get<CheckBox>("renderCheckBox").Checked);
+		}
+
+		[Fact]
+		public void ResourcesArePickedFromTheSourceFolderAndDecalsCleared()
+		{
+			Call("createButton_Click_1");
+			Select(0);
+			Assert.True(form.SetResource(1, Path.Combine(dir, "spark.png")));
+			Assert.True(form.SetResource(3, Path.Combine(dir, "meshes", "..", "spark.png")));
+			Assert.False(form.SetResource(2, Path.GetTempPath()));
+			Assert.Equal("spark.png", Get<System.Windows.Forms.Label>("textureLabel").Text);
+			Assert.Equal("[No Shader]", Get<System.Windows.Forms.Label>("shaderLabel").Text);
+			Assert.Equal("spark.png", RSDK.GetEmitterString(RSDK.GetEmitterPointer(Data, 0), 3));
+
+			// Particles that reach the ground leave decals there; Clear removes them.
+			Vec2* heavy = stackalloc Vec2[1];
+			heavy->y = 5;
+			RSDK.GetEmitterPointer(Data, 0)->gravityCurve->SetPoints(heavy, 1);
+			Tick(20);
+			DecalSet* decals = global::PSEditor.Module1.GetLevelDecalSet(Backend->level);
+			Assert.NotEmpty(DecalSet.Decals(decals));
+			Call("dropDecalClearButton_Click");
+			Assert.Empty(DecalSet.Decals(decals));
+		}
+	}
+}
