@@ -173,5 +173,107 @@ namespace Tests.PSEditor
 			Call("dropDecalClearButton_Click");
 			Assert.Empty(DecalSet.Decals(decals));
 		}
+
+		[Fact]
+		public void RunPauseFlightAndDebugLinesDriveTheLiveEffect()
+		{
+			Call("createButton_Click_1");
+			Tick(10);
+			int count = int.Parse(Get<System.Windows.Forms.Label>("numParticlesLabel").Text);
+			Assert.True(count > 0);
+			Assert.True(int.Parse(Get<System.Windows.Forms.Label>("maxParticlesLabel").Text) >= count);
+			Get<CheckBox>("pauseCheckBox").Checked = true;
+			count = GAME.Effect.GetParticleCount(Backend->effect);
+			Tick(3);
+			Assert.Equal(count.ToString(), Get<System.Windows.Forms.Label>("numParticlesLabel").Text);
+			Call("runSystemButton_Click");
+			Assert.Equal(0, GAME.Effect.GetParticleCount(Backend->effect));
+			Assert.Equal(0, global::PSEditor.Module1.GetPeakParticleCount(Backend));
+			Get<CheckBox>("pauseCheckBox").Checked = false;
+			Get<CheckBox>("simFlightBox").Checked = true;
+			Tick(3);
+			Assert.NotEqual(0, Backend->flight);
+			Get<CheckBox>("debugLinesBox").Checked = false;
+			Assert.False(RSDK.GetEmitterBool(RSDK.GetEmitterPointer(Data, 0), 16));
+		}
+
+		[Fact]
+		public void MouseAndButtonsMoveTheCamera()
+		{
+			Call("renderBox_MouseDown", new MouseEventArgs(MouseButtons.Right, 1, 10, 10, 0));
+			Call("renderBox_MouseMove", new MouseEventArgs(MouseButtons.Right, 0, 20, 30, 0));
+			Call("renderBox_MouseUp", new MouseEventArgs(MouseButtons.Right, 1, 20, 30, 0));
+			Assert.Equal(40 * Math.PI / 180, Backend->yaw, 4);
+			Assert.Equal(-20 * Math.PI / 180, Backend->pitch, 4);
+			Call("renderBox_MouseDown", new MouseEventArgs(MouseButtons.Left, 1, 20, 30, 0));
+			Call("renderBox_MouseMove", new MouseEventArgs(MouseButtons.Left, 0, 70, 80, 0));
+			Assert.Equal(1.5f, Backend->panX, 4);
+			Assert.Equal(1.5f, Backend->panY, 4);
+			Call("renderBox_MouseWheel", new MouseEventArgs(MouseButtons.None, 0, 0, 0, -120));
+			Assert.Equal(16.2f, Backend->distance, 4);
+			Call("resetCameraButton_Click");
+			Assert.Equal(30 * Math.PI / 180, Backend->yaw, 4);
+			Assert.Equal(0, Backend->pitch + Backend->panX + Backend->panY);
+			Assert.Equal(15, Backend->distance);
+		}
+
+		[Fact]
+		public void OptionsPlaceEntityBackgroundImageAndReloadResources()
+		{
+			Assert.False(form.InsertEntity(Path.Combine(dir, "bad.msh")));
+			Assert.True(form.InsertEntity(Path.Combine(dir, "meshes", "man.msh")));
+			Assert.True(Backend->entity != null);
+			Assert.Equal("meshes/man.msh", Backend->entity->GetMeshName());
+			ResourceManager* resources = RSDK.GetResourceManager(*RSDK.gameInstance);
+			File.WriteAllText(Path.Combine(dir, "meshes", "man.msh"), "bone root -1 0 0 0\nbone a 0 0 1 0\nbone b 1 0 2 0\n");
+			Call("menuItem4_Click");
+			Assert.Equal(3, ResourceManager.GetMesh(resources, "meshes/man.msh").Bones.Count);
+			Call("removeEntityItem_Click");
+			Assert.True(Backend->entity == null);
+			Assert.Empty(GAME.Region.Entities(Backend->region));
+
+			Assert.False(form.InsertBackgroundImage(Path.Combine(dir, "particle.fx")));
+			using (Bitmap b = new Bitmap(64, 64))
+			{
+				using (Graphics g = Graphics.FromImage(b))
+					g.Clear(System.Drawing.Color.FromArgb(255, 10, 200, 30));
+				b.Save(Path.Combine(dir, "sky.png"));
+			}
+			Assert.True(form.InsertBackgroundImage(Path.Combine(dir, "sky.png")));
+			Tick(1);
+			System.Drawing.Color shown = ((Bitmap)Get<PictureBox>("renderBox").Image).GetPixel(5, 5);
+			Assert.True(shown.G > 180 && shown.R < 30, shown.ToString());
+		}
+
+		[Fact]
+		public void SaveWritesEveryEmitterWithNameSettingsAndCurves()
+		{
+			Call("createButton_Click_1");
+			Call("createButton_Click_1");
+			Select(1);
+			Get<TextBox>("emitterNameBox").Text = "Fire";
+			Get<NumericUpDown>("FPSUpDown").Value = 30;
+			Get<CheckBox>("lightEnabledCheckBox").Checked = true;
+			form.SetResource(1, Path.Combine(dir, "spark.png"));
+			RSDK.GetEmitterPointer(Data, 1)->rateCurve->AddPoint(1, 40);
+			string path = Path.Combine(dir, "a long file name.eff");
+			form.SaveAs(path);
+			string[] text = File.ReadAllLines(path);
+			int fire = Array.IndexOf(text, "emitter Fire");
+			Assert.Equal("emitter New Emitter", text[1]);
+			Assert.True(fire > 1);
+			Assert.Contains("int 1 30", text[fire + 2]);
+			Assert.Contains("bool 6 1", text);
+			Assert.Contains("texture spark.png", text);
+			Assert.Contains("curve rate 10 50 0 0 10 1 10 1 40", text);
+			Assert.Equal(2, Array.FindAll(text, l => l.StartsWith("curve alpha 10 1 4 0 1 1 0")).Length);
+
+			// Save writes to the same file again; a short name lies in the source folder.
+			Get<TextBox>("emitterNameBox").Text = "Smoke";
+			form.Save();
+			Assert.Contains("emitter Smoke", File.ReadAllLines(path));
+			form.SaveAs("b.eff");
+			Assert.Contains("emitter Smoke", File.ReadAllLines(Path.Combine(dir, "b.eff")));
+		}
 	}
 }
