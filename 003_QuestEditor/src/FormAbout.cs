@@ -18,7 +18,7 @@ namespace QuestEditor
       ShowInTaskbar = false;
       ClientSize = new Size( 300, 110 );
 
-      Label label = new Label { Text = "QuestEditor " + Application.ProductVersion + "\n\nEdits quests: tasks, objectives, events, their conditions and actions and their texts in each language.", Location = new Point( 12, 12 ), Size = new Size( 276, 60 ) };
+      Label label = new Label { Text = "QuestEditor\n\nEdits quests: tasks, objectives, events, their conditions and actions and their texts in each language.", Location = new Point( 12, 12 ), Size = new Size( 276, 60 ) };
       Button ok = new Button { Text = "OK", DialogResult = DialogResult.OK, Location = new Point( 213, 78 ) };
 
       Controls.AddRange( new Control[] { label, ok } );

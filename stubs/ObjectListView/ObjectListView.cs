@@ -350,6 +350,9 @@ namespace BrightIdeasSoftware
     {
       base.OnMouseDown( e );
 
+      if ( tip != null )
+        tip.Hide( this );
+
       OLVListItem item;
       int column;
       bool found = CellAt( e.Location, out item, out column );
