@@ -80,7 +80,7 @@ namespace GAME
 			"lightradius", "lightred", "lightgreen", "lightblue" };
 		// Default curve per index: colour, range, then points (x as a fraction of the domain, y).
 		static readonly float[][] curveDefaults = {
-			new float[] { 0, 1, 0, 0.2f, 1, 0.2f }, new float[] { 0, 1, 0, 0 }, new float[] { 0, 1, 0, 0 }, new float[] { 0, 1, 0, 0 },
+			new float[] { 0, 1, 0, 0.1f }, new float[] { 0, 1, 0, 0 }, new float[] { 0, 1, 0, 0 }, new float[] { 0, 1, 0, 0 },
 			new float[] { 0, 1, 0, 0 }, new float[] { 5, 1, 0, 1 }, new float[] { 2, 1, 0, 1 }, new float[] { 3, 1, 0, 1 },
 			new float[] { 4, 1, 0, 1, 1, 0 }, new float[] { 0, 1, 0, 0.1f }, new float[] { 0, 10, 0, 2 }, new float[] { 0, 1, 0, 0 },
 			new float[] { 0, 1, 0, 0 }, new float[] { 0, 1, 0, 0 }, new float[] { 0, 50, 0, 10 }, new float[] { 0, 1, 0, 0 },

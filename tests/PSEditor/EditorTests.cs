@@ -98,6 +98,7 @@ namespace Tests.PSEditor
 			Assert.Equal(new[] { "Smoke", "New Emitter", "New Smoke" }, new[] { List.Items[0].Text, List.Items[1].Text, List.Items[2].Text });
 			Assert.Equal(3, RSDK.GetNumEmitters(Data));
 			EmitterData* clone = RSDK.GetEmitterPointer(Data, 2);
+			Assert.Equal("New Smoke", RSDK.GetEmitterString(clone, 0));
 			Assert.True(clone->sizeCurve0 != RSDK.GetEmitterPointer(Data, 0)->sizeCurve0);
 			Select(1);
 			Call("deleteEmittorButton_Click");
@@ -105,6 +106,10 @@ namespace Tests.PSEditor
 			Assert.Equal("Smoke", List.Items[0].Text);
 			Assert.False(Get<Button>("deleteEmittorButton").Enabled);
 			Assert.False(Get<Button>("shaderPickButton").Enabled);
+			Call("createButton_Click_1");
+			Select(2);
+			Get<TextBox>("emitterNameBox").Text = "Rain";
+			Assert.Equal(new[] { "Smoke", "New Smoke", "Rain" }, new[] { List.Items[0].Text, List.Items[1].Text, List.Items[2].Text });
 		}
 
 		[Fact]
@@ -128,6 +133,7 @@ namespace Tests.PSEditor
 			Assert.Equal(25, RSDK.GetEmitterInt(e, 1));
 			Assert.Equal(4, e->rateCurve->domain);
 			Assert.Equal(2.5f, e->alphaCurve->domain);
+			Assert.Equal(2.5f, e->frictionCurve->domain);
 			Assert.Equal(10, RSDK.GetEmitterPointer(Data, 1)->rateCurve->domain);
 			Assert.Equal(2.5f, RSDK.GetParticleValue(Data, 0, 0));
 			Assert.Equal(90, RSDK.GetEmitterFloat(e, 2));

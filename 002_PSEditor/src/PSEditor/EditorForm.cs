@@ -1468,6 +1468,7 @@ namespace PSEditor
             RSDK.AddEmitterData(effectData, newemitter);
             RSDK.AddEmitter(effect, newemitter);
             String s = "New " + this.selectedEmitterItem.Text;
+            RSDK.SetEmitterString(newemitter, 0, s);
             emitterList.Items.Add(s);
             RSDK.SetupEffectEmitters(effect);
             RSDK.UpdateEmitterData(effect, effectData);
@@ -1571,6 +1572,7 @@ namespace PSEditor
             RSDK.UpdateCurveInt(data->twirlCurve0, (float)dvalue);
             dvalue = particleLifeSpanUpDown.Value;
             RSDK.UpdateCurveInt(data->stretchCurve, (float)dvalue);
+            RSDK.UpdateCurveInt(data->frictionCurve, (float)dvalue);
             dvalue = particleLifeSpanUpDown.Value;
             RSDK.UpdateCurveInt(data->gravityCurve, (float)dvalue);
             dvalue = particleLifeSpanUpDown.Value;
