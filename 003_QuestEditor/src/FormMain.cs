@@ -1615,8 +1615,8 @@ namespace QuestEditor
         {
             scriptViewer = new Common.ScriptViewer(resourcePath, "scripts\\main.lua");
 
-            tbMod.Items.Clear();
-            tbMod.Items.Add("Grim Dawn");
+            while (tbMod.Items.Count > 1) // the base-game entry stays
+                tbMod.Items.RemoveAt(1);
 
             DirectoryInfo mods = new DirectoryInfo(Path.Combine(resourcePath, "mods"));
             if (mods.Exists == true)
@@ -1624,6 +1624,7 @@ namespace QuestEditor
                     tbMod.Items.Add(mod.Name);
 
             tbMod.SelectedIndex = 0;
+            tbMod_SelectedIndexChanged(tbMod, EventArgs.Empty);
         }
 
         /// <summary>

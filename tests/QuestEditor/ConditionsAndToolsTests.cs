@@ -182,7 +182,7 @@ namespace Tests.QuestEditor
                 Assert.Equal(script.Text.IndexOf("function CaveSearched"), script.SelectionStart);
 
                 ToolStripComboBox mods = Get<ToolStripComboBox>(form, "tbMod");
-                Assert.Equal(new[] { "Grim Dawn", "MyMod" }, mods.Items.Cast<string>());
+                Assert.Equal(new[] { "MyMod" }, mods.Items.Cast<string>().Skip(1)); // after the base-game entry
                 mods.SelectedItem = "MyMod";
                 Assert.Equal(new[] { "ModOnly" }, functions.Items.Cast<string>());
                 Assert.Equal("", script.Text);
@@ -203,7 +203,7 @@ namespace Tests.QuestEditor
                 Call(form, "UpdateBuildDirectory");
 
                 Assert.Equal(new[] { "Elsewhere" }, Get<ComboBox>(form, "comboScriptFunction").Items.Cast<string>());
-                Assert.Equal(new[] { "Grim Dawn", "Second" }, Get<ToolStripComboBox>(form, "tbMod").Items.Cast<string>());
+                Assert.Equal(new[] { "Second" }, Get<ToolStripComboBox>(form, "tbMod").Items.Cast<string>().Skip(1));
                 Call(form, "FormMain_FormClosed", null, new FormClosedEventArgs(CloseReason.UserClosing));
             }
 
