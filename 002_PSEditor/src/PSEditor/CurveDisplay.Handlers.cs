@@ -204,7 +204,7 @@ namespace PSEditor
 		{
 			if (selectedPoint >= 0)
 			{
-				yValBox.Text = PSEditor.Module1.GetCurveValues(Curve(selectedCurve))->points[selectedPoint].y.ToString();
+				yValBox.Text = PSEditor.Module1.GetCurveValues(Curve(selectedCurve))->points[selectedPoint].y.ToString("0.###");
 			}
 		}
 

@@ -59,6 +59,8 @@ namespace PSEditor
 			ySetButton.Text = "Set";
 			setButton.Text = "Set";
 
+			// Mono draws no text on a 20-pixel button in the default font.
+			undoButton.Font = ySetButton.Font = setButton.Font = new Font(Font.FontFamily, 6.75f);
 			undoButton.Width = 60;
 			undoButton.Height = 20;
 			ySetButton.Width = 40;

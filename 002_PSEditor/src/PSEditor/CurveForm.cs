@@ -116,6 +116,10 @@ namespace PSEditor
 			generate.Click += new System.EventHandler(menuItemGenerate_Click);
 			curveMenu.MenuItems.Add(generate);
 			menuItemCurve.MenuItems.Add(curveMenu);
+			// Mono keeps the MDI menu it merged when the window was shown: add the item there too.
+			foreach (MenuItem merged in (this.MergedMenu ?? mainMenu).MenuItems)
+				if (merged != menuItemCurve && merged.Text == menuItemCurve.Text && merged.MenuItems.Count < menuItemCurve.MenuItems.Count)
+					merged.MenuItems.Add(curveMenu.CloneMenu());
 		}
 
 		private void timer1_Tick_1(object sender, System.EventArgs e)
