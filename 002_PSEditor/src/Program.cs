@@ -1,5 +1,3 @@
-[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("Tests")]
-
 namespace PSEditor
 {
 	internal static class Program
