@@ -4,6 +4,8 @@ using System.Collections.Generic;
 using System.Windows.Forms;
 using Native = Module1;
 
+[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("Tests")]
+
 namespace Viewer
 {
 	// The start, the update tick, window and mouse handling and the file tree of ViewerForm.
@@ -23,6 +25,7 @@ namespace Viewer
 			this.keyFrameBar.FrameChanged += new EventHandler(this.keyFrameBar_FrameChanged);
 			this.Controls.Add(this.keyFrameBar);
 			this.Controls.SetChildIndex(this.keyFrameBar, 1);
+			this.attachPointForm = new AttachPointForm(this);
 		}
 
 		// Blank placeholders for the tree and toolbar images (magenta is their transparent colour).
