@@ -4,8 +4,6 @@ using System.Collections.Generic;
 using System.Windows.Forms;
 using Native = Module1;
 
-[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("Tests")]
-
 namespace Viewer
 {
 	// The start, the update tick, window and mouse handling and the file tree of ViewerForm.
