@@ -24,6 +24,8 @@ namespace Viewer
 			this.Controls.Add(this.keyFrameBar);
 			this.Controls.SetChildIndex(this.keyFrameBar, 1);
 			this.attachPointForm = new AttachPointForm(this);
+			// The pane takes no focus: the wheel reaches the form once a click in the view has taken the focus from the tree.
+			this.MouseWheel += new MouseEventHandler(this.displayPane_MouseWheel);
 		}
 
 		// Blank placeholders for the tree and toolbar images (magenta is their transparent colour).
@@ -115,6 +117,7 @@ namespace Viewer
 		{
 			this.lastMouseX = e.X;
 			this.lastMouseY = e.Y;
+			this.ActiveControl = null;
 			Native.SetMousePosition(this.backend, ((float)e.X) / ((float)this.displayPane.Width), ((float)e.Y) / ((float)this.displayPane.Height));
 			if (e.Button == MouseButtons.Left)
 			{
