@@ -79,6 +79,7 @@ internal partial class Module1
         if (*((byte*)backend + 484) != 0)
         {
             HandleFfdMouseMove((Viewer.FFDManager*)((byte*)backend + 688), GetCamera(backend), viewport, position);
+            ApplyFfdControlPoints((Viewer.FFDManager*)((byte*)backend + 688), *(ViewerEntity**)((byte*)backend + 56));
         }
         bfz((TransformGizmo*)((byte*)GetMifManager(backend) + 104), GetCamera(backend), viewport, position);
     }
@@ -99,6 +100,27 @@ internal partial class Module1
             }
         }
         return bgc((TransformGizmo*)((byte*)GetMifManager(backend) + 104), GetCamera(backend), viewport, button, state, position) || taken;
+    }
+
+    // The rigid body whose centre is drawn nearest the mouse (within 8 pixels), or -1.
+    internal static unsafe int PickRigidBody(Viewer.ViewerBackend* backend)
+    {
+        Viewport* viewport = (Viewport*)((byte*)backend + 1880);
+        Vec2* position = (Vec2*)((byte*)backend + 1872);
+        MIFManager* manager = GetMifManager(backend);
+        int picked = -1;
+        float best = 8f;
+        for (uint i = 0; i < GetRigidBodyCount(manager); i++)
+        {
+            System.Drawing.PointF p = ViewerEngine.Project(GetCamera(backend), viewport, GetRigidBodyPosition(backend, i));
+            float distance = (float)Math.Sqrt((p.X - position->x * viewport->width) * (p.X - position->x * viewport->width) + (p.Y - position->y * viewport->height) * (p.Y - position->y * viewport->height));
+            if (distance < best)
+            {
+                best = distance;
+                picked = (int)i;
+            }
+        }
+        return picked;
     }
 
     // Despite its name: the animation's frames per second (frame * 1000 / GetDuration = ms).

@@ -53,7 +53,7 @@ namespace Viewer
 		}
 
 		// Loads the mesh (.msh) or animation (any other name) of that name under the file system onto the entity;
-		// false when it can't be read. A new mesh gets the camera fitted to it and its attach points read again.
+		// false when it can't be read. A new mesh gets the camera fitted to it and its MIF data read.
 		internal static bool Load(ViewerBackend* backend, string name)
 		{
 			GAME.ViewerEntity* entity = *(GAME.ViewerEntity**)((byte*)backend + 56);
@@ -83,7 +83,7 @@ namespace Viewer
 			Module1.SetTime(backend, 0);
 			Update(backend);
 			if (name.EndsWith(".msh"))
-				Module1.RefreshAttachPoints(backend);
+				Module1.LoadMif(backend);
 			return true;
 		}
 
@@ -151,12 +151,12 @@ namespace Viewer
 				{
 					byte* body = (byte*)Module1.GetRigidBody(mif, i);
 					if (b[482] != 0 || body[201] != 0)
-						DrawBox(g, camera, viewport, Module1.GetBonePosition(mif, *(int*)(body + 24)), *(GAME.Vec3*)(body + 108), body[201] != 0 ? Color.Magenta : Color.Silver);
+						DrawBox(g, camera, viewport, Module1.GetRigidBodyPosition(backend, i), *(GAME.Vec3*)(body + 108), body[201] != 0 ? Color.Magenta : !Module1.IsPrimaryMaskBitSet(backend, (int)i) ? Color.DimGray : Color.Silver);
 				}
 				for (uint i = 0; b[482] != 0 && i < Module1.GetJointCount(mif); i++)
 				{
 					int* joint = (int*)Module1.GetJoint(mif, i);
-					PointF p = GAME.ViewerEngine.Project(camera, viewport, Module1.GetBonePosition(mif, *(int*)((byte*)Module1.GetRigidBody(mif, (uint)joint[1]) + 24)));
+					PointF p = GAME.ViewerEngine.Project(camera, viewport, Module1.GetRigidBodyPosition(backend, (uint)joint[1]));
 					g.DrawEllipse(Pens.Orange, p.X - 5, p.Y - 5, 10, 10);
 				}
 				using (Font font = new Font(FontFamily.GenericSansSerif, 8))

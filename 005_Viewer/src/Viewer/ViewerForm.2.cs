@@ -112,7 +112,7 @@ namespace Viewer
 			this.displayPane.Visible = true;
 		}
 
-		// Left: a gizmo when one is under the mouse, else orbit; other buttons pan.
+		// Left: a gizmo when one is under the mouse, else a rigid body for the open extents form, else orbit; other buttons pan.
 		private unsafe void displayPane_MouseDown(object sender, MouseEventArgs e)
 		{
 			this.lastMouseX = e.X;
@@ -122,6 +122,12 @@ namespace Viewer
 			if (e.Button == MouseButtons.Left)
 			{
 				this.movingCamera = !Native.HandleMouseButton(this.backend, 0, 1);
+				int body = Native.PickRigidBody(this.backend);
+				if (this.movingCamera && body != -1 && this.rigidBodiesExtentsForm != null)
+				{
+					this.rigidBodiesExtentsForm.SelectRigidBody(body);
+					this.movingCamera = false;
+				}
 			}
 			else
 			{
