@@ -318,7 +318,9 @@ namespace GAME
 			if (file == null)
 				return;
 			List<Vec3> bones = Bones(e);
-			if (mesh)
+			// The mesh is left out of a frame where a bone is at or behind the camera (no near-plane clipping here).
+			Vec3 back = Render.CameraDirection(c->yaw, c->pitch), t = c->target;
+			if (mesh && bones.TrueForAll(p => (p.x - t.x) * back.x + (p.y - t.y) * back.y + (p.z - t.z) * back.z < c->distance - 0.5f))
 			{
 				MeshFile posed = new MeshFile { BoundsMin = FfdLattice.Deform((IntPtr)e, file.BoundsMin), BoundsMax = FfdLattice.Deform((IntPtr)e, file.BoundsMax) };
 				for (int i = 0; i < bones.Count; i++)
