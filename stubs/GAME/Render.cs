@@ -87,6 +87,9 @@ namespace GAME
 			System.Drawing.Color mid = Shade(facing, dirs, colors);
 			if (Math.Abs(a.X - b.X) + Math.Abs(a.Y - b.Y) < 1)
 				return new SolidBrush(mid);
+			// libgdiplus fails (and spoils the Graphics) on a nearly but not exactly vertical or horizontal gradient.
+			if (Math.Abs(a.X - b.X) < 0.01f) b.X = a.X;
+			if (Math.Abs(a.Y - b.Y) < 0.01f) b.Y = a.Y;
 			LinearGradientBrush brush = new LinearGradientBrush(a, b, mid, mid);
 			ColorBlend blend = new ColorBlend(3);
 			blend.Colors = new System.Drawing.Color[] { Shade(Normalize(Add(facing, side, 1)), dirs, colors), mid, Shade(Normalize(Add(facing, side, -1)), dirs, colors) };
