@@ -80,12 +80,12 @@ namespace GAME
 			"lightradius", "lightred", "lightgreen", "lightblue" };
 		// Default curve per index: colour, range, then points (x as a fraction of the domain, y).
 		static readonly float[][] curveDefaults = {
-			new float[] { 0, 1, 0, 0.1f }, new float[] { 0, 1, 0, 0 }, new float[] { 0, 1, 0, 0 }, new float[] { 0, 1, 0, 0 },
-			new float[] { 0, 1, 0, 0 }, new float[] { 5, 1, 0, 1 }, new float[] { 2, 1, 0, 1 }, new float[] { 3, 1, 0, 1 },
-			new float[] { 4, 1, 0, 1, 1, 0 }, new float[] { 0, 1, 0, 0.1f }, new float[] { 0, 10, 0, 2 }, new float[] { 0, 1, 0, 0 },
-			new float[] { 0, 1, 0, 0 }, new float[] { 0, 1, 0, 0 }, new float[] { 0, 50, 0, 10 }, new float[] { 0, 1, 0, 0 },
-			new float[] { 0, 1, 0, 0 }, new float[] { 0, 1, 0, 0 }, new float[] { 0, 180, 0, 30 }, new float[] { 0, 1, 0, 0 },
-			new float[] { 0, 10, 0, 1 }, new float[] { 5, 1, 0, 1 }, new float[] { 2, 1, 0, 1 }, new float[] { 3, 1, 0, 1 } };
+			new float[] { 1, 1, 0, 0.1f }, new float[] { 1, 1, 0, 0 }, new float[] { 1, 1, 0, 0 }, new float[] { 1, 1, 0, 0 },
+			new float[] { 1, 1, 0, 0 }, new float[] { 5, 1, 0, 1 }, new float[] { 2, 1, 0, 1 }, new float[] { 3, 1, 0, 1 },
+			new float[] { 4, 1, 0, 1, 1, 0 }, new float[] { 1, 1, 0, 0.1f }, new float[] { 1, 10, 0, 2 }, new float[] { 1, 1, 0, 0 },
+			new float[] { 1, 1, 0, 0 }, new float[] { 1, 1, 0, 0 }, new float[] { 1, 50, 0, 10 }, new float[] { 1, 1, 0, 0 },
+			new float[] { 1, 1, 0, 0 }, new float[] { 1, 1, 0, 0 }, new float[] { 1, 180, 0, 30 }, new float[] { 1, 1, 0, 0 },
+			new float[] { 1, 10, 0, 1 }, new float[] { 5, 1, 0, 1 }, new float[] { 2, 1, 0, 1 }, new float[] { 3, 1, 0, 1 } };
 
 		public static Game** gameInstance = (Game**)Memory.New(4);
 

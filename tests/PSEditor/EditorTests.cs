@@ -271,7 +271,7 @@ namespace Tests.PSEditor
 			Assert.Contains("int 1 30", text[fire + 2]);
 			Assert.Contains("bool 6 1", text);
 			Assert.Contains("texture spark.png", text);
-			Assert.Contains("curve rate 10 50 0 0 10 1 10 1 40", text);
+			Assert.Contains("curve rate 10 50 1 0 10 1 10 1 40", text);
 			Assert.Equal(2, Array.FindAll(text, l => l.StartsWith("curve alpha 10 1 4 0 1 1 0")).Length);
 
 			// Save writes to the same file again; a short name lies in the source folder.
