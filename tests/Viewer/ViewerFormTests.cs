@@ -207,8 +207,6 @@ namespace Tests.Viewer
 			Assert.True(remove.Enabled);
 			Button("toolBarButtonDeleteFrame", false);
 			Assert.False(Module1.HasCallback(Backend, 5));
-			bar.CurrentFrame = 6;
-			bar.CurrentFrame = 5;
 			Assert.False(remove.Enabled);
 
 			Button("toolBarButtonPlay", true);

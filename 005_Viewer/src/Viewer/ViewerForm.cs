@@ -998,6 +998,7 @@ namespace Viewer
             {
                 Native.RemoveCallback(this.backend, this.keyFrameBar.CurrentFrame);
                 this.keyFrameBar.RemoveCallback(this.keyFrameBar.CurrentFrame);
+                this.UpdateInterfaceForFrame(this.keyFrameBar.CurrentFrame);
             }
             else if (e.Button == this.toolBarButtonDefaultView )
             {
