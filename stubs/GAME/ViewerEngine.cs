@@ -141,9 +141,7 @@ namespace GAME
 	{
 		IntPtr reader;	// GCHandle of a System.IO.BinaryReader
 
-		public static BinaryReader Create(System.IO.BinaryReader r) { return new BinaryReader { reader = GCHandle.ToIntPtr(GCHandle.Alloc(r)) }; }
 		public System.IO.BinaryReader Get() { return (System.IO.BinaryReader)GCHandle.FromIntPtr(reader).Target; }
-		public void Destroy() { GCHandle.FromIntPtr(reader).Free(); }
 	}
 
 	[StructLayout(LayoutKind.Sequential, Size = 12)] public struct cu { }	// tokeniser: vector<string> at +0
@@ -275,21 +273,6 @@ namespace GAME
 		public static PointF Project(Camera* c, Viewport* v, Vec3 p)
 		{
 			return Render.Project(p, c->target, c->yaw, c->pitch, c->distance, v->width, v->height);
-		}
-
-		// The world-space move that follows a mouse move of (dx, dy) pixels at the depth of point p.
-		public static Vec3 ScreenDelta(Camera* c, Viewport* v, Vec3 p, float dx, float dy)
-		{
-			PointF a = Project(c, v, p), ax = Project(c, v, new Vec3(p.x + 1, p.y, p.z)), ay = Project(c, v, new Vec3(p.x, p.y + 1, p.z)), az = Project(c, v, new Vec3(p.x, p.y, p.z + 1));
-			Vec3 r = new Vec3();
-			float* w = (float*)&r;
-			PointF[] axes = { ax, ay, az };
-			for (int i = 0; i < 3; i++)
-			{
-				float ux = axes[i].X - a.X, uy = axes[i].Y - a.Y, l2 = ux * ux + uy * uy;
-				w[i] = l2 < 1e-6f ? 0 : (dx * ux + dy * uy) / l2;
-			}
-			return r;
 		}
 
 		// The posed bones, moved by the FFD lattice when it is on.
