@@ -370,7 +370,7 @@ internal partial class Module1
         }
     }
 
-    // Mouse button (0 = left; state 1 = down, 0 = up) at a position in pixels; true when a handle was grabbed.
+    // Mouse button (0 = left; state 1 = down, 0 = up) at a position 0..1 across and down the view; true when a handle was grabbed.
     internal static unsafe bool bgc(TransformGizmo* self, Camera* camera, Viewport* viewport, int button, int state, Vec2* position)
     {
         if (state == 0 || button != 0)
@@ -382,7 +382,7 @@ internal partial class Module1
         if (*(int*)((byte*)self + 64) == 0)
             return false;
         System.Drawing.PointF[] h = GizmoHandles(self, camera, viewport);
-        System.Drawing.PointF p = new System.Drawing.PointF(position->x, position->y);
+        System.Drawing.PointF p = ToPixels(viewport, *position);
         for (int axis = 0; axis < 3; axis++)
         {
             if (DistanceToSegment(p, h[0], h[axis + 1]) <= 6f)
@@ -402,8 +402,7 @@ internal partial class Module1
         if (axis == -1)
             return false;
         System.Drawing.PointF[] h = GizmoHandles(self, camera, viewport);
-        Vec2 previous = *(Vec2*)((byte*)self + 56);
-        System.Drawing.PointF now = new System.Drawing.PointF(position->x, position->y), last = new System.Drawing.PointF(previous.x, previous.y);
+        System.Drawing.PointF now = ToPixels(viewport, *position), last = ToPixels(viewport, *(Vec2*)((byte*)self + 56));
         *(Vec2*)((byte*)self + 56) = *position;
         float ax = h[axis + 1].X - h[0].X, ay = h[axis + 1].Y - h[0].Y;
         float along = ((now.X - last.X) * ax + (now.Y - last.Y) * ay) / Math.Max(1e-4f, ax * ax + ay * ay);
@@ -434,6 +433,12 @@ internal partial class Module1
             }
         }
         return true;
+    }
+
+    // A mouse position (0..1 across and down the view) in pixels.
+    static unsafe System.Drawing.PointF ToPixels(Viewport* viewport, Vec2 position)
+    {
+        return new System.Drawing.PointF(position.x * viewport->width, position.y * viewport->height);
     }
 
     static float DistanceToSegment(System.Drawing.PointF p, System.Drawing.PointF a, System.Drawing.PointF b)

@@ -189,8 +189,9 @@ namespace GAME
 							foreach (RagdollJoint j in r.Joints)
 								if ((j.BodyA == r.Bodies.IndexOf(b) || j.BodyB == r.Bodies.IndexOf(b)) && speed * b.Mass > j.BreakForce)
 									j.Broken = true;
+						// and holds it there (friction: no sliding along the ground)
 						b.Position = new Vec3(b.Position.x, floor, b.Position.z);
-						b.Previous = new Vec3(b.Previous.x, floor, b.Previous.z);
+						b.Previous = new Vec3(b.Position.x, floor, b.Position.z);
 					}
 				}
 			}

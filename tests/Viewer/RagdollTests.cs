@@ -1,0 +1,195 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Windows.Forms;
+using GAME;
+using Viewer;
+using Xunit;
+
+namespace Tests.Viewer
+{
+	[Collection("Viewer")]
+	public unsafe class RagdollTests : IDisposable
+	{
+		readonly MifRig rig = new MifRig();
+
+		public void Dispose() { rig.Dispose(); }
+
+		uint Bodies { get { return Module1.GetRigidBodyCount(rig.Mif); } }
+		uint Joints { get { return Module1.GetJointCount(rig.Mif); } }
+		byte* Body(uint i) { return (byte*)Module1.GetRigidBody(rig.Mif, i); }
+		string BodyName(uint i) { return Module1.ReadString((std.ak*)Body(i)); }
+		IntPtr Entity { get { return (IntPtr)(*(int*)((byte*)rig.Backend + 56)); } }
+
+		[Fact]
+		public void BuildDefaultMakesABodyPerBoneAndAJointToEachParent()
+		{
+			rig.Click("menuItemBuildDefaultPhysicsData_Click");
+			Assert.Equal(5u, Bodies);
+			Assert.Equal("arm", BodyName(3));
+			Assert.Equal(1, *(int*)(Body(3) + 28));
+			Assert.Equal(4u, Joints);
+			int* joint = (int*)Module1.GetJoint(rig.Mif, 2);
+			Assert.Equal(new[] { 1, 3 }, new[] { joint[0], joint[1] });
+		}
+
+		[Fact]
+		public void ClearEmptiesBodiesAndJoints()
+		{
+			rig.Click("menuItemBuildDefaultPhysicsData_Click");
+			Module1.ClearAll(Module1.GetMifManager(rig.Backend));
+			Assert.Equal(0u, Bodies);
+			Assert.Equal(0u, Joints);
+		}
+
+		[Fact]
+		public void EditRigidBodiesListsHighlightsWritesRemovesAndClearsOnClose()
+		{
+			rig.Click("menuItemBuildDefaultPhysicsData_Click");
+			rig.Click("menuItemRagdollExtents_Click");
+			RigidBodyExtentsForm form = MifRig.Get<RigidBodyExtentsForm>(rig.Form, "rigidBodiesExtentsForm");
+			ListBox list = MifRig.Get<ListBox>(form, "RigidBodyListBox");
+			Assert.Equal("hips", list.Items[0]);
+			list.SelectedIndex = 2;
+			Assert.Equal(1, Body(2)[201]);
+			MifRig.Get<NumericUpDown>(form, "MassUpDown").Value = 7.5m;
+			MifRig.Get<ComboBox>(form, "ShapeCombo").SelectedIndex = 1;
+			MifRig.Get<CheckBox>(form, "FallSoundCheckBox").Checked = true;
+			Assert.Equal(7.5f, *(float*)(Body(2) + 124));
+			Assert.Equal(1, *(int*)(Body(2) + 104));
+			Assert.Equal(1, Body(2)[200]);
+			MifRig.Call(form, "RemoveButton_Click");
+			Assert.Equal(4u, Bodies);
+			Assert.Equal(4, list.Items.Count);
+			list.SelectedIndex = 3;
+			form.Close();
+			Assert.Equal(0, Body(3)[201]);
+		}
+
+		[Fact]
+		public void RemovingABodyWithChildrenNeedsForceAndReparentsThem()
+		{
+			rig.Click("menuItemBuildDefaultPhysicsData_Click");
+			Assert.False(Module1.RemoveRigidBody(rig.Mif, 1, true));
+			Assert.Equal(5u, Bodies);
+			Assert.True(Module1.RemoveRigidBody(rig.Mif, 1, false));
+			Assert.Equal(new[] { "hips", "head", "arm", "leg" }, new[] { BodyName(0), BodyName(1), BodyName(2), BodyName(3) });
+			Assert.Equal(0, *(int*)(Body(1) + 28));
+			Assert.Equal(0, *(int*)(Body(2) + 28));
+			Assert.Equal(3u, Joints);
+			for (uint j = 0; j < Joints; j++)
+				Assert.Equal(0, *(int*)Module1.GetJoint(rig.Mif, j));
+		}
+
+		[Fact]
+		public void FuseMakesOneBodyOfTheCheckedOnesAndClosingClearsTheHighlight()
+		{
+			rig.Click("menuItemBuildDefaultPhysicsData_Click");
+			rig.Click("menuItemFuseRigidBodies_Click");
+			RigidBodyFusionForm form = MifRig.Get<RigidBodyFusionForm>(rig.Form, "rigidBodyFusionForm");
+			CheckedListBox list = MifRig.Get<CheckedListBox>(form, "bodyList");
+			list.SetItemChecked(1, true);
+			list.SetItemChecked(2, true);
+			Assert.Equal(1, Body(2)[201]);
+			form.fuseButton_Click(null, EventArgs.Empty);
+			Assert.Equal(4u, Bodies);
+			Assert.Equal("spine+head", BodyName(1));
+			Assert.Equal("head", Module1.ReadString(*(std.ak**)(Body(1) + 32)));
+			list.SetItemChecked(0, true);
+			form.Close();
+			Assert.Equal(0, Body(0)[201]);
+		}
+
+		[Fact]
+		public void EditJointsAndViewRigidBodiesListThem()
+		{
+			rig.Click("menuItemBuildDefaultPhysicsData_Click");
+			rig.Click("menuItemViewConstraints_Click");
+			ViewJointsForm joints = (ViewJointsForm)Array.Find(rig.Form.OwnedForms, f => f is ViewJointsForm);
+			ListBox list = MifRig.Get<ListBox>(joints, "jointList");
+			Assert.Equal("hips - spine", list.Items[0]);
+			list.SelectedIndex = 1;
+			MifRig.Get<NumericUpDown[]>(joints, "values")[2].Value = 12;
+			Assert.Equal(12f, ((float*)Module1.GetJoint(rig.Mif, 1))[7]);
+			rig.Click("menuItemViewRigidBodies_Click");
+			ViewRigidBodiesForm bodies = (ViewRigidBodiesForm)Array.Find(rig.Form.OwnedForms, f => f is ViewRigidBodiesForm);
+			CheckedListBox items = MifRig.Get<CheckedListBox>(bodies, "bodyList");
+			Assert.Equal(5, items.CheckedItems.Count);
+			items.SetItemChecked(0, false);
+			Assert.False(Module1.IsPrimaryMaskBitSet(rig.Backend, 0));
+		}
+
+		void Run(float seconds)
+		{
+			for (int i = 0; i < seconds * 60; i++)
+				Simulation.Advance(Entity, 1f / 60f);
+		}
+
+		[Fact]
+		public void RagdollModeDropsTheBodiesOntoTheGroundHeldByTheirJoints()
+		{
+			rig.Click("menuItemBuildDefaultPhysicsData_Click");
+			rig.Click("menuItemRagdoll_Click");
+			Assert.True(Simulation.IsRunning(Entity));
+			float headBefore = Module1.GetRigidBodyPosition(rig.Backend, 2).y;
+			Run(3);
+			Vec3 head = Module1.GetRigidBodyPosition(rig.Backend, 2), spine = Module1.GetRigidBodyPosition(rig.Backend, 1);
+			Assert.True(head.y < headBefore - 0.3f);
+			Assert.True(head.y >= *(float*)(Body(2) + 112) - 0.01f);
+			Assert.InRange(Math.Sqrt((head.x - spine.x) * (head.x - spine.x) + (head.y - spine.y) * (head.y - spine.y) + (head.z - spine.z) * (head.z - spine.z)), 0.15, 0.25);
+			rig.Click("menuItemRagdoll_Click");
+			Assert.False(Simulation.IsRunning(Entity));
+		}
+
+		[Fact]
+		public void PauseStopsTheSimulationAndJointBreakingTearsOnAHardLanding()
+		{
+			rig.Click("menuItemBuildDefaultPhysicsData_Click");
+			for (uint j = 0; j < Joints; j++)
+				((float*)Module1.GetJoint(rig.Mif, j))[7] = 1f;
+			Module1.RefreshRagdoll(rig.Backend);
+			rig.Click("menuItemRagdoll_Click");
+			Run(2);
+			Assert.Contains(Simulation.GetJoints(Entity), j => j.Broken);
+			rig.Click("menuItemDisableBreaking_Click");
+			Run(2);
+			Assert.DoesNotContain(Simulation.GetJoints(Entity), j => j.Broken);
+			rig.Click("menuItemPauseSimulation_Click");
+			Vec3 before = Module1.GetRigidBodyPosition(rig.Backend, 2);
+			System.Threading.Thread.Sleep(100);
+			Simulation.Update();
+			Assert.Equal(before.y, Module1.GetRigidBodyPosition(rig.Backend, 2).y);
+			rig.Click("menuItemPauseSimulation_Click");
+		}
+
+		[Fact]
+		public void ToggleAllRigidBodiesFlipsEachEnabledBit()
+		{
+			rig.Click("menuItemBuildDefaultPhysicsData_Click");
+			Module1.SetRigidBodyEnabled(rig.Backend, 1, false);
+			rig.Click("miActionToggleBodies_Click");
+			Assert.False(Module1.IsPrimaryMaskBitSet(rig.Backend, 0));
+			Assert.True(Module1.IsPrimaryMaskBitSet(rig.Backend, 1));
+		}
+
+		[Fact]
+		public void ExportedPhysicsDataImportsBackUnchanged()
+		{
+			rig.Click("menuItemBuildDefaultPhysicsData_Click");
+			Module1.RemoveRigidBody(rig.Mif, 4, true);
+			Module1.FuseRigidBodies(rig.Backend, new List<int> { 2, 3 });
+			*(float*)(Body(0) + 136) = -0.125f;
+			string a = Path.Combine(rig.Dir, "a.phy"), b = Path.Combine(rig.Dir, "b.phy");
+			Module1.SaveMifFile(rig.Mif, a, false);
+			Module1.NewAttachPoint(rig.Backend);
+			Module1.BuildDefaultRigidBodies(rig.Mif);
+			Assert.True(Module1.LoadMifFile(rig.Backend, a, false));
+			Assert.Equal(1, Module1.GetAttachPointCount(rig.Mif));
+			Module1.SaveMifFile(rig.Mif, b, false);
+			Assert.Equal(File.ReadAllText(a), File.ReadAllText(b));
+			Assert.Equal(3u, Bodies);
+			File.WriteAllText(b, "body hips -1 0 x 0.1 0.1 1 1 0.5 0.2 0 0 0 1 0\n");
+			Assert.False(Module1.LoadMifFile(rig.Backend, b, false));
+		}
+	}
+}
