@@ -645,6 +645,8 @@ internal partial class Module1
         }
         finally
         {
+            if (attachPoints)
+                SetSelectedAttachPoint(self, -1);
             RefreshRagdoll(backend);
         }
         return true;
