@@ -1,6 +1,6 @@
 // Plain stand-in for the game engine's physics: a point-mass ragdoll per entity (one point per rigid body at its
 // centre, joints as distance links, gravity along -y, the ground plane y = 0), stepped with Verlet integration.
-// Enough that ragdoll mode, pausing and joint breaking each visibly change the frame; no real rigid-body solver.
+// A joint carrying more than its break force tears (when breaking is on). Enough that ragdoll mode, pausing and joint breaking each visibly change the frame; no real rigid-body solver.
 using System;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
@@ -160,10 +160,12 @@ namespace GAME
 				b.Position = new Vec3(2 * p.x - b.Previous.x, 2 * p.y - b.Previous.y - Gravity * dt * dt, 2 * p.z - b.Previous.z);
 				b.Previous = p;
 			}
+			float[] load = new float[r.Joints.Count];
 			for (int iteration = 0; iteration < 8; iteration++)
 			{
-				foreach (RagdollJoint j in r.Joints)
+				for (int n = 0; n < r.Joints.Count; n++)
 				{
+					RagdollJoint j = r.Joints[n];
 					if (j.Broken || j.BodyA < 0 || j.BodyB < 0 || j.BodyA >= r.Bodies.Count || j.BodyB >= r.Bodies.Count)
 						continue;
 					RagdollBody a = r.Bodies[j.BodyA], b = r.Bodies[j.BodyB];
@@ -174,27 +176,26 @@ namespace GAME
 					float wa = a.Enabled ? 1f / Math.Max(0.001f, a.Mass) : 0f, wb = b.Enabled ? 1f / Math.Max(0.001f, b.Mass) : 0f;
 					if (wa + wb == 0)
 						continue;
+					load[n] += Math.Abs(l - j.Length) / (wa + wb);
 					float k = (l - j.Length) / l / (wa + wb);
 					a.Position = new Vec3(a.Position.x + dx * k * wa, a.Position.y + dy * k * wa, a.Position.z + dz * k * wa);
 					b.Position = new Vec3(b.Position.x - dx * k * wb, b.Position.y - dy * k * wb, b.Position.z - dz * k * wb);
 				}
 				foreach (RagdollBody b in r.Bodies)
 				{
+					// The ground stops a body at its half height and holds it there (friction: no sliding).
 					float floor = Math.Max(0.01f, b.Extents.y);
 					if (b.Enabled && b.Position.y < floor)
 					{
-						// The ground stops the fall; when breaking is on, a hard landing tears the body's joints.
-						float speed = (b.Previous.y - b.Position.y) / dt;
-						if (r.Breaking && iteration == 0)
-							foreach (RagdollJoint j in r.Joints)
-								if ((j.BodyA == r.Bodies.IndexOf(b) || j.BodyB == r.Bodies.IndexOf(b)) && speed * b.Mass > j.BreakForce)
-									j.Broken = true;
-						// and holds it there (friction: no sliding along the ground)
 						b.Position = new Vec3(b.Position.x, floor, b.Position.z);
 						b.Previous = new Vec3(b.Position.x, floor, b.Position.z);
 					}
 				}
 			}
+			// With breaking on, a joint tears when the force it carried this step (mass x correction / dt^2) passes its break force.
+			for (int n = 0; r.Breaking && n < r.Joints.Count; n++)
+				if (load[n] / (dt * dt) > r.Joints[n].BreakForce)
+					r.Joints[n].Broken = true;
 		}
 	}
 }

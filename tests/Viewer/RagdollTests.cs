@@ -142,7 +142,7 @@ namespace Tests.Viewer
 		}
 
 		[Fact]
-		public void PauseStopsTheSimulationAndJointBreakingTearsOnAHardLanding()
+		public void PauseStopsTheSimulationAndJointBreakingTearsOverloadedJoints()
 		{
 			rig.Click("menuItemBuildDefaultPhysicsData_Click");
 			for (uint j = 0; j < Joints; j++)
