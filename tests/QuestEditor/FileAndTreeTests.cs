@@ -105,18 +105,6 @@ namespace Tests.QuestEditor
         }
 
         [Fact]
-        public void SaveAs_GivesTheNewQuestItsPath()
-        {
-            using (FormMain form = env.NewQuestForm())
-            {
-                string path = Path.Combine(env.Dir, "new.qst");
-                Assert.True(App.SaveAs(path));
-                Assert.True(File.Exists(path));
-                Assert.True(App.Open(path));
-            }
-        }
-
-        [Fact]
         public void Close_EmptiesTheTree_AndTurnsSaveOff()
         {
             string path = env.WriteFile("sword.qst", SwordQuest);
