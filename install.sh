@@ -18,7 +18,7 @@ fi
 
 $SUDO dpkg --add-architecture "$ARCH"
 $SUDO apt-get update -qq
-$SUDO apt-get install -y -qq mono-devel libmono-system-windows-forms4.0-cil xvfb imagemagick >/dev/null
+$SUDO apt-get install -y -qq mono-devel libmono-system-windows-forms4.0-cil xvfb imagemagick hunspell-en-us >/dev/null
 LIBS="libc6 libgssapi-krb5-2 zlib1g libcairo2 libexif12 libfontconfig1 libgif7 libglib2.0-0
   libharfbuzz0b libjpeg62-turbo libpango-1.0-0 libpangocairo-1.0-0 libpng16-16 libtiff6 libx11-6
   libdevil1c2"
