@@ -135,8 +135,10 @@ namespace Viewer
 			}
 		}
 
+		// The last moves of a fast drag can come before any tick: the editing data takes them before the gizmo lets go.
 		private unsafe void displayPane_MouseUp(object sender, MouseEventArgs e)
 		{
+			ViewerBackend.Update(this.backend);
 			Native.HandleMouseButton(this.backend, 0, 0);
 			this.movingCamera = false;
 			this.panningCamera = false;
