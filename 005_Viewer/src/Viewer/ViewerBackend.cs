@@ -63,11 +63,9 @@ namespace Viewer
 				GAME.GraphicsMesh* mesh = GAME.GraphicsMesh.Load(resources, name);
 				if (mesh == null)
 					return false;
-				GAME.ViewerEngine.baw(entity);
 				GAME.GraphicsMesh.Destroy(entity->mesh);
 				entity->mesh = mesh;
 				GAME.MeshFile file = mesh->GetFile();
-				GAME.FfdLattice.Reset((IntPtr)entity, file.BoundsMin, file.BoundsMax);
 				Module1.GetCamera(backend)->target = GAME.Render.Center(file);
 				Module1.SetCameraDistance(backend, GAME.Render.FitDistance(file, Module1.GetCameraYaw(backend), Module1.GetCameraPitch(backend), 400, 300));
 				Module1.WriteString(Module1.GetCurrentName(backend), name);
