@@ -1,3 +1,4 @@
+// The game engine's colour (16 bytes: four floats), moved here from PSEditor so that the engine stand-in and the tools share it.
 using System.Runtime.InteropServices;
 
 namespace GAME
