@@ -2,12 +2,11 @@ using System;
 using System.Drawing;
 using System.IO;
 using System.Linq;
-using System.Reflection;
-using System.Reflection.Emit;
 using System.Windows.Forms;
 using GAME;
 using PSEditor;
 using Xunit;
+using static Tests.FormTestHelper;
 using Color = System.Drawing.Color;
 
 namespace Tests.PSEditor
@@ -21,17 +20,7 @@ namespace Tests.PSEditor
 		public CurveTests()
 		{
 			Directory.CreateDirectory(dir);
-			string cwd = Environment.CurrentDirectory;
-			Environment.CurrentDirectory = dir;
-			try
-			{
-				editor = new EditorForm();
-				editor.Show();
-			}
-			finally
-			{
-				Environment.CurrentDirectory = cwd;
-			}
+			editor = Start<EditorForm>(dir);
 			Call(editor, "createButton_Click_1", editor, EventArgs.Empty);
 			Get<ListView>(editor, "emitterList").Items[0].Selected = true;
 			Call(editor, "emitterList_SelectedIndexChanged", editor, EventArgs.Empty);
@@ -45,35 +34,10 @@ namespace Tests.PSEditor
 			Directory.Delete(dir, true);
 		}
 
-		static object Call(object o, string name, params object[] args)
-		{
-			try
-			{
-				return o.GetType().GetMethod(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).Invoke(o, args);
-			}
-			catch (TargetInvocationException e)
-			{
-				throw e.InnerException;
-			}
-		}
-
-		static T Get<T>(object o, string name)
-		{
-			return (T)o.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(o);
-		}
-
-		// The selected emitter (Mono's reflection reads pointer fields as null).
+		// The selected emitter.
 		EmitterData* Emitter
 		{
-			get
-			{
-				DynamicMethod read = new DynamicMethod("data", typeof(IntPtr), new[] { typeof(EditorForm) }, typeof(EditorForm), true);
-				ILGenerator il = read.GetILGenerator();
-				il.Emit(OpCodes.Ldarg_0);
-				il.Emit(OpCodes.Ldfld, typeof(EditorForm).GetField("effectData", BindingFlags.NonPublic | BindingFlags.Instance));
-				il.Emit(OpCodes.Ret);
-				return RSDK.GetEmitterPointer((EffectData*)(IntPtr)read.Invoke(null, new object[] { editor }), 0);
-			}
+			get { return RSDK.GetEmitterPointer((EffectData*)Pointer(editor, "effectData"), 0); }
 		}
 
 		// Press a curve button of the editor; the curve window's display.
@@ -208,14 +172,7 @@ namespace Tests.PSEditor
 	{
 		static double Eval(GenerateCurveForm gen, string equation, double t)
 		{
-			try
-			{
-				return (double)typeof(GenerateCurveForm).GetMethod("Evaluate", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(gen, new object[] { equation, t });
-			}
-			catch (TargetInvocationException e)
-			{
-				throw e.InnerException;
-			}
+			return (double)Call(gen, "Evaluate", equation, t);
 		}
 
 		[Fact]
@@ -225,7 +182,7 @@ namespace Tests.PSEditor
 			using (GenerateCurveForm gen = new GenerateCurveForm(c))
 			{
 				gen.SetCurveDomain(4);
-				typeof(GenerateCurveForm).GetMethod("menuItem1_Click", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(gen, new object[] { gen, EventArgs.Empty });
+				Call(gen, "menuItem1_Click", gen, EventArgs.Empty);
 				c->SetCurveData(gen.GetCurve());
 			}
 			c->domain = 4;
@@ -245,7 +202,7 @@ namespace Tests.PSEditor
 				Assert.InRange(Eval(gen, "noise(t * 10)", 0.37), -1, 1);
 				Assert.Throws<FormatException>(() => Eval(gen, "sin(t", 0));
 				Assert.Throws<FormatException>(() => Eval(gen, "tan(t)", 0));
-				((TextBox)typeof(GenerateCurveForm).GetField("equationTextBox", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(gen)).Text = "(cos(t) + 1) / 2 *";
+				Get<TextBox>(gen, "equationTextBox").Text = "(cos(t) + 1) / 2 *";
 				Assert.Equal(0, gen.GetCurve()->count);
 			}
 		}

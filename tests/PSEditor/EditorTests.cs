@@ -1,8 +1,6 @@
 using System;
 using System.Drawing;
 using System.IO;
-using System.Reflection;
-using System.Reflection.Emit;
 using System.Threading;
 using System.Windows.Forms;
 using GAME;
@@ -24,17 +22,7 @@ namespace Tests.PSEditor
 			File.WriteAllText(Path.Combine(dir, "particle.fx"), "");
 			File.WriteAllText(Path.Combine(dir, "meshes", "man.msh"), "bone root -1 0 0 0\nbone head 0 0 1.8 0\n");
 			File.WriteAllText(Path.Combine(dir, "bad.msh"), "nothing\n");
-			string cwd = Environment.CurrentDirectory;
-			Environment.CurrentDirectory = dir;
-			try
-			{
-				form = new EditorForm();
-				form.Show();
-			}
-			finally
-			{
-				Environment.CurrentDirectory = cwd;
-			}
+			form = FormTestHelper.Start<EditorForm>(dir);
 		}
 
 		public void Dispose()
@@ -45,27 +33,16 @@ namespace Tests.PSEditor
 
 		T Get<T>(string field)
 		{
-			return (T)typeof(EditorForm).GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
-		}
-
-		// A pointer field's value (Mono's reflection reads pointer fields as null).
-		IntPtr Pointer(string field)
-		{
-			DynamicMethod read = new DynamicMethod(field, typeof(IntPtr), new[] { typeof(EditorForm) }, typeof(EditorForm), true);
-			ILGenerator il = read.GetILGenerator();
-			il.Emit(OpCodes.Ldarg_0);
-			il.Emit(OpCodes.Ldfld, typeof(EditorForm).GetField(field, BindingFlags.NonPublic | BindingFlags.Instance));
-			il.Emit(OpCodes.Ret);
-			return (IntPtr)read.Invoke(null, new object[] { form });
+			return FormTestHelper.Get<T>(form, field);
 		}
 
 		void Call(string handler, EventArgs e = null)
 		{
-			typeof(EditorForm).GetMethod(handler, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, new object[] { form, e ?? EventArgs.Empty });
+			FormTestHelper.Call(form, handler, form, e ?? EventArgs.Empty);
 		}
 
-		PSBackend* Backend { get { return (PSBackend*)Pointer("backend"); } }
-		EffectData* Data { get { return (EffectData*)Pointer("effectData"); } }
+		PSBackend* Backend { get { return (PSBackend*)FormTestHelper.Pointer(form, "backend"); } }
+		EffectData* Data { get { return (EffectData*)FormTestHelper.Pointer(form, "effectData"); } }
 		ListView List { get { return Get<ListView>("emitterList"); } }
 
 		void Select(int i)

@@ -13,15 +13,8 @@ using static Tests.QuestEditor.QuestEditorEnv;
 
 namespace Tests.QuestEditor
 {
-    public class ConditionsAndToolsTests : IDisposable
+    public class ConditionsAndToolsTests : QuestEditorTests
     {
-        readonly QuestEditorEnv env = new QuestEditorEnv();
-
-        public void Dispose()
-        {
-            env.Dispose();
-        }
-
         static OLVListItem Row(TreeListView tree, object model)
         {
             return tree.Items.Cast<OLVListItem>().First(item => item.RowObject == model);

@@ -12,15 +12,8 @@ using static Tests.QuestEditor.QuestEditorEnv;
 
 namespace Tests.QuestEditor
 {
-    public class FileAndTreeTests : IDisposable
+    public class FileAndTreeTests : QuestEditorTests
     {
-        readonly QuestEditorEnv env = new QuestEditorEnv();
-
-        public void Dispose()
-        {
-            env.Dispose();
-        }
-
         const string SwordQuest =
             "QST 9\nquest 5F3A9C21 1\ngroup [ enUS \"Heroes\" ]\nname [ enUS \"The Lost Sword\" ]\n" +
             "task 0A1B2C3D 0 0 [ enUS \"Find the sword\" ]\n description [ enUS \"It was lost.\" ]\n" +
@@ -50,12 +43,8 @@ namespace Tests.QuestEditor
         public void CommandLineOpen_ShowsQuestExpanded_AndRecordsThePathInHistory()
         {
             string path = env.WriteFile("sword.qst", SwordQuest);
-            Assert.True(App.Open(path));
-
-            using (FormMain form = env.NewForm())
+            using (FormMain form = env.OpenForm(path))
             {
-                Call(form, "FormMain_Shown");
-
                 string rows = Rows(form);
                 Assert.Contains("Heroes", rows);
                 Assert.Contains("Search the cave|CaveSearched()|", rows);
@@ -83,11 +72,8 @@ namespace Tests.QuestEditor
         public void Save_WritesTheQuest_AndIsEnabledOnlyWhileUnsaved()
         {
             string path = env.WriteFile("sword.qst", SwordQuest);
-            Assert.True(App.Open(path));
-
-            using (FormMain form = env.NewForm())
+            using (FormMain form = env.OpenForm(path))
             {
-                Call(form, "FormMain_Shown");
                 ToolStripMenuItem save = Get<ToolStripMenuItem>(form, "miFileSave");
                 Assert.False(save.Enabled);
 
@@ -108,11 +94,8 @@ namespace Tests.QuestEditor
         public void Close_EmptiesTheTree_AndTurnsSaveOff()
         {
             string path = env.WriteFile("sword.qst", SwordQuest);
-            Assert.True(App.Open(path));
-
-            using (FormMain form = env.NewForm())
+            using (FormMain form = env.OpenForm(path))
             {
-                Call(form, "FormMain_Shown");
                 Call(form, "miQuestAddTask_Click");
                 Call(form, "miFileSave_Click");
 

@@ -7,6 +7,7 @@ using System.Reflection;
 using System.Windows.Forms;
 using Common;
 using QuestEditor;
+using Xunit;
 
 namespace Tests.QuestEditor
 {
@@ -54,6 +55,17 @@ namespace Tests.QuestEditor
         {
             FormMain form = NewForm();
             Call(form, "miFileNew_Click");
+            return form;
+        }
+
+        /// <summary>
+        /// A FormMain shown on a quest file opened as from the command line.
+        /// </summary>
+        public FormMain OpenForm(string path)
+        {
+            Assert.True(App.Open(path));
+            FormMain form = NewForm();
+            Call(form, "FormMain_Shown");
             return form;
         }
 
@@ -138,6 +150,17 @@ namespace Tests.QuestEditor
             foreach (ListViewItem item in tree.Items)
                 text.Append(item.Text.Trim() + "|" + item.SubItems[1].Text + "|" + item.SubItems[2].Text + "\n");
             return text.ToString();
+        }
+    }
+
+    // A test class with a fresh QuestEditorEnv for each test.
+    public abstract class QuestEditorTests : IDisposable
+    {
+        protected readonly QuestEditorEnv env = new QuestEditorEnv();
+
+        public void Dispose()
+        {
+            env.Dispose();
         }
     }
 }

@@ -8,15 +8,8 @@ using Xunit;
 
 namespace Tests.QuestEditor
 {
-    public class QuestRulesTests : IDisposable
+    public class QuestRulesTests : QuestEditorTests
     {
-        readonly QuestEditorEnv env = new QuestEditorEnv();
-
-        public void Dispose()
-        {
-            env.Dispose();
-        }
-
         const string Minimal = "QST {0}\nquest 00000001 0\ngroup [ ]\nname [ enUS \"Q\" ]\nend\n";
 
         [Theory]

@@ -6,6 +6,7 @@ using System.Windows.Forms;
 using Microsoft.Win32;
 using TexViewer;
 using Xunit;
+using static Tests.FormTestHelper;
 using static Tests.TexViewer.TexFile;
 
 namespace Tests.TexViewer

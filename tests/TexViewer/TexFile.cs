@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Reflection;
 using System.Text;
 
 namespace Tests.TexViewer
@@ -71,17 +70,6 @@ namespace Tests.TexViewer
 			string path = Path.Combine(dir, name);
 			File.WriteAllBytes(path, o.ToArray());
 			return path;
-		}
-
-		// Private members of the form, read or called the way its handlers do
-		public static T Get<T>(object o, string name)
-		{
-			return (T)o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
-		}
-
-		public static object Call(object o, string name, params object[] args)
-		{
-			return o.GetType().GetMethod(name, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(o, args);
 		}
 	}
 }

@@ -1,10 +1,10 @@
 using System;
 using System.IO;
-using System.Reflection;
 using System.Windows.Forms;
 using GAME;
 using Viewer;
 using Xunit;
+using static Tests.FormTestHelper;
 
 namespace Tests.Viewer
 {
@@ -18,17 +18,7 @@ namespace Tests.Viewer
 		{
 			Directory.CreateDirectory(Dir);
 			File.WriteAllText(Path.Combine(Dir, "man.msh"), "bounds -1 0 -1 1 2 1\nbone hips -1 0 1 0\nbone spine 0 0 1.5 0\nbone head 1 0 1.9 0\nbone arm 1 0.5 1.5 0\nbone leg 0 0.2 0.5 0\n");
-			string cwd = Environment.CurrentDirectory;
-			Environment.CurrentDirectory = Dir;
-			try
-			{
-				Form = new ViewerForm();
-				Form.Show();
-			}
-			finally
-			{
-				Environment.CurrentDirectory = cwd;
-			}
+			Form = Start<ViewerForm>(Dir);
 			Assert.True(ViewerBackend.Load(Backend, "man.msh"));
 			((Viewport*)((byte*)Backend + 1880))->width = 400;
 			((Viewport*)((byte*)Backend + 1880))->height = 300;
@@ -43,17 +33,7 @@ namespace Tests.Viewer
 		public ViewerBackend* Backend { get { return Form.Backend; } }
 		public MIFManager* Mif { get { return Module1.GetMifManager(Backend); } }
 
-		public static T Get<T>(object o, string name)
-		{
-			return (T)o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
-		}
-
-		public static void Call(object o, string name)
-		{
-			o.GetType().GetMethod(name, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(o, new object[] { null, EventArgs.Empty });
-		}
-
-		public void Click(string handler) { Call(Form, handler); }
+		public void Click(string handler) { Call(Form, handler, null, EventArgs.Empty); }
 
 		public string Name(uint point) { return Module1.ReadString((std.ak*)((byte*)Module1.GetAttachPoint(Mif, point) + 56)); }
 	}
@@ -65,7 +45,7 @@ namespace Tests.Viewer
 
 		public void Dispose() { rig.Dispose(); }
 
-		AttachPointForm PointForm { get { return MifRig.Get<AttachPointForm>(rig.Form, "attachPointForm"); } }
+		AttachPointForm PointForm { get { return Get<AttachPointForm>(rig.Form, "attachPointForm"); } }
 
 		[Fact]
 		public void NewAddsAPointOnABoneSelectsItAndShowsTheForm()
@@ -77,7 +57,7 @@ namespace Tests.Viewer
 			Assert.Equal(1, Module1.GetSelectedAttachPoint(rig.Mif));
 			Assert.Equal(0, *(int*)((byte*)Module1.GetAttachPoint(rig.Mif, 1) + 48));
 			Assert.True(PointForm.Visible);
-			Assert.Equal("AttachPoint2", MifRig.Get<TextBox>(PointForm, "nameBox").Text);
+			Assert.Equal("AttachPoint2", Get<TextBox>(PointForm, "nameBox").Text);
 		}
 
 		[Fact]
@@ -88,21 +68,21 @@ namespace Tests.Viewer
 			SelectAttachPointForm select = new SelectAttachPointForm();
 			for (uint i = 0; i < 2; i++)
 				select.AddName((sbyte*)((byte*)Module1.GetAttachPoint(rig.Mif, i) + 56));
-			MifRig.Get<ListBox>(select, "nameList").SelectedIndex = 0;
+			Get<ListBox>(select, "nameList").SelectedIndex = 0;
 			Module1.SelectAttachPoint(rig.Backend, select.GetSelectedIndex());
 			rig.Form.OnAttachPointSelectionChanged();
 			Assert.Equal(0, Module1.GetSelectedAttachPoint(rig.Mif));
-			Assert.Equal("AttachPoint1", MifRig.Get<TextBox>(PointForm, "nameBox").Text);
+			Assert.Equal("AttachPoint1", Get<TextBox>(PointForm, "nameBox").Text);
 		}
 
 		[Fact]
 		public void PropertiesRenameSetBoneRecordAndOptionAndHideOnClose()
 		{
 			rig.Click("menuItemAttachPointNew_Click");
-			MifRig.Get<TextBox>(PointForm, "nameBox").Text = "a rather long weapon point name";
-			MifRig.Get<ComboBox>(PointForm, "boneCombo").SelectedItem = "arm";
-			MifRig.Get<TextBox>(PointForm, "recordBox").Text = "sword.msh, axe";
-			ComboBox options = MifRig.Get<ComboBox>(PointForm, "optionCombo");
+			Get<TextBox>(PointForm, "nameBox").Text = "a rather long weapon point name";
+			Get<ComboBox>(PointForm, "boneCombo").SelectedItem = "arm";
+			Get<TextBox>(PointForm, "recordBox").Text = "sword.msh, axe";
+			ComboBox options = Get<ComboBox>(PointForm, "optionCombo");
 			Assert.Equal(new object[] { "sword.msh", "axe" }, new System.Collections.ArrayList(options.Items).ToArray());
 			options.SelectedIndex = 1;
 			byte* point = (byte*)Module1.GetAttachPoint(rig.Mif, 0);
@@ -128,7 +108,7 @@ namespace Tests.Viewer
 			Assert.Equal(2, Module1.GetAttachPointCount(rig.Mif));
 			Assert.Equal("AttachPoint3", rig.Name(1));
 			Assert.Equal(-1, Module1.GetSelectedAttachPoint(rig.Mif));
-			Assert.False(MifRig.Get<TextBox>(PointForm, "nameBox").Enabled);
+			Assert.False(Get<TextBox>(PointForm, "nameBox").Enabled);
 			rig.Click("menuItemAttachPointDelete_Click");
 			Assert.Equal(2, Module1.GetAttachPointCount(rig.Mif));
 		}
@@ -190,8 +170,8 @@ namespace Tests.Viewer
 		public void SavedAttachPointsAndPhysicsComeBackWithTheMesh()
 		{
 			rig.Click("menuItemAttachPointNew_Click");
-			MifRig.Get<TextBox>(PointForm, "nameBox").Text = "grip";
-			MifRig.Get<TextBox>(PointForm, "recordBox").Text = "sword.msh";
+			Get<TextBox>(PointForm, "nameBox").Text = "grip";
+			Get<TextBox>(PointForm, "recordBox").Text = "sword.msh";
 			((float*)Module1.GetAttachPoint(rig.Mif, 0))[9] = 0.25f;
 			rig.Click("menuItemBuildDefaultPhysicsData_Click");
 			rig.Click("menuItemFileSaveMIF_Click");

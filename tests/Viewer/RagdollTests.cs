@@ -5,6 +5,7 @@ using System.Windows.Forms;
 using GAME;
 using Viewer;
 using Xunit;
+using static Tests.FormTestHelper;
 
 namespace Tests.Viewer
 {
@@ -47,18 +48,18 @@ namespace Tests.Viewer
 		{
 			rig.Click("menuItemBuildDefaultPhysicsData_Click");
 			rig.Click("menuItemRagdollExtents_Click");
-			RigidBodyExtentsForm form = MifRig.Get<RigidBodyExtentsForm>(rig.Form, "rigidBodiesExtentsForm");
-			ListBox list = MifRig.Get<ListBox>(form, "RigidBodyListBox");
+			RigidBodyExtentsForm form = Get<RigidBodyExtentsForm>(rig.Form, "rigidBodiesExtentsForm");
+			ListBox list = Get<ListBox>(form, "RigidBodyListBox");
 			Assert.Equal("hips", list.Items[0]);
 			list.SelectedIndex = 2;
 			Assert.Equal(1, Body(2)[201]);
-			MifRig.Get<NumericUpDown>(form, "MassUpDown").Value = 7.5m;
-			MifRig.Get<ComboBox>(form, "ShapeCombo").SelectedIndex = 1;
-			MifRig.Get<CheckBox>(form, "FallSoundCheckBox").Checked = true;
+			Get<NumericUpDown>(form, "MassUpDown").Value = 7.5m;
+			Get<ComboBox>(form, "ShapeCombo").SelectedIndex = 1;
+			Get<CheckBox>(form, "FallSoundCheckBox").Checked = true;
 			Assert.Equal(7.5f, *(float*)(Body(2) + 124));
 			Assert.Equal(1, *(int*)(Body(2) + 104));
 			Assert.Equal(1, Body(2)[200]);
-			MifRig.Call(form, "RemoveButton_Click");
+			Call(form, "RemoveButton_Click", null, EventArgs.Empty);
 			Assert.Equal(4u, Bodies);
 			Assert.Equal(4, list.Items.Count);
 			list.SelectedIndex = 3;
@@ -86,8 +87,8 @@ namespace Tests.Viewer
 		{
 			rig.Click("menuItemBuildDefaultPhysicsData_Click");
 			rig.Click("menuItemFuseRigidBodies_Click");
-			RigidBodyFusionForm form = MifRig.Get<RigidBodyFusionForm>(rig.Form, "rigidBodyFusionForm");
-			CheckedListBox list = MifRig.Get<CheckedListBox>(form, "bodyList");
+			RigidBodyFusionForm form = Get<RigidBodyFusionForm>(rig.Form, "rigidBodyFusionForm");
+			CheckedListBox list = Get<CheckedListBox>(form, "bodyList");
 			list.SetItemChecked(1, true);
 			list.SetItemChecked(2, true);
 			Assert.Equal(1, Body(2)[201]);
@@ -106,14 +107,14 @@ namespace Tests.Viewer
 			rig.Click("menuItemBuildDefaultPhysicsData_Click");
 			rig.Click("menuItemViewConstraints_Click");
 			ViewJointsForm joints = (ViewJointsForm)Array.Find(rig.Form.OwnedForms, f => f is ViewJointsForm);
-			ListBox list = MifRig.Get<ListBox>(joints, "jointList");
+			ListBox list = Get<ListBox>(joints, "jointList");
 			Assert.Equal("hips - spine", list.Items[0]);
 			list.SelectedIndex = 1;
-			MifRig.Get<NumericUpDown[]>(joints, "values")[2].Value = 12;
+			Get<NumericUpDown[]>(joints, "values")[2].Value = 12;
 			Assert.Equal(12f, ((float*)Module1.GetJoint(rig.Mif, 1))[7]);
 			rig.Click("menuItemViewRigidBodies_Click");
 			ViewRigidBodiesForm bodies = (ViewRigidBodiesForm)Array.Find(rig.Form.OwnedForms, f => f is ViewRigidBodiesForm);
-			CheckedListBox items = MifRig.Get<CheckedListBox>(bodies, "bodyList");
+			CheckedListBox items = Get<CheckedListBox>(bodies, "bodyList");
 			Assert.Equal(5, items.CheckedItems.Count);
 			items.SetItemChecked(0, false);
 			Assert.False(Module1.IsPrimaryMaskBitSet(rig.Backend, 0));

@@ -2,7 +2,6 @@ using System;
 using System.Drawing;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Windows.Forms;
 using Viewer;
 using Xunit;
@@ -21,17 +20,7 @@ namespace Tests.Viewer
 			File.WriteAllText(Path.Combine(dir, "Chars", "Man.msh"), "bounds -1 0 -1 1 3 1\nbone hips -1 0 1.5 0\nbone head 0 0 2.8 0\nbone hand 0 1 2 0\nhitbox 1 -0.3 -0.3 -0.3 0.3 0.3 0.3\n");
 			File.WriteAllText(Path.Combine(dir, "Chars", "wave.anm"), "fps 10\nframes 20\nkey 0 2 0 0 0\nkey 10 2 0 1 0\nkey 0 0 0 0 0\nkey 10 0 1 0 0\ncallback 5 step\n");
 			File.WriteAllText(Path.Combine(dir, "notes.txt"), "");
-			string cwd = Environment.CurrentDirectory;
-			Environment.CurrentDirectory = dir;
-			try
-			{
-				form = new ViewerForm();
-				form.Show();
-			}
-			finally
-			{
-				Environment.CurrentDirectory = cwd;
-			}
+			form = FormTestHelper.Start<ViewerForm>(dir);
 		}
 
 		public void Dispose()
@@ -42,12 +31,12 @@ namespace Tests.Viewer
 
 		T Get<T>(string name)
 		{
-			return (T)typeof(ViewerForm).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
+			return FormTestHelper.Get<T>(form, name);
 		}
 
 		void Call(string name, params object[] args)
 		{
-			typeof(ViewerForm).GetMethod(name, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, args);
+			FormTestHelper.Call(form, name, args);
 		}
 
 		ViewerBackend* Backend
