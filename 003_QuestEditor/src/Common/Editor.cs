@@ -18,8 +18,7 @@ namespace Common
   {
     public static Control GetInlineConditionEditor( Language language, string resourcePath, string modName, ScriptableCondition condition, Rectangle bounds, Color backColor )
     {
-      int index = ( condition == null ) ? 0 : (int)condition.GetConditionType() + 1;
-      return TypePicker( Enum.GetNames( typeof( ScriptableCondition.Type ) ), index, condition, bounds, backColor );
+      return TypePicker( typeof( ScriptableCondition.Type ), condition, bounds, backColor );
     }
 
     public static Control GetInlineConditionCollectionEditor( Language language, string resourcePath, string modName, ScriptableConditionCollection collection, Rectangle bounds, Color backColor, bool change )
@@ -27,17 +26,12 @@ namespace Common
       if ( change )
         return GetInlineConditionEditor( language, resourcePath, modName, null, bounds, backColor );
 
-      List<string> items = new List<string>();
-      for ( int i = 0; i < collection.GetCount(); ++i )
-        items.Add( collection.GetCondition( i ).GetDescription( language, resourcePath, modName ) );
-
-      return Picker( items, -1, collection, bounds, backColor );
+      return CollectionPicker( language, resourcePath, modName, collection, bounds, backColor );
     }
 
     public static Control GetInlineActionEditor( Language language, string resourcePath, string modName, ScriptableAction action, Rectangle bounds, Color backColor )
     {
-      int index = ( action == null ) ? 0 : (int)action.GetActionType() + 1;
-      return TypePicker( Enum.GetNames( typeof( ScriptableAction.Type ) ), index, action, bounds, backColor );
+      return TypePicker( typeof( ScriptableAction.Type ), action, bounds, backColor );
     }
 
     public static Control GetInlineActionCollectionEditor( Language language, string resourcePath, string modName, ScriptableActionCollection collection, Rectangle bounds, Color backColor, bool change )
@@ -45,11 +39,7 @@ namespace Common
       if ( change )
         return GetInlineActionEditor( language, resourcePath, modName, null, bounds, backColor );
 
-      List<string> items = new List<string>();
-      for ( int i = 0; i < collection.GetCount(); ++i )
-        items.Add( collection.GetAction( i ).GetDescription( language, resourcePath, modName ) );
-
-      return Picker( items, -1, collection, bounds, backColor );
+      return CollectionPicker( language, resourcePath, modName, collection, bounds, backColor );
     }
 
     /// <summary>
@@ -60,43 +50,48 @@ namespace Common
     {
       ScriptableCondition_LuaScript script = condition as ScriptableCondition_LuaScript;
 
-      if ( script == null )
-        return false;
-
-      using ( FormScriptFunction form = new FormScriptFunction( "Lua Script Condition", functionNames, script.GetFunction() ) )
-      {
-        if ( form.ShowDialog() != DialogResult.OK )
-          return false;
-
-        script.SetFunction( form.GetFunction() );
-        return true;
-      }
+      return ( script != null ) && SpawnFunctionEditor( "Lua Script Condition", functionNames, script.GetFunction(), script.SetFunction );
     }
 
     public static bool SpawnActionEditor( ScriptableAction action, string resourcePath, string modName, Language language, string[] functionNames )
     {
       ScriptableAction_LuaScript script = action as ScriptableAction_LuaScript;
 
-      if ( script == null )
-        return false;
+      return ( script != null ) && SpawnFunctionEditor( "Lua Script Action", functionNames, script.GetFunction(), script.SetFunction );
+    }
 
-      using ( FormScriptFunction form = new FormScriptFunction( "Lua Script Action", functionNames, script.GetFunction() ) )
+    static bool SpawnFunctionEditor( string title, string[] functionNames, string function, Action<string> setFunction )
+    {
+      using ( FormScriptFunction form = new FormScriptFunction( title, functionNames, function ) )
       {
         if ( form.ShowDialog() != DialogResult.OK )
           return false;
 
-        script.SetFunction( form.GetFunction() );
+        setFunction( form.GetFunction() );
         return true;
       }
     }
 
-    static ComboBox TypePicker( string[] types, int index, object obj, Rectangle bounds, Color backColor )
+    /// <summary>
+    /// "None" and the names of the type enum; the item's type is selected ("None" for no item).
+    /// </summary>
+    static ComboBox TypePicker( Type types, Scriptable item, Rectangle bounds, Color backColor )
     {
       List<string> items = new List<string>();
       items.Add( "None" );
-      items.AddRange( types );
+      items.AddRange( Enum.GetNames( types ) );
 
-      return Picker( items, index, obj, bounds, backColor );
+      int index = ( item == null ) ? 0 : Convert.ToInt32( item.GetScriptableType() ) + 1;
+      return Picker( items, index, item, bounds, backColor );
+    }
+
+    static ComboBox CollectionPicker<T>( Language language, string resourcePath, string modName, ScriptableCollection<T> collection, Rectangle bounds, Color backColor ) where T : Scriptable
+    {
+      List<string> items = new List<string>();
+      for ( int i = 0; i < collection.GetCount(); ++i )
+        items.Add( collection.Get( i ).GetDescription( language, resourcePath, modName ) );
+
+      return Picker( items, -1, collection, bounds, backColor );
     }
 
     static ComboBox Picker( List<string> items, int index, object obj, Rectangle bounds, Color backColor )

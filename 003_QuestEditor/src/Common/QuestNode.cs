@@ -113,6 +113,27 @@ namespace Common
       text.Set( language, value );
     }
 
+    /// <summary>
+    /// The word that starts the node in the quest file.
+    /// </summary>
+    protected abstract string Keyword();
+
+    /// <summary>
+    /// The keyword and the text (the group name, the description); entries add their own fields.
+    /// </summary>
+    internal override void Write( GameWriter writer, int depth = 0 )
+    {
+      writer.WriteLine( depth );
+      writer.WriteToken( Keyword() );
+      text.Write( writer );
+    }
+
+    internal override void Read( GameReader reader )
+    {
+      reader.Expect( Keyword() );
+      text.Read( reader );
+    }
+
     protected LocalizedText text = new LocalizedText();
   }
 
@@ -132,6 +153,33 @@ namespace Common
     {
       node.parent = this;
       nodes.Add( node );
+    }
+
+    /// <summary>
+    /// The child nodes one level deeper and the "end" that closes the container.
+    /// </summary>
+    protected void WriteNodes( GameWriter writer, int depth )
+    {
+      foreach ( QuestNode node in nodes )
+        node.Write( writer, depth + 1 );
+
+      writer.WriteLine( depth );
+      writer.WriteToken( "end" );
+    }
+
+    /// <summary>
+    /// Reads child nodes up to the closing "end"; create gives the node the next one is read into.
+    /// </summary>
+    protected void ReadNodes( GameReader reader, Func<QuestNode> create )
+    {
+      while ( reader.Peek() != "end" )
+      {
+        QuestNode node = create();
+        node.Read( reader );
+        AddNode( node );
+      }
+
+      reader.Expect( "end" );
     }
 
     protected List<QuestNode> nodes = new List<QuestNode>();
@@ -173,17 +221,9 @@ namespace Common
       return Show( GetText( language ), "(group name)" );
     }
 
-    internal override void Write( GameWriter writer, int depth = 0 )
+    protected override string Keyword()
     {
-      writer.WriteLine( depth );
-      writer.WriteToken( "group" );
-      text.Write( writer );
-    }
-
-    internal override void Read( GameReader reader )
-    {
-      reader.Expect( "group" );
-      text.Read( reader );
+      return "group";
     }
 
     QuestNode_Quest root;
@@ -212,12 +252,7 @@ namespace Common
       writer.WriteLine( depth );
       writer.WriteToken( "name" );
       text.Write( writer );
-
-      foreach ( QuestNode node in nodes )
-        node.Write( writer, depth + 1 );
-
-      writer.WriteLine( depth );
-      writer.WriteToken( "end" );
+      WriteNodes( writer, depth );
     }
 
     internal override void Read( GameReader reader )
@@ -226,15 +261,7 @@ namespace Common
       text.Read( reader );
 
       nodes.Clear();
-
-      while ( reader.Peek() != "end" )
-      {
-        QuestNode_Task task = new QuestNode_Task( 0 );
-        task.Read( reader );
-        AddNode( task );
-      }
-
-      reader.Expect( "end" );
+      ReadNodes( reader, () => new QuestNode_Task( 0 ) );
     }
   }
 
@@ -327,12 +354,7 @@ namespace Common
       writer.WriteBool( blocker );
       writer.WriteBool( dontPropagate );
       text.Write( writer );
-
-      foreach ( QuestNode node in nodes )
-        node.Write( writer, depth + 1 );
-
-      writer.WriteLine( depth );
-      writer.WriteToken( "end" );
+      WriteNodes( writer, depth );
     }
 
     internal override void Read( GameReader reader )
@@ -348,15 +370,7 @@ namespace Common
       QuestNode_Description description = new QuestNode_Description();
       description.Read( reader );
       AddNode( description );
-
-      while ( reader.Peek() != "end" )
-      {
-        QuestNode_ScriptableContainer container = new QuestNode_ScriptableContainer( QuestNode_ScriptableContainer.Type.Objective );
-        container.Read( reader );
-        AddNode( container );
-      }
-
-      reader.Expect( "end" );
+      ReadNodes( reader, () => new QuestNode_ScriptableContainer( QuestNode_ScriptableContainer.Type.Objective ) );
     }
 
     uint uid;
@@ -374,17 +388,9 @@ namespace Common
       return Show( GetText( language ), "(description)" );
     }
 
-    internal override void Write( GameWriter writer, int depth = 0 )
+    protected override string Keyword()
     {
-      writer.WriteLine( depth );
-      writer.WriteToken( "description" );
-      text.Write( writer );
-    }
-
-    internal override void Read( GameReader reader )
-    {
-      reader.Expect( "description" );
-      text.Read( reader );
+      return "description";
     }
   }
 
@@ -443,12 +449,7 @@ namespace Common
       writer.WriteLine( depth );
       writer.WriteToken( "container" );
       writer.WriteToken( type.ToString() );
-
-      foreach ( QuestNode node in nodes )
-        node.Write( writer, depth + 1 );
-
-      writer.WriteLine( depth );
-      writer.WriteToken( "end" );
+      WriteNodes( writer, depth );
     }
 
     internal override void Read( GameReader reader )
@@ -457,15 +458,7 @@ namespace Common
       type = (Type)Enum.Parse( typeof( Type ), reader.ReadToken() );
 
       nodes.Clear();
-
-      while ( reader.Peek() != "end" )
-      {
-        QuestNode_Scriptable entry = ( reader.Peek() == "objective" ) ? (QuestNode_Scriptable)new QuestNode_Objective() : new QuestNode_Event();
-        entry.Read( reader );
-        AddNode( entry );
-      }
-
-      reader.Expect( "end" );
+      ReadNodes( reader, () => ( reader.Peek() == "objective" ) ? (QuestNode)new QuestNode_Objective() : new QuestNode_Event() );
     }
 
     Type type;
@@ -505,8 +498,6 @@ namespace Common
     {
       return actions.GetDescription( language, resourcePath, modName, false );
     }
-
-    protected abstract string Keyword();
 
     internal override void Write( GameWriter writer, int depth = 0 )
     {

@@ -16,7 +16,18 @@ namespace Common
     Or
   }
 
-  public abstract class ScriptableCondition
+  /// <summary>
+  /// A condition or action: its type, written in the quest file before its parameters.
+  /// </summary>
+  public abstract class Scriptable
+  {
+    public abstract string GetDescription( Language language, string resourcePath, string modName );
+    internal abstract Enum GetScriptableType();
+    internal abstract void WriteParameters( GameWriter writer );
+    internal abstract void ReadParameters( GameReader reader );
+  }
+
+  public abstract class ScriptableCondition : Scriptable
   {
     /// <summary>
     /// The member names are the items of the inline type picker.
@@ -35,9 +46,11 @@ namespace Common
     }
 
     public abstract Type GetConditionType();
-    public abstract string GetDescription( Language language, string resourcePath, string modName );
-    internal abstract void WriteParameters( GameWriter writer );
-    internal abstract void ReadParameters( GameReader reader );
+
+    internal override Enum GetScriptableType()
+    {
+      return GetConditionType();
+    }
   }
 
   public class ScriptableCondition_LuaScript : ScriptableCondition
@@ -75,7 +88,7 @@ namespace Common
     string function = "";
   }
 
-  public abstract class ScriptableAction
+  public abstract class ScriptableAction : Scriptable
   {
     public enum Type
     {
@@ -91,9 +104,11 @@ namespace Common
     }
 
     public abstract Type GetActionType();
-    public abstract string GetDescription( Language language, string resourcePath, string modName );
-    internal abstract void WriteParameters( GameWriter writer );
-    internal abstract void ReadParameters( GameReader reader );
+
+    internal override Enum GetScriptableType()
+    {
+      return GetActionType();
+    }
   }
 
   public class ScriptableAction_LuaScript : ScriptableAction
@@ -132,54 +147,119 @@ namespace Common
   }
 
   /// <summary>
-  /// The conditions of one objective or event, joined by AND or OR.
+  /// The items of a condition or action collection, in order. In the quest file they stand in
+  /// brackets after the collection's keyword, each as its type and parameters.
   /// </summary>
-  public class ScriptableConditionCollection
+  public abstract class ScriptableCollection<T> where T : Scriptable
   {
     public bool IsEmpty()
     {
-      return ( conditions.Count == 0 );
+      return ( items.Count == 0 );
     }
 
     public int GetCount()
     {
-      return conditions.Count;
+      return items.Count;
+    }
+
+    public void Add( T item )
+    {
+      items.Add( item );
+    }
+
+    public void Remove( T item )
+    {
+      items.Remove( item );
+    }
+
+    /// <summary>
+    /// Puts the new item where the old one was.
+    /// </summary>
+    public void Replace( T old, T item )
+    {
+      int index = items.IndexOf( old );
+
+      if ( index >= 0 )
+        items[index] = item;
+      else
+        items.Add( item );
+    }
+
+    public void Clear()
+    {
+      items.Clear();
+    }
+
+    /// <summary>
+    /// The items joined by the separator: on one line for the cell, one per line when full.
+    /// </summary>
+    public string GetDescription( Language language, string resourcePath, string modName, bool full )
+    {
+      if ( full && items.Count == 0 )
+        return "None";
+
+      List<string> parts = new List<string>();
+
+      foreach ( T item in items )
+        parts.Add( ( full ? "Lua script: " : "" ) + item.GetDescription( language, resourcePath, modName ) );
+
+      return string.Join( Separator( full ), parts );
     }
 
     /// <summary>
     /// Null when the index is out of range.
     /// </summary>
-    public ScriptableCondition GetCondition( int index )
+    internal T Get( int index )
     {
-      return ( index >= 0 && index < conditions.Count ) ? conditions[index] : null;
+      return ( index >= 0 && index < items.Count ) ? items[index] : null;
     }
 
-    public void Add( ScriptableCondition condition )
-    {
-      conditions.Add( condition );
-    }
-
-    public void Remove( ScriptableCondition condition )
-    {
-      conditions.Remove( condition );
-    }
+    protected abstract string Separator( bool full );
 
     /// <summary>
-    /// Puts the new condition where the old one was.
+    /// A new item of the type named in the quest file.
     /// </summary>
-    public void Replace( ScriptableCondition old, ScriptableCondition condition )
-    {
-      int index = conditions.IndexOf( old );
+    protected abstract T Create( string type );
 
-      if ( index >= 0 )
-        conditions[index] = condition;
-      else
-        conditions.Add( condition );
+    protected void WriteItems( GameWriter writer )
+    {
+      writer.WriteToken( "[" );
+
+      foreach ( T item in items )
+      {
+        writer.WriteToken( item.GetScriptableType().ToString() );
+        item.WriteParameters( writer );
+      }
+
+      writer.WriteToken( "]" );
     }
 
-    public void Clear()
+    protected void ReadItems( GameReader reader )
     {
-      conditions.Clear();
+      items.Clear();
+      reader.Expect( "[" );
+
+      while ( reader.Peek() != "]" )
+      {
+        T item = Create( reader.ReadToken() );
+        item.ReadParameters( reader );
+        items.Add( item );
+      }
+
+      reader.Expect( "]" );
+    }
+
+    List<T> items = new List<T>();
+  }
+
+  /// <summary>
+  /// The conditions of one objective or event, joined by AND or OR.
+  /// </summary>
+  public class ScriptableConditionCollection : ScriptableCollection<ScriptableCondition>
+  {
+    public ScriptableCondition GetCondition( int index )
+    {
+      return Get( index );
     }
 
     public ScriptableConditionOperator GetOperator()
@@ -192,149 +272,63 @@ namespace Common
       op = value;
     }
 
-    /// <summary>
-    /// The conditions joined by the operator: on one line for the cell, one per line when full.
-    /// </summary>
-    public string GetDescription( Language language, string resourcePath, string modName, bool full )
-    {
-      if ( full && conditions.Count == 0 )
-        return "None";
-
-      List<string> parts = new List<string>();
-
-      foreach ( ScriptableCondition condition in conditions )
-        parts.Add( ( full ? "Lua script: " : "" ) + condition.GetDescription( language, resourcePath, modName ) );
-
-      return string.Join( full ? "\n" + op.ToString().ToUpper() + "\n" : " " + op.ToString().ToUpper() + " ", parts );
-    }
-
     internal void Write( GameWriter writer )
     {
       writer.WriteToken( "conditions" );
       writer.WriteToken( op.ToString() );
-      writer.WriteToken( "[" );
-
-      foreach ( ScriptableCondition condition in conditions )
-      {
-        writer.WriteToken( condition.GetConditionType().ToString() );
-        condition.WriteParameters( writer );
-      }
-
-      writer.WriteToken( "]" );
+      WriteItems( writer );
     }
 
     internal void Read( GameReader reader )
     {
       reader.Expect( "conditions" );
       op = (ScriptableConditionOperator)Enum.Parse( typeof( ScriptableConditionOperator ), reader.ReadToken() );
-      conditions.Clear();
-      reader.Expect( "[" );
-
-      while ( reader.Peek() != "]" )
-      {
-        ScriptableCondition condition = ScriptableCondition.Create( (ScriptableCondition.Type)Enum.Parse( typeof( ScriptableCondition.Type ), reader.ReadToken() ) );
-        condition.ReadParameters( reader );
-        conditions.Add( condition );
-      }
-
-      reader.Expect( "]" );
+      ReadItems( reader );
     }
 
-    List<ScriptableCondition> conditions = new List<ScriptableCondition>();
+    protected override string Separator( bool full )
+    {
+      return full ? "\n" + op.ToString().ToUpper() + "\n" : " " + op.ToString().ToUpper() + " ";
+    }
+
+    protected override ScriptableCondition Create( string type )
+    {
+      return ScriptableCondition.Create( (ScriptableCondition.Type)Enum.Parse( typeof( ScriptableCondition.Type ), type ) );
+    }
+
     ScriptableConditionOperator op = ScriptableConditionOperator.And;
   }
 
   /// <summary>
   /// The actions of one objective or event, run in order.
   /// </summary>
-  public class ScriptableActionCollection
+  public class ScriptableActionCollection : ScriptableCollection<ScriptableAction>
   {
-    public bool IsEmpty()
-    {
-      return ( actions.Count == 0 );
-    }
-
-    public int GetCount()
-    {
-      return actions.Count;
-    }
-
-    /// <summary>
-    /// Null when the index is out of range.
-    /// </summary>
     public ScriptableAction GetAction( int index )
     {
-      return ( index >= 0 && index < actions.Count ) ? actions[index] : null;
-    }
-
-    public void Add( ScriptableAction action )
-    {
-      actions.Add( action );
-    }
-
-    public void Remove( ScriptableAction action )
-    {
-      actions.Remove( action );
-    }
-
-    public void Replace( ScriptableAction old, ScriptableAction action )
-    {
-      int index = actions.IndexOf( old );
-
-      if ( index >= 0 )
-        actions[index] = action;
-      else
-        actions.Add( action );
-    }
-
-    public void Clear()
-    {
-      actions.Clear();
-    }
-
-    public string GetDescription( Language language, string resourcePath, string modName, bool full )
-    {
-      if ( full && actions.Count == 0 )
-        return "None";
-
-      List<string> parts = new List<string>();
-
-      foreach ( ScriptableAction action in actions )
-        parts.Add( ( full ? "Lua script: " : "" ) + action.GetDescription( language, resourcePath, modName ) );
-
-      return string.Join( full ? "\n" : ", ", parts );
+      return Get( index );
     }
 
     internal void Write( GameWriter writer )
     {
       writer.WriteToken( "actions" );
-      writer.WriteToken( "[" );
-
-      foreach ( ScriptableAction action in actions )
-      {
-        writer.WriteToken( action.GetActionType().ToString() );
-        action.WriteParameters( writer );
-      }
-
-      writer.WriteToken( "]" );
+      WriteItems( writer );
     }
 
     internal void Read( GameReader reader )
     {
       reader.Expect( "actions" );
-      actions.Clear();
-      reader.Expect( "[" );
-
-      while ( reader.Peek() != "]" )
-      {
-        ScriptableAction action = ScriptableAction.Create( (ScriptableAction.Type)Enum.Parse( typeof( ScriptableAction.Type ), reader.ReadToken() ) );
-        action.ReadParameters( reader );
-        actions.Add( action );
-      }
-
-      reader.Expect( "]" );
+      ReadItems( reader );
     }
 
-    List<ScriptableAction> actions = new List<ScriptableAction>();
+    protected override string Separator( bool full )
+    {
+      return full ? "\n" : ", ";
+    }
+
+    protected override ScriptableAction Create( string type )
+    {
+      return ScriptableAction.Create( (ScriptableAction.Type)Enum.Parse( typeof( ScriptableAction.Type ), type ) );
+    }
   }
 }
