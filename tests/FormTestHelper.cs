@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Reflection;
 using System.Reflection.Emit;
 using System.Windows.Forms;
@@ -39,6 +40,21 @@ namespace Tests
 			il.Emit(OpCodes.Ldfld, typeof(T).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance));
 			il.Emit(OpCodes.Ret);
 			return (IntPtr)read.Invoke(null, new object[] { o });
+		}
+
+		// Runs act, closing each message box it shows; gives the boxes' texts.
+		public static List<string> CloseBoxes(Action act)
+		{
+			var texts = new List<string>();
+			var timer = new Timer { Interval = 50 };
+			timer.Tick += delegate
+			{
+				foreach (Form f in Application.OpenForms)
+					if (f.GetType().Name == "MessageBoxForm") { texts.Add(Get<string>(f, "msgbox_text")); f.Close(); break; }
+			};
+			timer.Start();
+			try { act(); } finally { timer.Dispose(); }
+			return texts;
 		}
 
 		// Runs a method; what it throws comes out as itself.

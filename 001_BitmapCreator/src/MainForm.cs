@@ -799,6 +799,8 @@ namespace BitmapCreator
         private unsafe void batchUpdateTimer_Tick(object sender, EventArgs e)
         {
             backend->UpdateBatch();
+            previewDisplay.Image = backend->GetOldIcon(); // the batch's mesh load disposed the icon shown before
+            UpdatePreviewSize();
         }
 
         private unsafe void copyCameraButton_Click(object sender, EventArgs e)

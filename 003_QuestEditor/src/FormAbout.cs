@@ -16,10 +16,10 @@ namespace QuestEditor
       MinimizeBox = false;
       MaximizeBox = false;
       ShowInTaskbar = false;
-      ClientSize = new Size( 300, 110 );
+      ClientSize = new Size( 300, 134 );
 
-      Label label = new Label { Text = "QuestEditor\n\nEdits quests: tasks, objectives, events, their conditions and actions and their texts in each language.", Location = new Point( 12, 12 ), Size = new Size( 276, 60 ) };
-      Button ok = new Button { Text = "OK", DialogResult = DialogResult.OK, Location = new Point( 213, 78 ) };
+      Label label = new Label { Text = "QuestEditor\n\nEdits quests: tasks, objectives, events, their conditions and actions and their texts in each language.", Location = new Point( 12, 12 ), Size = new Size( 276, 84 ) };
+      Button ok = new Button { Text = "OK", DialogResult = DialogResult.OK, Location = new Point( 213, 102 ) };
 
       Controls.AddRange( new Control[] { label, ok } );
       AcceptButton = ok;

@@ -1564,6 +1564,7 @@ namespace QuestEditor
                 // drops any formatting the checker left behind. The TextChanged events this raises
                 // skip checking because the option is off. Assigning Text does not keep the caret,
                 // hence the restore below.
+                editorKeyPressed = false; // the reassignment is not typed input: not written back
                 boxText.Text = "";
                 boxText.Text = last;
 
@@ -2021,12 +2022,12 @@ namespace QuestEditor
 
         private void boxText_Enter(object sender, EventArgs e)
         {
-            UpdateCutCopyPaste();
+            BeginInvoke(new MethodInvoker(UpdateCutCopyPaste)); // under Mono the focus moves after Enter
         }
 
         private void boxText_Leave(object sender, EventArgs e)
         {
-            UpdateCutCopyPaste();
+            BeginInvoke(new MethodInvoker(UpdateCutCopyPaste)); // under Mono the focus moves after Leave
         }
 
         /// <summary>

@@ -19,17 +19,17 @@ namespace TexViewer
       MinimizeBox = false;
       ShowInTaskbar = false;
       StartPosition = FormStartPosition.CenterParent;
-      ClientSize = new Size(360, 110);
+      ClientSize = new Size(360, 134);
 
       labelText = new Label();
       labelText.Location = new Point(12, 12);
-      labelText.Size = new Size(336, 56);
+      labelText.Size = new Size(336, 84);
       labelText.Text = "Texture Viewer\n\nViews the frames, faces, mip levels and alpha of .tex textures\nand saves the shown image as PSD, BMP, JPG, TGA or PNG.";
 
       Button buttonOK = new Button();
       buttonOK.Text = "OK";
       buttonOK.DialogResult = DialogResult.OK;
-      buttonOK.Location = new Point(273, 75);
+      buttonOK.Location = new Point(273, 102);
 
       Controls.Add(labelText);
       Controls.Add(buttonOK);

@@ -78,10 +78,19 @@ namespace TexViewer
     }
 
     /// <summary>
+    /// Opens a Tex-file; a missing file, or one that ends before its header does, is not valid.
+    /// </summary>
+    public void Open(string filename)
+    {
+      try { OpenFile(filename); }
+      catch (IOException) { ErrorMessage("The selected file is not a valid .TEX file!"); }
+    }
+
+    /// <summary>
     /// Open a Tex-file
     /// </summary>
     /// <param name="filename">filename</param>
-    public void Open(string filename)
+    void OpenFile(string filename)
     {
       // Resetting first means a file that fails to parse leaves an empty viewer rather than the
       // previous texture.

@@ -34,8 +34,8 @@ namespace Tao.DevIl
 		[return: MarshalAs(UnmanagedType.U1)]
 		public static extern bool ilEnable(int mode);
 
-		[DllImport(DLL)]
-		public static extern void ilSetInteger(int mode, int param);
+		[DllImport(DLL, EntryPoint = "ilSetInteger")]
+		static extern void SetInteger(int mode, int param);
 
 		[DllImport(DLL)]
 		public static extern void ilBindImage(int image);
@@ -58,6 +58,14 @@ namespace Tao.DevIl
 		[DllImport(DLL)]
 		[return: MarshalAs(UnmanagedType.U1)]
 		static extern bool ilRegisterOrigin(int origin);
+
+		public static void ilSetInteger(int mode, int param)
+		{
+			// IL_TGA_RLE is left out: the RLE writer of Debian's DevIL (1.7.8) writes broken data,
+			// so a TGA is saved uncompressed.
+			if (mode != IL_TGA_RLE)
+				SetInteger(mode, param);
+		}
 
 		public static void ilGenImages(int num, out int images)
 		{

@@ -254,6 +254,22 @@ namespace Tests.QuestEditor
         }
 
         [Fact]
+        public void CheckSpellingOff_AfterAKeyThatChangesNothing_KeepsTheText()
+        {
+            using (FormMain form = env.NewQuestForm())
+            {
+                QuestNode_Task task = App.GetQuest().GetTasks()[0];
+                task.SetText(Language.enUS, "Find the sword");
+                Select(form, task);
+                ToolStripMenuItem item = Get<ToolStripMenuItem>(form, "miOptionsCheckSpelling");
+                item.Checked = true;
+                Call(form, "boxText_KeyDown", null, new KeyEventArgs(Keys.Right));
+                item.Checked = false;
+                Assert.Equal("Find the sword", task.GetText(Language.enUS));
+            }
+        }
+
+        [Fact]
         public void CustomDictionary_RemovedWordsStayRemovedAcrossStarts()
         {
             string path = Path.Combine(env.Dir, "settings", "conversationeditor.dictionary");
@@ -291,8 +307,10 @@ namespace Tests.QuestEditor
                 if (box.Focused == false)
                     return; // no input focus on this display: the menu items act only on a focused box
 
+                ToolStripMenuItem cut = Get<ToolStripMenuItem>(form, "miEditCut");
+                Assert.True(cut.Enabled && Get<ToolStripMenuItem>(form, "miEditPaste").Enabled);
                 box.Select(4, 4);
-                Call(form, "miEditCut_Click");
+                cut.PerformClick();
                 Assert.Equal("Find sword", task.GetText(Language.enUS));
 
                 box.Select(0, 0);

@@ -77,6 +77,18 @@ namespace Tests.TexViewer
 			Assert.Single(Get<List<Frame>>(form, "frames"));
 		}
 
+		// A file that ends within its header, or a missing one, is refused with the not-valid box
+		[Fact]
+		public void OpenRefusesShortOrMissingFile()
+		{
+			var form = new FormMain();
+			string tiny = Path.Combine(Path.GetTempPath(), "tiny.tex");
+			File.WriteAllBytes(tiny, new byte[] { (byte)'T', (byte)'E', (byte)'X', 1, 10 });
+			foreach (string path in new[] { tiny, Path.Combine(Path.GetTempPath(), "none.tex") })
+				Assert.Equal(new[] { "The selected file is not a valid .TEX file!" }, CloseBoxes(() => form.Open(path)));
+			Assert.Empty(Get<List<Frame>>(form, "frames"));
+		}
+
 		// Job 2: frame, face and mip combos change the picture, which stays centred
 		[Fact]
 		public void CombosPickFrameFaceAndMip()
@@ -154,6 +166,10 @@ namespace Tests.TexViewer
 				Assert.Equal(Color.FromArgb(255, 255, 0, 0), png.GetPixel(0, 0));
 				Assert.Equal(Color.FromArgb(255, 255, 255, 255), png.GetPixel(0, 31));
 			}
+			// TGA: uncompressed 32-bit, bottom row stored first (white), top row last (red, BGRA)
+			byte[] tga = File.ReadAllBytes(Path.Combine(dir, "saved.tga"));
+			Assert.Equal(new byte[] { 2, 32, 0 }, new[] { tga[2], tga[16], (byte)(tga[17] & 0x20) });
+			Assert.Equal(new uint[] { 0xFFFFFFFF, 0xFFFF0000 }, new[] { BitConverter.ToUInt32(tga, 18), BitConverter.ToUInt32(tga, 18 + 31 * 256) });
 		}
 
 		// Job 6: Info lists the header fields and each frame, also after a command-line open
