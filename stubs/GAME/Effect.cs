@@ -19,6 +19,8 @@ namespace GAME
 			XOffset = 11, Rate = 14, EmitAngle = 18, EmitSize = 19;
 		// Indices in an emitter's flags.
 		const int EmitLocally = 1, Debug = 16, RenderFx = 17;
+		// Indices in an emitter's particle values and particle flags.
+		const int Life = 0, Implode = 3;
 
 		class Particle
 		{
@@ -29,10 +31,11 @@ namespace GAME
 		class Emitter
 		{
 			public CurveData** Curves;
-			public bool* Flags;
+			public bool* Flags, ParticleFlags;
 			public sbyte* Decal;
-			public bool Looping = true, Implode;
-			public float Life = 10, Age, Pending;
+			public float* ParticleValues;
+			public bool Looping = true;
+			public float Age, Pending;
 			public Vec3 Center;
 			public List<Particle> Particles = new List<Particle>();
 
@@ -67,10 +70,10 @@ namespace GAME
 			Memory.Delete(e, (uint)sizeof(Effect));
 		}
 
-		// The emitter reads its curves, flags and drop decal name live from the emitter data.
-		public static void AddEmitter(Effect* e, CurveData** curves, bool* flags, sbyte* decal)
+		// The emitter reads its curves, flags, drop decal name and particle values live from the emitter data.
+		public static void AddEmitter(Effect* e, CurveData** curves, bool* flags, sbyte* decal, float* particleValues, bool* particleFlags)
 		{
-			Get(e).Emitters.Add(new Emitter { Curves = curves, Flags = flags, Decal = decal });
+			Get(e).Emitters.Add(new Emitter { Curves = curves, Flags = flags, Decal = decal, ParticleValues = particleValues, ParticleFlags = particleFlags });
 		}
 
 		public static void RemoveEmitter(Effect* e, int index)
@@ -78,12 +81,9 @@ namespace GAME
 			Get(e).Emitters.RemoveAt(index);
 		}
 
-		public static void SetEmitterValues(Effect* e, int index, bool looping, float particleLife, bool implode)
+		public static void SetEmitterValues(Effect* e, int index, bool looping)
 		{
-			Emitter em = Get(e).Emitters[index];
-			em.Looping = looping;
-			em.Life = particleLife;
-			em.Implode = implode;
+			Get(e).Emitters[index].Looping = looping;
 		}
 
 		// Every emitter starts its life again.
@@ -145,7 +145,7 @@ namespace GAME
 					p.Velocity = new Vec3(p.Velocity.x * keep, p.Velocity.y * keep, p.Velocity.z * keep);
 					p.Position = Add(p.Position, p.Velocity, dt);
 					Vec3 world = local ? Add(p.Position, em.Center, 1) : p.Position;
-					if (p.Age > em.Life)
+					if (p.Age > em.ParticleValues[Life])
 						em.Particles.RemoveAt(i);
 					else if (world.y < 0 && p.Velocity.y < 0 && em.Decal[0] != 0 && decals != null)
 					{
@@ -162,8 +162,8 @@ namespace GAME
 			Vec3 dir = new Vec3((float)(Math.Sin(angle) * Math.Cos(around)), (float)Math.Cos(angle), (float)(Math.Sin(angle) * Math.Sin(around)));
 			float speed = em.Value(Velocity, em.Age), radius = em.Value(EmitSize, em.Age) * (float)Math.Pow(r.NextDouble(), 1 / 3.0);
 			Vec3 start = Add(local ? new Vec3() : em.Center, dir, radius);
-			if (em.Implode)
-				return new Particle { Position = Add(start, dir, speed * em.Life), Velocity = Add(new Vec3(), dir, -speed) };
+			if (em.ParticleFlags[Implode])
+				return new Particle { Position = Add(start, dir, speed * em.ParticleValues[Life]), Velocity = Add(new Vec3(), dir, -speed) };
 			return new Particle { Position = start, Velocity = Add(new Vec3(), dir, speed) };
 		}
 

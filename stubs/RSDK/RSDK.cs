@@ -1,6 +1,6 @@
 // Small working replacement for the engine's effect-resource library: the effect definition
-// (EffectData: its emitters with per-emitter looping and particle values), the 1572-byte EmitterData
-// with its 24 curves and settings, the calls the editor makes on them, and the effect file writer
+// (EffectData: its emitters), the 1572-byte EmitterData with its 24 curves, settings, looping and
+// particle values, the calls the editor makes on them, and the effect file writer
 // (a plain text form of its own, see CreateRSDKFile).
 using System;
 using System.Collections.Generic;
@@ -40,14 +40,17 @@ namespace GAME
 		[FieldOffset(84)] public CurveData* lightColorCurveR;
 		[FieldOffset(88)] public CurveData* lightColorCurveG;
 		[FieldOffset(92)] public CurveData* lightColorCurveB;
-		[FieldOffset(96)] public fixed int ints[4];			// 0 type, 1 frames per second
-		[FieldOffset(112)] public fixed float floats[8];	// 1..3 initial rotation x/y/z
+		[FieldOffset(96)] public fixed int ints[2];			// 0 type, 1 frames per second
+		[FieldOffset(104)] public fixed bool particleBools[4];	// 3 implode
+		[FieldOffset(108)] public bool looping;
+		[FieldOffset(112)] public fixed float floats[4];	// 1..3 initial rotation x/y/z
+		[FieldOffset(128)] public fixed float particleValues[4];	// 0 particle life span
 		[FieldOffset(144)] public fixed bool bools[18];		// 1 emit locally, 2 motion orient, 4 random orient, 5 flatten motion, 6 light enabled,
 															// 7 light shadows, 8 off during day, 10 orient vertically, 11 light simple; 16 debug lines, 17 render
 		[FieldOffset(164)] public fixed sbyte strings[4 * StringSize];	// 0 name, 1 texture, 2 shader, 3 drop decal
 	}
 
-	// The effect: its emitters (EmitterData*) with their looping flag and particle values, behind a handle.
+	// The effect: its emitters (EmitterData*), behind a handle.
 	public unsafe struct EffectData
 	{
 		IntPtr handle;
@@ -55,9 +58,6 @@ namespace GAME
 		public class Entry
 		{
 			public EmitterData* data;
-			public bool looping = true;
-			public float[] particleValues = { 10, 0, 0, 0 };	// 0 particle life span
-			public bool[] particleBools = new bool[4];			// 3 implode
 		}
 
 		public static EffectData* Create()
@@ -115,6 +115,8 @@ namespace GAME
 				Curves(e)[i] = c;
 			}
 			e->ints[1] = 10;
+			e->particleValues[0] = 10;
+			e->looping = true;
 			e->bools[16] = e->bools[17] = true;	// debug lines (as the editor's box starts) and render
 			SetEmitterString(e, 0, "New Emitter");
 			return e;
@@ -184,12 +186,12 @@ namespace GAME
 			return new string(s, 0, n, Encoding.UTF8);
 		}
 
-		public static void SetEmitterLooping(EffectData* effect, int index, bool value) { EffectData.Emitters(effect)[index].looping = value; }
-		public static bool GetEmitterLooping(EffectData* effect, int index) { return EffectData.Emitters(effect)[index].looping; }
-		public static void SetParticleValue(EffectData* effect, int index, int which, float value) { EffectData.Emitters(effect)[index].particleValues[which] = value; }
-		public static float GetParticleValue(EffectData* effect, int index, int which) { return EffectData.Emitters(effect)[index].particleValues[which]; }
-		public static void SetBoolParticleValue(EffectData* effect, int index, int which, bool value) { EffectData.Emitters(effect)[index].particleBools[which] = value; }
-		public static bool GetBoolParticleValue(EffectData* effect, int index, int which) { return EffectData.Emitters(effect)[index].particleBools[which]; }
+		public static void SetEmitterLooping(EffectData* effect, int index, bool value) { EffectData.Emitters(effect)[index].data->looping = value; }
+		public static bool GetEmitterLooping(EffectData* effect, int index) { return EffectData.Emitters(effect)[index].data->looping; }
+		public static void SetParticleValue(EffectData* effect, int index, int which, float value) { EffectData.Emitters(effect)[index].data->particleValues[which] = value; }
+		public static float GetParticleValue(EffectData* effect, int index, int which) { return EffectData.Emitters(effect)[index].data->particleValues[which]; }
+		public static void SetBoolParticleValue(EffectData* effect, int index, int which, bool value) { EffectData.Emitters(effect)[index].data->particleBools[which] = value; }
+		public static bool GetBoolParticleValue(EffectData* effect, int index, int which) { return EffectData.Emitters(effect)[index].data->particleBools[which]; }
 
 		// A curve's domain follows a life span (its points are fractions of it).
 		public static void UpdateCurveInt(CurveData* c, float lifeSpan)
@@ -199,7 +201,7 @@ namespace GAME
 
 		public static void AddEmitter(Effect* effect, EmitterData* e)
 		{
-			Effect.AddEmitter(effect, Curves(e), e->bools, e->strings + 3 * EmitterData.StringSize);
+			Effect.AddEmitter(effect, Curves(e), e->bools, e->strings + 3 * EmitterData.StringSize, e->particleValues, e->particleBools);
 		}
 
 		public static void RemoveEmitter(Effect* effect, int index)
@@ -217,7 +219,7 @@ namespace GAME
 		{
 			List<EffectData.Entry> list = EffectData.Emitters(effectData);
 			for (int i = 0; i < list.Count; i++)
-				Effect.SetEmitterValues(effect, i, list[i].looping, list[i].particleValues[0], list[i].particleBools[3]);
+				Effect.SetEmitterValues(effect, i, list[i].data->looping);
 		}
 
 		public static ResourceManager* GetResourceManager(Game* game)
@@ -247,7 +249,7 @@ namespace GAME
 					sb.AppendFormat(ci, "float {0} {1}\n", i, e->floats[i]);
 				for (int i = 0; i < 18; i++)
 					sb.AppendFormat(ci, "bool {0} {1}\n", i, e->bools[i] ? 1 : 0);
-				sb.AppendFormat(ci, "looping {0}\nparticle 0 {1}\nparticlebool 3 {2}\n", entry.looping ? 1 : 0, entry.particleValues[0], entry.particleBools[3] ? 1 : 0);
+				sb.AppendFormat(ci, "looping {0}\nparticle 0 {1}\nparticlebool 3 {2}\n", e->looping ? 1 : 0, e->particleValues[0], e->particleBools[3] ? 1 : 0);
 				sb.Append("texture ").Append(GetEmitterString(e, 1)).Append("\nshader ").Append(GetEmitterString(e, 2)).Append("\ndecal ").Append(GetEmitterString(e, 3)).Append('\n');
 				for (int i = 0; i < EmitterData.CurveCount; i++)
 				{

@@ -90,6 +90,21 @@ namespace Tests.PSEditor
 		}
 
 		[Fact]
+		public void CloneKeepsLoopingParticleLifeAndImplode()
+		{
+			Call("createButton_Click_1");
+			Select(0);
+			Get<NumericUpDown>("particleLifeSpanUpDown").Value = 2.5m;
+			Get<CheckBox>("loopingBox").Checked = false;
+			Get<CheckBox>("checkBox1").Checked = true;
+			Call("cloneButton_Click");
+			Select(1);
+			Assert.Equal(2.5m, Get<NumericUpDown>("particleLifeSpanUpDown").Value);
+			Assert.False(Get<CheckBox>("loopingBox").Checked);
+			Assert.True(Get<CheckBox>("checkBox1").Checked);
+		}
+
+		[Fact]
 		public void SettingsAreStoredAndSelectionFillsTheControls()
 		{
 			Call("createButton_Click_1");
@@ -178,6 +193,18 @@ namespace Tests.PSEditor
 			Assert.NotEqual(0, Backend->flight);
 			Get<CheckBox>("debugLinesBox").Checked = false;
 			Assert.False(RSDK.GetEmitterBool(RSDK.GetEmitterPointer(Data, 0), 16));
+		}
+
+		[Fact]
+		public void ParticleLifeChangeShortensLiveParticlesWithoutRunSystem()
+		{
+			Call("createButton_Click_1");
+			Select(0);
+			Tick(20);
+			int count = GAME.Effect.GetParticleCount(Backend->effect);
+			Get<NumericUpDown>("particleLifeSpanUpDown").Value = 0.1m;
+			Tick(1);
+			Assert.True(GAME.Effect.GetParticleCount(Backend->effect) < count);
 		}
 
 		[Fact]

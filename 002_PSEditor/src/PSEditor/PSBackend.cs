@@ -89,7 +89,7 @@ namespace PSEditor
 			b->backgroundImage = image != null ? GCHandle.ToIntPtr(GCHandle.Alloc(image)) : IntPtr.Zero;
 		}
 
-		// Steps the effect by the frame time (its origin flying to and fro when simulating flight)
+		// Steps the effect by the frame time (its origin flying along x from -10 to 10 and jumping back to -10 when simulating flight)
 		// and draws the frame: background, ground grid, decals, entity, particles.
 		public static void RenderFrame(PSBackend* b, HwndWindow* window)
 		{
