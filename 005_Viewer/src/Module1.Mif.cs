@@ -582,6 +582,21 @@ internal partial class Module1
         }
         try
         {
+            // Before anything is cleared, the bodies' and joints' numbers are read and their body indices checked against
+            // the file's bodies: a file refused for them changes nothing.
+            int count = lines.FindAll(w => w[0] == "body" && w.Length >= 16).Count;
+            foreach (string[] w in lines)
+            {
+                bool body = w[0] == "body" && w.Length >= 16;
+                if (!body && (w[0] != "joint" || w.Length < 9))
+                    continue;
+                for (int k = body ? 4 : 3; k < (body ? 16 : 9); k++)
+                    if (!body || k != 7 && k != 12)
+                        P(w[k]);
+                int a = int.Parse(w[body ? 3 : 1], CultureInfo.InvariantCulture), b = int.Parse(w[2], CultureInfo.InvariantCulture);
+                if (b < (body ? -1 : 0) || b >= count || !body && (a < 0 || a >= count))
+                    throw new FormatException();
+            }
             ClearAll(self);
             if (attachPoints)
             {
@@ -609,7 +624,7 @@ internal partial class Module1
                 else if (w[0] == "body" && w.Length >= 16)
                 {
                     byte* body = stackalloc byte[204];
-                    InitRigidBody(body, w[1], FindBone(self, w[1]), int.Parse(w[2], CultureInfo.InvariantCulture));
+                    InitRigidBody(body, w[1], FindBone(self, w[1].Split('+')[0]), int.Parse(w[2], CultureInfo.InvariantCulture));
                     *(int*)(body + 104) = int.Parse(w[3], CultureInfo.InvariantCulture);
                     *(float*)(body + 108) = P(w[4]);
                     *(float*)(body + 112) = P(w[5]);

@@ -155,7 +155,8 @@ internal partial class Module1
         return true;
     }
 
-    // Fuses the chosen bodies into the first of them: its bones list the others', its box spans them all.
+    // Fuses the chosen bodies into the first of them: its bones list the others', its box spans them all, their
+    // children and joints go to it.
     internal static unsafe void FuseRigidBodies(Viewer.ViewerBackend* backend, List<int> bodies)
     {
         MIFManager* self = GetMifManager(backend);
@@ -182,7 +183,10 @@ internal partial class Module1
         *(Vec3*)(target + 44) = new Vec3((min.x + max.x) / 2, (min.y + max.y) / 2, (min.z + max.z) / 2);
         *(Vec3*)(target + 108) = new Vec3((max.x - min.x) / 2, (max.y - min.y) / 2, (max.z - min.z) / 2);
         for (int i = bodies.Count - 1; i > 0; i--)
+        {
+            *(int*)((byte*)GetRigidBody(self, (uint)bodies[i]) + 28) = bodies[0];
             RemoveRigidBody(self, (uint)bodies[i], false);
+        }
         RefreshRagdoll(backend);
     }
 

@@ -138,7 +138,7 @@ namespace GAME
 			return new Vec3(before.Offset.x + (after.Offset.x - before.Offset.x) * t, before.Offset.y + (after.Offset.y - before.Offset.y) * t, before.Offset.z + (after.Offset.z - before.Offset.z) * t);
 		}
 
-		// The animation, or null when the file is missing or a line can't be read.
+		// The animation, or null when the file is missing, a line can't be read or its fps is not above 0.
 		public static AnimFile Load(string path)
 		{
 			List<string[]> lines = MeshFile.ReadLines(path);
@@ -163,7 +163,7 @@ namespace GAME
 			{
 				return null;
 			}
-			return anim;
+			return anim.Fps > 0 ? anim : null;
 		}
 	}
 }

@@ -183,7 +183,8 @@ namespace GAME
 		public static uint bgx(GraphicsAnim* a) { return (uint)a->GetFile().Frames; }
 
 		// Sets the entity's time (ms) and poses its bones: bind pose plus the animation's offsets at that time
-		// (the root bone's own offset taken out while it is locked), or where a running ragdoll holds them.
+		// (the root bone's own offset taken out while it is locked), or where a running ragdoll holds them (a bone
+		// without a body of its own follows the body of its nearest ancestor that has one).
 		public static void ban(ViewerEntity* e, int time)
 		{
 			e->time = time;
@@ -204,8 +205,12 @@ namespace GAME
 				Vec3 p = mesh.Bones[i].Position, d = anim == null ? new Vec3() : anim.GetOffset(i, frame);
 				p = new Vec3(p.x + d.x - root.x, p.y + d.y - root.y, p.z + d.z - root.z);
 				Vec3 held;
-				if (Simulation.TryGetBonePosition((IntPtr)e, i, out held))
-					p = held;
+				for (int a = i; a >= 0; a = mesh.Bones[a].Parent)
+					if (Simulation.TryGetBonePosition((IntPtr)e, a, out held))
+					{
+						p = new Vec3(held.x + mesh.Bones[i].Position.x - mesh.Bones[a].Position.x, held.y + mesh.Bones[i].Position.y - mesh.Bones[a].Position.y, held.z + mesh.Bones[i].Position.z - mesh.Bones[a].Position.z);
+						break;
+					}
 				bgt(e->pose.bones + i);
 				*(Vec3*)((byte*)(e->pose.bones + i) + 36) = p;
 			}

@@ -186,5 +186,16 @@ namespace Tests.Viewer
 			Assert.Equal(5u, Module1.GetRigidBodyCount(rig.Mif));
 			Assert.Equal(4u, Module1.GetJointCount(rig.Mif));
 		}
+
+		[Fact]
+		public void AFusedBodyKeepsItsFirstBoneThroughTheMifFile()
+		{
+			rig.Click("menuItemBuildDefaultPhysicsData_Click");
+			Module1.FuseRigidBodies(rig.Backend, new System.Collections.Generic.List<int> { 1, 2 });
+			rig.Click("menuItemFileSaveMIF_Click");
+			Assert.True(ViewerBackend.Load(rig.Backend, "man.msh"));
+			Assert.Equal("spine+head", Module1.ReadString((std.ak*)Module1.GetRigidBody(rig.Mif, 1)));
+			Assert.Equal(1, *(int*)((byte*)Module1.GetRigidBody(rig.Mif, 1) + 24));
+		}
 	}
 }

@@ -22,6 +22,14 @@ namespace Tests.Viewer
 		string BodyName(uint i) { return Module1.ReadString((std.ak*)Body(i)); }
 		IntPtr Entity { get { return (IntPtr)(*(int*)((byte*)rig.Backend + 56)); } }
 
+		// A skeleton whose arm has a hand, with the default physics data.
+		void LoadArmWithHand()
+		{
+			File.WriteAllText(Path.Combine(rig.Dir, "hand.msh"), "bone hips -1 0 1 0\nbone spine 0 0 1.5 0\nbone head 1 0 1.9 0\nbone arm 1 0.5 1.5 0\nbone hand 3 0.9 1.5 0\n");
+			Assert.True(ViewerBackend.Load(rig.Backend, "hand.msh"));
+			rig.Click("menuItemBuildDefaultPhysicsData_Click");
+		}
+
 		[Fact]
 		public void BuildDefaultMakesABodyPerBoneAndAJointToEachParent()
 		{
@@ -102,6 +110,17 @@ namespace Tests.Viewer
 		}
 
 		[Fact]
+		public void FuseHandsTheFusedAwayBodysChildrenAndJointsToTheFusion()
+		{
+			LoadArmWithHand();
+			Module1.FuseRigidBodies(rig.Backend, new List<int> { 2, 3 });
+			Assert.Equal("hand", BodyName(3));
+			Assert.Equal(2, *(int*)(Body(3) + 28));
+			int* joint = (int*)Module1.GetJoint(rig.Mif, Joints - 1);
+			Assert.Equal(new[] { 2, 3 }, new[] { joint[0], joint[1] });
+		}
+
+		[Fact]
 		public void EditJointsAndViewRigidBodiesListThem()
 		{
 			rig.Click("menuItemBuildDefaultPhysicsData_Click");
@@ -118,6 +137,29 @@ namespace Tests.Viewer
 			Assert.Equal(5, items.CheckedItems.Count);
 			items.SetItemChecked(0, false);
 			Assert.False(Module1.IsPrimaryMaskBitSet(rig.Backend, 0));
+		}
+
+		[Fact]
+		public void TheJointSelectedInEditJointsIsDrawnInTheHighlightColour()
+		{
+			rig.Click("menuItemBuildDefaultPhysicsData_Click");
+			rig.Click("menuItemViewJoints_Click");
+			rig.Click("menuItemViewConstraints_Click");
+			ViewJointsForm joints = (ViewJointsForm)Array.Find(rig.Form.OwnedForms, f => f is ViewJointsForm);
+			Assert.Equal(0, MagentaPixels());
+			Get<ListBox>(joints, "jointList").SelectedIndex = 1;
+			Assert.True(MagentaPixels() > 0);
+		}
+
+		// Pixels of the frame drawn now that are (antialiased) magenta.
+		int MagentaPixels()
+		{
+			System.Drawing.Bitmap frame = ViewerFrontend.Render((ViewerFrontend*)Pointer(rig.Form, "frontend"), rig.Backend);
+			int count = 0;
+			for (int y = 0; y < frame.Height; y++)
+				for (int x = 0; x < frame.Width; x++)
+					count += frame.GetPixel(x, y).R > 200 && frame.GetPixel(x, y).G < 80 && frame.GetPixel(x, y).B > 200 ? 1 : 0;
+			return count;
 		}
 
 		void Run(float seconds)
@@ -140,6 +182,19 @@ namespace Tests.Viewer
 			Assert.InRange(Math.Sqrt((head.x - spine.x) * (head.x - spine.x) + (head.y - spine.y) * (head.y - spine.y) + (head.z - spine.z) * (head.z - spine.z)), 0.15, 0.25);
 			rig.Click("menuItemRagdoll_Click");
 			Assert.False(Simulation.IsRunning(Entity));
+		}
+
+		[Fact]
+		public void InRagdollModeABoneWithoutABodyFollowsItsNearestAncestorsBody()
+		{
+			LoadArmWithHand();
+			Module1.FuseRigidBodies(rig.Backend, new List<int> { 3, 4 });
+			rig.Click("menuItemRagdoll_Click");
+			Run(3);
+			ViewerBackend.Update(rig.Backend);
+			Vec3 arm = Module1.GetBonePosition(rig.Mif, 3), hand = Module1.GetBonePosition(rig.Mif, 4);
+			Assert.True(hand.y < 1f);
+			Assert.Equal(0.4f, hand.x - arm.x, 4);
 		}
 
 		[Fact]
@@ -191,6 +246,19 @@ namespace Tests.Viewer
 			Assert.Equal(3u, Bodies);
 			File.WriteAllText(b, "body hips -1 0 x 0.1 0.1 1 1 0.5 0.2 0 0 0 1 0\n");
 			Assert.False(Module1.LoadMifFile(rig.Backend, b, false));
+		}
+
+		[Fact]
+		public void ARefusedPhysicsFileLeavesTheDataAsItWas()
+		{
+			rig.Click("menuItemBuildDefaultPhysicsData_Click");
+			string bad = Path.Combine(rig.Dir, "bad.phy");
+			File.WriteAllText(bad, "body hips -1 0 0.1 0.1 0.1 1 1 0.5 0.2 0 0 0 1 0\nbody spine 0 0 x 0.1 0.1 1 1 0.5 0.2 0 0 0 1.5 0\n");
+			Assert.False(Module1.LoadMifFile(rig.Backend, bad, false));
+			Assert.Equal(5u, Bodies);
+			File.WriteAllText(bad, "body hips -1 0 0.1 0.1 0.1 1 1 0.5 0.2 0 0 0 1 0\njoint 0 1 0 1 0 45 30 5\n");
+			Assert.False(Module1.LoadMifFile(rig.Backend, bad, false));
+			Assert.Equal(4u, Joints);
 		}
 	}
 }

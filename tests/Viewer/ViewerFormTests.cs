@@ -19,6 +19,7 @@ namespace Tests.Viewer
 			Directory.CreateDirectory(Path.Combine(dir, "Chars"));
 			File.WriteAllText(Path.Combine(dir, "Chars", "Man.msh"), "bounds -1 0 -1 1 3 1\nbone hips -1 0 1.5 0\nbone head 0 0 2.8 0\nbone hand 0 1 2 0\nhitbox 1 -0.3 -0.3 -0.3 0.3 0.3 0.3\n");
 			File.WriteAllText(Path.Combine(dir, "Chars", "wave.anm"), "fps 10\nframes 20\nkey 0 2 0 0 0\nkey 10 2 0 1 0\nkey 0 0 0 0 0\nkey 10 0 1 0 0\ncallback 5 step\n");
+			File.WriteAllText(Path.Combine(dir, "Chars", "zero.anm"), "fps 0\nframes 4\n");
 			File.WriteAllText(Path.Combine(dir, "notes.txt"), "");
 			form = FormTestHelper.Start<ViewerForm>(dir);
 		}
@@ -103,6 +104,27 @@ namespace Tests.Viewer
 			Assert.Equal(3, Module1.GetMesh(Backend)->GetFile().Bones.Count);
 			Assert.Equal(20, Get<KeyFrameBar>("keyFrameBar").FrameCount);
 			Assert.NotEqual(empty, Frame());
+		}
+
+		[Fact]
+		public void OtherFilesAreNotLoadedAsAnimations()
+		{
+			Open(0);
+			TreeView tree = Get<TreeView>("fileView");
+			tree.SelectedNode = tree.Nodes[1];
+			Call("fileView_DoubleClick", form, EventArgs.Empty);
+			Assert.Equal("Viewer - chars/man.msh", form.Text);
+			Assert.True(Module1.GetAnimation(Backend) == null);
+		}
+
+		[Fact]
+		public void AnAnimationWithFpsZeroIsRefused()
+		{
+			Open(0);
+			Open(2);
+			Button("toolBarButtonNextFrame", false);
+			Assert.Equal("Viewer - chars/man.msh", form.Text);
+			Assert.True(Module1.GetAnimation(Backend) == null);
 		}
 
 		[Fact]

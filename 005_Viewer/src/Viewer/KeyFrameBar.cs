@@ -19,6 +19,7 @@ namespace Viewer
 		{
 			this.Height = 28;
 			this.DoubleBuffered = true;
+			this.ResizeRedraw = true;
 		}
 
 		public int FrameCount

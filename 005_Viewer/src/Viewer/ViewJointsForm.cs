@@ -4,8 +4,8 @@ using System.Windows.Forms;
 
 namespace Viewer
 {
-	// The ragdoll's joints (parent body - child body); the selected one is drawn white (View > Joints) and its
-	// limits and break force can be edited.
+	// The ragdoll's joints (parent body - child body); the selected one is drawn in the highlight colour (View >
+	// Joints) and its limits and break force can be edited.
 	public class ViewJointsForm : Form
 	{
 		private unsafe ViewerBackend* backend;

@@ -27,6 +27,7 @@ namespace Viewer
 			Module1.SetEntity(Module1.GetMifManager(backend), (GAME.Entity*)entity);
 			Module1.ConstructFfdManager((FFDManager*)((byte*)backend + 688));
 			Module1.SetViewMesh(backend, true);
+			Module1.SetSelectedJoint(backend, uint.MaxValue);
 			*((byte*)backend + 1889) = 1;
 			float* clear = (float*)((byte*)backend + 504);
 			clear[0] = 0.3f;
@@ -52,8 +53,8 @@ namespace Viewer
 			GAME.Memory.Delete(backend, (uint)sizeof(ViewerBackend));
 		}
 
-		// Loads the mesh (.msh) or animation (any other name) of that name under the file system onto the entity;
-		// false when it can't be read. A new mesh gets the camera fitted to it and its MIF data read.
+		// Loads the mesh (.msh) or animation (.anm) of that name under the file system onto the entity;
+		// false when it can't be read or is neither. A new mesh gets the camera fitted to it and its MIF data read.
 		internal static bool Load(ViewerBackend* backend, string name)
 		{
 			GAME.ViewerEntity* entity = *(GAME.ViewerEntity**)((byte*)backend + 56);
@@ -72,7 +73,7 @@ namespace Viewer
 			}
 			else
 			{
-				GAME.GraphicsAnim* anim = GAME.GraphicsAnim.Load(resources, name);
+				GAME.GraphicsAnim* anim = name.EndsWith(".anm") ? GAME.GraphicsAnim.Load(resources, name) : null;
 				if (anim == null)
 					return false;
 				GAME.GraphicsAnim.Destroy(entity->anim);
@@ -127,8 +128,8 @@ namespace Viewer
 		}
 
 		// The frame: the clear colour, the entity with the overlays the View menu switches, the rigid bodies (the
-		// highlighted ones brighter) and ragdoll joints with the joints, the attach points (with their attached
-		// entities), the FFD gizmos and the attach point gizmo.
+		// highlighted ones brighter) and ragdoll joints (the selected one in the highlight colour) with the joints, the
+		// attach points (with their attached entities), the FFD gizmos and the attach point gizmo.
 		internal static Bitmap Render(ViewerFrontend* frontend, ViewerBackend* backend)
 		{
 			byte* b = (byte*)backend;
@@ -155,7 +156,7 @@ namespace Viewer
 				{
 					int* joint = (int*)Module1.GetJoint(mif, i);
 					PointF p = GAME.ViewerEngine.Project(camera, viewport, Module1.GetRigidBodyPosition(backend, (uint)joint[1]));
-					g.DrawEllipse(Pens.Orange, p.X - 5, p.Y - 5, 10, 10);
+					g.DrawEllipse(i == *(uint*)(b + 684) ? Pens.Magenta : Pens.Orange, p.X - 5, p.Y - 5, 10, 10);
 				}
 				using (Font font = new Font(FontFamily.GenericSansSerif, 8))
 					for (uint i = 0; i < (uint)Module1.GetAttachPointCount(mif); i++)
