@@ -158,7 +158,10 @@ namespace Tests.Viewer
 			int count = 0;
 			for (int y = 0; y < frame.Height; y++)
 				for (int x = 0; x < frame.Width; x++)
-					count += frame.GetPixel(x, y).R > 200 && frame.GetPixel(x, y).G < 80 && frame.GetPixel(x, y).B > 200 ? 1 : 0;
+				{
+					System.Drawing.Color c = frame.GetPixel(x, y);
+					count += c.R > 200 && c.G < 80 && c.B > 200 ? 1 : 0;
+				}
 			return count;
 		}
 
