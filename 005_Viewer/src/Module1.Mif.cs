@@ -654,7 +654,7 @@ internal partial class Module1
                 }
             }
         }
-        catch (FormatException)
+        catch (Exception e) when (e is FormatException || e is OverflowException)
         {
             return false;
         }

@@ -70,7 +70,7 @@ namespace GAME
 						mesh.HitBoxes.Add(new MeshHitBox { Bone = int.Parse(w[1], CultureInfo.InvariantCulture), Min = ParseVec(w, 2), Max = ParseVec(w, 5) });
 				}
 			}
-			catch (FormatException)
+			catch (Exception e) when (e is FormatException || e is OverflowException)
 			{
 				return null;
 			}
@@ -159,7 +159,7 @@ namespace GAME
 						anim.Callbacks.Add(new AnimCallback { Frame = int.Parse(w[1], CultureInfo.InvariantCulture), Name = w[2] });
 				}
 			}
-			catch (FormatException)
+			catch (Exception e) when (e is FormatException || e is OverflowException)
 			{
 				return null;
 			}

@@ -259,6 +259,9 @@ namespace Tests.Viewer
 			File.WriteAllText(bad, "body hips -1 0 0.1 0.1 0.1 1 1 0.5 0.2 0 0 0 1 0\nbody spine 0 0 x 0.1 0.1 1 1 0.5 0.2 0 0 0 1.5 0\n");
 			Assert.False(Module1.LoadMifFile(rig.Backend, bad, false));
 			Assert.Equal(5u, Bodies);
+			File.WriteAllText(bad, "body hips 99999999999 0 0.1 0.1 0.1 1 1 0.5 0.2 0 0 0 1 0\n");
+			Assert.False(Module1.LoadMifFile(rig.Backend, bad, false));
+			Assert.Equal(5u, Bodies);
 			File.WriteAllText(bad, "body hips -1 0 0.1 0.1 0.1 1 1 0.5 0.2 0 0 0 1 0\njoint 0 1 0 1 0 45 30 5\n");
 			Assert.False(Module1.LoadMifFile(rig.Backend, bad, false));
 			Assert.Equal(4u, Joints);
