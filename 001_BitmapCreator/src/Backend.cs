@@ -416,7 +416,7 @@ namespace BitmapCreator
 					}
 				}
 			}
-			catch (Exception e) when (e is IOException || e is FormatException || e is ArgumentException)
+			catch (Exception e) when (e is IOException || e is FormatException || e is ArgumentException || e is OverflowException)
 			{
 				return false;
 			}

@@ -264,7 +264,7 @@ namespace GAME
 					colors.Add(System.Drawing.Color.FromArgb(int.Parse(w[4], CultureInfo.InvariantCulture), int.Parse(w[5], CultureInfo.InvariantCulture), int.Parse(w[6], CultureInfo.InvariantCulture)));
 				}
 			}
-			catch (Exception ex) when (ex is FormatException || ex is ArgumentException)
+			catch (Exception ex) when (ex is FormatException || ex is ArgumentException || ex is OverflowException)
 			{
 				return false;
 			}

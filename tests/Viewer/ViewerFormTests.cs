@@ -254,6 +254,9 @@ namespace Tests.Viewer
 			int[] before = Frame();
 			Assert.False(LoadLighting(bad));
 			Assert.Equal(before, Frame());
+			File.WriteAllText(bad, "light 1 2 3 99999999999 0 0\n");
+			Assert.False(LoadLighting(bad));
+			Assert.Equal(before, Frame());
 			Assert.True(LoadLighting(good));
 			Assert.NotEqual(before, Frame());
 		}
