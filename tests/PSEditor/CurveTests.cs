@@ -89,6 +89,18 @@ namespace Tests.PSEditor
 			}
 		}
 
+		// The window spans the widest domain and range of its curves, whichever comes last
+		[Fact]
+		public void WindowKeepsTheWidestDomainAndRangeOfItsCurves()
+		{
+			Emitter->colourCurve0->domain = 12;
+			Emitter->colourCurve0->range = 2;
+			CurveDisplay d = Open("particleColorButton_Click");
+			Assert.Equal(12f, Get<float>(d, "domain"));
+			Assert.Equal(2f, Get<float>(d, "range"));
+			Assert.Equal("2", Get<TextBox>(d, "rangeBox").Text);
+		}
+
 		[Fact]
 		public void MouseAddsMovesAndRemovesPointsOfTheSavedCurve()
 		{
@@ -152,6 +164,7 @@ namespace Tests.PSEditor
 			{
 				Call(picker, "colorRangeBox_MouseDown", picker, new MouseEventArgs(MouseButtons.Left, 1, 5, 0, 0));
 				Call(picker, "alphaRangeBox_MouseDown", picker, new MouseEventArgs(MouseButtons.Left, 1, 5, 120, 0));
+				Assert.Equal(new[] { "255", "0", "0" }, new[] { "redLabel", "greenLabel", "blueLabel" }.Select(l => Get<Label>(picker, l).Text).ToArray());
 			}
 			EmitterData* e = Emitter;
 			Assert.Equal(3, e->colourCurve0->count);

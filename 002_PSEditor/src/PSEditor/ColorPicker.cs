@@ -270,8 +270,9 @@ namespace PSEditor
 				newColor = PickColorRange(i, height);
 				Point p1 = new Point(0, (int)i);
 				Point p2 = new Point((int)width, (int)i);
-				e.Graphics.DrawLine(new Pen(new SolidBrush(newColor)),
-					p1, p2);
+				using (Pen pen = new Pen(newColor))
+					e.Graphics.DrawLine(pen,
+						p1, p2);
 			}
 		}
 
@@ -292,14 +293,16 @@ namespace PSEditor
 					if (checker ^ evenPass)
 					{
 						Color newColor = ColorLerp(Color.White, color, newAlpha);
-						e.Graphics.FillRectangle(
-							new SolidBrush(newColor), (int)j, (int)i, 1, 1);
+						using (Brush brush = new SolidBrush(newColor))
+							e.Graphics.FillRectangle(
+								brush, (int)j, (int)i, 1, 1);
 					}
 					else
 					{
 						Color newColor = ColorLerp(Color.Black, color, newAlpha);
-						e.Graphics.FillRectangle(
-							new SolidBrush(newColor), (int)j, (int)i, 1, 1);
+						using (Brush brush = new SolidBrush(newColor))
+							e.Graphics.FillRectangle(
+								brush, (int)j, (int)i, 1, 1);
 					}
 				}
 			}
@@ -329,16 +332,19 @@ namespace PSEditor
 					// Get the color that we want to draw.
 					Color finalColor = GetExactColor(i, j, exactColorBox.Width, exactColorBox.Height);
 					// Draw it as a pixel (this has the appearance of 4 pixels).
-					e.Graphics.FillRectangle(new SolidBrush(finalColor), (int)i, (int)j, 2, 2);
+					using (Brush brush = new SolidBrush(finalColor))
+						e.Graphics.FillRectangle(brush, (int)i, (int)j, 2, 2);
 				}
 				// Draw cross pattern for where the last color was picked.
 				Point left = new Point(this.exactPickPoint.X - 5, this.exactPickPoint.Y);
 				Point right = new Point(this.exactPickPoint.X + 5, this.exactPickPoint.Y);
 				Color color = Color.White;
-				e.Graphics.DrawLine(new Pen(new SolidBrush(color), 1), left, right);
+				using (Pen pen = new Pen(color, 1))
+					e.Graphics.DrawLine(pen, left, right);
 				Point up = new Point(this.exactPickPoint.X, this.exactPickPoint.Y - 5);
 				Point down = new Point(this.exactPickPoint.X, this.exactPickPoint.Y + 5);
-				e.Graphics.DrawLine(new Pen(new SolidBrush(color), 1), up, down);
+				using (Pen pen = new Pen(color, 1))
+					e.Graphics.DrawLine(pen, up, down);
 			}
 		}
 
@@ -383,14 +389,16 @@ namespace PSEditor
 					if (checker ^ evenPass)
 					{
 						Color newColor = ColorLerp(color, Color.Black, this.alpha);
-						e.Graphics.FillRectangle(new SolidBrush(newColor), (int)boxWidth * k, (int)boxWidth * i,
-							boxWidth, boxWidth);
+						using (Brush brush = new SolidBrush(newColor))
+							e.Graphics.FillRectangle(brush, (int)boxWidth * k, (int)boxWidth * i,
+								boxWidth, boxWidth);
 					}
 					else
 					{
 						Color newColor = ColorLerp(color, Color.White, this.alpha);
-						e.Graphics.FillRectangle(new SolidBrush(newColor), (int)boxWidth * k, (int)boxWidth * i,
-							boxWidth, boxWidth);
+						using (Brush brush = new SolidBrush(newColor))
+							e.Graphics.FillRectangle(brush, (int)boxWidth * k, (int)boxWidth * i,
+								boxWidth, boxWidth);
 					}
 				}
 			}
@@ -453,6 +461,9 @@ namespace PSEditor
 				*externalBlue = ((float)color.B / 255);
 			if (externalAlpha != null)
 				*externalAlpha = ((float)alpha);
+			redLabel.Text = color.R.ToString();
+			greenLabel.Text = color.G.ToString();
+			blueLabel.Text = color.B.ToString();
 			if (cDisplay != null)
 				cDisplay.Invalidate();
 		}

@@ -115,7 +115,7 @@ namespace PSEditor
 				domain = (float) PSEditor.Module1.GetCurveTransition(curveData);
 			}
 
-			if(PSEditor.Module1.GetCurveTransition(curveData) < domain)
+			if(PSEditor.Module1.GetCurveCount(curveHolder) == 0 && PSEditor.Module1.GetCurveTransition(curveData) < domain)
 			{
 				domain = (float) PSEditor.Module1.GetCurveTransition(curveData);
 			}
@@ -125,7 +125,7 @@ namespace PSEditor
 				range = (float) PSEditor.Module1.GetCurveValue(curveData);
 			}
 
-			if(PSEditor.Module1.GetCurveValue(curveData) < range)
+			if(PSEditor.Module1.GetCurveCount(curveHolder) == 0 && PSEditor.Module1.GetCurveValue(curveData) < range)
 			{
 				range = (float) PSEditor.Module1.GetCurveValue(curveData);
 			}
@@ -217,12 +217,15 @@ namespace PSEditor
 		// Drawing Functions
 		public void DrawLine(PaintEventArgs e, Point p1, Point p2, GAME.PSColor c, float width)
 		{
-			e.Graphics.DrawLine(new Pen(GetBrush(c), width), p1, p2);
+			using (Brush brush = GetBrush(c))
+			using (Pen pen = new Pen(brush, width))
+				e.Graphics.DrawLine(pen, p1, p2);
 		}
 
 		public void BoxFill(PaintEventArgs e, Point p1, Point p2, GAME.PSColor c)
 		{
-			e.Graphics.FillRectangle(GetBrush(c), p1.X, p1.Y, p2.X, p2.Y);
+			using (Brush brush = GetBrush(c))
+				e.Graphics.FillRectangle(brush, p1.X, p1.Y, p2.X, p2.Y);
 		}
 
 		// Line box with width
@@ -240,7 +243,9 @@ namespace PSEditor
 				p2.Y = -p2.Y;
 			}
 
-			e.Graphics.DrawRectangle(new Pen(GetBrush(c), width), p1.X, p1.Y, p2.X, p2.Y);
+			using (Brush brush = GetBrush(c))
+			using (Pen pen = new Pen(brush, width))
+				e.Graphics.DrawRectangle(pen, p1.X, p1.Y, p2.X, p2.Y);
 		}
 
 		public void DrawTile(PaintEventArgs e, Point p1, GAME.PSColor fillColor)
@@ -412,6 +417,7 @@ namespace PSEditor
 			if(doublePtr != null)
 			{
 				*doublePtr = domain;
+				GAME.Memory.Delete(doublePtr, 8u);
 			}
 		}
 	}

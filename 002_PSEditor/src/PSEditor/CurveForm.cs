@@ -147,6 +147,7 @@ namespace PSEditor
 						tempCurveData->SetCurveData(gen.GetCurve());
 						this.cDisplay.Invalidate();
 					}
+					gen.Dispose();
 				}
 			}
 		}
