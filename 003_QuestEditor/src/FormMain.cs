@@ -286,10 +286,9 @@ namespace QuestEditor
             // poor man's array conversion...
             string loadMod = config.Read("Options", "Mod", "");
             
-            // modName is still empty here, so this first lookup is for the base game. If it
-            // returns nothing while a saved mod is named, the saved mod name is dropped and the
-            // lookup is repeated with an empty name.
-            List<string> list = scriptViewer.GetFunctionNames(modName);
+            // The first lookup is for the saved mod. If it returns nothing while a saved mod is
+            // named, the saved mod name is dropped and the lookup is repeated for the base game.
+            List<string> list = scriptViewer.GetFunctionNames(loadMod);
             if (list.Count == 0 && loadMod != "")
             {
                 loadMod = "";

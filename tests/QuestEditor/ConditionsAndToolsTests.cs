@@ -180,6 +180,12 @@ namespace Tests.QuestEditor
                 Assert.Equal(new[] { "ModOnly" }, functions.Items.Cast<string>());
                 Assert.Equal("", script.Text);
             }
+
+            // the saved mod is chosen again at the next start, also when the base game has no scripts
+            File.Delete(Path.Combine(env.Build, "scripts", "main.lua"));
+            new Utility.IniFile(env.ConfigPath).Write("Options", "Mod", "MyMod");
+            using (FormMain form = env.NewForm())
+                Assert.Equal("MyMod", Get<ToolStripComboBox>(form, "tbMod").SelectedItem);
         }
 
         [Fact]
