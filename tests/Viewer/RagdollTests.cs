@@ -59,8 +59,11 @@ namespace Tests.Viewer
 			RigidBodyExtentsForm form = Get<RigidBodyExtentsForm>(rig.Form, "rigidBodiesExtentsForm");
 			ListBox list = Get<ListBox>(form, "RigidBodyListBox");
 			Assert.Equal("hips", list.Items[0]);
+			*(float*)(Body(2) + 124) = 150; // a mass over the boxes' first limit of 100
+			*(float*)(Body(2) + 136) = -150;
 			list.SelectedIndex = 2;
 			Assert.Equal(1, Body(2)[201]);
+			Assert.Equal(new[] { 150m, -150m }, new[] { Get<NumericUpDown>(form, "MassUpDown").Value, Get<NumericUpDown>(form, "PositionAdjUpDown").Value });
 			Get<NumericUpDown>(form, "MassUpDown").Value = 7.5m;
 			Get<ComboBox>(form, "ShapeCombo").SelectedIndex = 1;
 			Get<CheckBox>(form, "FallSoundCheckBox").Checked = true;

@@ -214,6 +214,7 @@ namespace Viewer
 			ExtentsXUpDown.Enabled = false;
 			decimal increment = new decimal(0.01f);
 			ExtentsXUpDown.Increment = increment;
+			ExtentsXUpDown.Maximum = decimal.MaxValue;
 			System.Drawing.Point location7 = new System.Drawing.Point(289, 80);
 			ExtentsXUpDown.Location = location7;
 			ExtentsXUpDown.Name = "ExtentsXUpDown";
@@ -225,6 +226,7 @@ namespace Viewer
 			ExtentsYUpDown.Enabled = false;
 			decimal increment2 = new decimal(0.01f);
 			ExtentsYUpDown.Increment = increment2;
+			ExtentsYUpDown.Maximum = decimal.MaxValue;
 			System.Drawing.Point location8 = new System.Drawing.Point(289, 106);
 			ExtentsYUpDown.Location = location8;
 			ExtentsYUpDown.Name = "ExtentsYUpDown";
@@ -236,6 +238,7 @@ namespace Viewer
 			ExtentsZUpDown.Enabled = false;
 			decimal increment3 = new decimal(0.01f);
 			ExtentsZUpDown.Increment = increment3;
+			ExtentsZUpDown.Maximum = decimal.MaxValue;
 			System.Drawing.Point location9 = new System.Drawing.Point(289, 132);
 			ExtentsZUpDown.Location = location9;
 			ExtentsZUpDown.Name = "ExtentsZUpDown";
@@ -276,9 +279,10 @@ namespace Viewer
 			PositionAdjUpDown.Enabled = false;
 			decimal increment4 = new decimal(0.01f);
 			PositionAdjUpDown.Increment = increment4;
+			PositionAdjUpDown.Maximum = decimal.MaxValue;
 			System.Drawing.Point location14 = new System.Drawing.Point(289, 179);
 			PositionAdjUpDown.Location = location14;
-			decimal minimum = new decimal(-100f);
+			decimal minimum = decimal.MinValue;
 			PositionAdjUpDown.Minimum = minimum;
 			PositionAdjUpDown.Name = "PositionAdjUpDown";
 			System.Drawing.Size size14 = new System.Drawing.Size(90, 20);
@@ -289,6 +293,7 @@ namespace Viewer
 			RestitutionUpDown.Enabled = false;
 			decimal increment5 = new decimal(0.01f);
 			RestitutionUpDown.Increment = increment5;
+			RestitutionUpDown.Maximum = decimal.MaxValue;
 			System.Drawing.Point location15 = new System.Drawing.Point(289, 310);
 			RestitutionUpDown.Location = location15;
 			RestitutionUpDown.Name = "RestitutionUpDown";
@@ -338,6 +343,7 @@ namespace Viewer
 			FrictionUpDown.Enabled = false;
 			decimal increment6 = new decimal(0.01f);
 			FrictionUpDown.Increment = increment6;
+			FrictionUpDown.Maximum = decimal.MaxValue;
 			System.Drawing.Point location20 = new System.Drawing.Point(289, 268);
 			FrictionUpDown.Location = location20;
 			FrictionUpDown.Name = "FrictionUpDown";
@@ -349,6 +355,7 @@ namespace Viewer
 			MassUpDown.Enabled = false;
 			decimal increment7 = new decimal(0.01f);
 			MassUpDown.Increment = increment7;
+			MassUpDown.Maximum = decimal.MaxValue;
 			System.Drawing.Point location21 = new System.Drawing.Point(289, 227);
 			MassUpDown.Location = location21;
 			MassUpDown.Name = "MassUpDown";
