@@ -97,7 +97,8 @@ namespace TexViewer
       DoClose();
       // Kept in the dialog so Reload and Info also work after a command-line open.
       dialogOpen.FileName = filename;
-      BinaryReader reader = new BinaryReader(new FileStream(filename, FileMode.Open, FileAccess.Read));
+      // Disposed when the method is left, also when a read throws.
+      using BinaryReader reader = new BinaryReader(new FileStream(filename, FileMode.Open, FileAccess.Read));
 
       fileMagic = reader.ReadUInt32();
       // The low 24 bits hold the type tag and the top byte selects the header layout parsed below.
@@ -146,13 +147,13 @@ namespace TexViewer
         {
           uint headerMagic = Utils.PackMagic('D', 'D', 'S');
           uint headerMagicTex = Utils.PackMagic('T', 'E', 'X');
-          // Every block has the same headerSize bytes. Reading stops at the first block whose tag
-          // matches neither packed value.
+          // Every block has the same headerSize bytes. Reading stops at the first block the file
+          // ends within, or whose tag matches neither packed value.
           for (;;) // Load all Textures
           {
             byte[] header = new byte[headerSize];
-            reader.Read(header, 0, headerSize);
-            if (header == null || header.Length != headerSize) break;
+            int read = reader.Read(header, 0, headerSize);
+            if (header == null || read != headerSize) break;
 
             DDSInfo info = new DDSInfo(header);
             bool headerValid = ((info.magic & 0x00FFFFFF) == headerMagic)|| ((info.magic & 0x00FFFFFF) == headerMagicTex);
@@ -589,8 +590,9 @@ namespace TexViewer
         process.Start();
         // Blocks the UI thread until the tool exits.
         process.WaitForExit();
+        bool installed = process.ExitCode == 0;
         process.Close();
-        MessageBox.Show("Shell extension installed!");
+        MessageBox.Show(installed ? "Shell extension installed!" : "Shell extension could not be installed!");
       }
       catch
       {

@@ -87,6 +87,8 @@ namespace Tests.TexViewer
 			foreach (string path in new[] { tiny, Path.Combine(Path.GetTempPath(), "none.tex") })
 				Assert.Equal(new[] { "The selected file is not a valid .TEX file!" }, CloseBoxes(() => form.Open(path)));
 			Assert.Empty(Get<List<Frame>>(form, "frames"));
+			Assert.Throws<EndOfStreamException>(() => Call(form, "OpenFile", tiny));
+			using (new FileStream(tiny, FileMode.Open, FileAccess.ReadWrite, FileShare.None)) { } // closed also when a read throws
 		}
 
 		// Job 2: frame, face and mip combos change the picture, which stays centred
