@@ -135,8 +135,6 @@ namespace BitmapCreator
         {
             previewDisplay.Width = backend->GetIconWidth() + 2;
             previewDisplay.Height = backend->GetIconHeight() + 2;
-            int width = previewDisplay.ClientRectangle.Width;
-            int height = previewDisplay.ClientRectangle.Height;
             previewDisplay.Left = 128 - previewDisplay.Width / 2;
             previewDisplay.Top = 128 - previewDisplay.Height / 2;
         }
@@ -729,9 +727,7 @@ namespace BitmapCreator
         {
             if (((e.Button & System.Windows.Forms.MouseButtons.Left) != 0) && ((e.Button & System.Windows.Forms.MouseButtons.Right) != 0))
             {
-                float Current = backend->GetZoom();
-                Current = Current - (e.Y - (float)lastMouseY) / 100;
-                backend->SetZoom(Current);
+                backend->SetZoom(backend->GetZoom() - (e.Y - (float)lastMouseY) / 100);
                 lastMouseX = e.X;
                 lastMouseY = e.Y;
             }
@@ -739,23 +735,19 @@ namespace BitmapCreator
             {
                 if ((e.Button & System.Windows.Forms.MouseButtons.Left) != 0)
                 {
-                    float X = (e.X / (float)setupDisplay.Width);
-                    float Y = (e.Y / (float)setupDisplay.Height);
-                    backend->SelectPixel(X, Y);
+                    backend->SelectPixel(e.X / (float)setupDisplay.Width, e.Y / (float)setupDisplay.Height);
                 }
                 if (panningCamera)
                 {
-                    backend->PanCameraX(e.X - (float)lastMouseX);
-                    backend->PanCameraY(e.Y - (float)lastMouseY);
+                    backend->PanCameraX(e.X - lastMouseX);
+                    backend->PanCameraY(e.Y - lastMouseY);
                     lastMouseX = e.X;
                     lastMouseY = e.Y;
                 }
                 else if (movingCamera)
                 {
-                    float XRot = backend->GetCameraXrot();
-                    backend->SetCameraXrot((float)(XRot - ((e.X - lastMouseX) / 100f)));
-                    float YRot = backend->GetCameraYrot();
-                    backend->SetCameraYrot((float)((e.Y - lastMouseY) / 100f + YRot));
+                    backend->SetCameraXrot(backend->GetCameraXrot() - (e.X - lastMouseX) / 100f);
+                    backend->SetCameraYrot((e.Y - lastMouseY) / 100f + backend->GetCameraYrot());
                     lastMouseX = e.X;
                     lastMouseY = e.Y;
                 }
@@ -766,8 +758,7 @@ namespace BitmapCreator
         {
             if (e.Delta != 0)
             {
-                float Current = backend->GetZoom();
-                backend->SetZoom((float)(Current - e.Delta / 500f));
+                backend->SetZoom(backend->GetZoom() - e.Delta / 500f);
             }
         }
 
@@ -815,14 +806,12 @@ namespace BitmapCreator
 
         private unsafe void borderWidthUpDown_ValueChanged(object sender, EventArgs e)
         {
-            decimal value = borderWidthUpDown.Value;
-            backend->SetBorderWidth(decimal.ToInt32(value));
+            backend->SetBorderWidth(decimal.ToInt32(borderWidthUpDown.Value));
         }
 
         private unsafe void backAlphaUpDown_ValueChanged(object sender, EventArgs e)
         {
-            decimal value = backAlphaUpDown.Value;
-            backend->SetBackAlpha(decimal.ToInt32(value));
+            backend->SetBackAlpha(decimal.ToInt32(backAlphaUpDown.Value));
         }
 
         private void saveLargeImageBox_CheckedChanged(object sender, EventArgs e)
