@@ -104,13 +104,13 @@ namespace BitmapCreator
                 while (index != -1);
             }
 
-            string endString = fileName.ToLower();
+            string lowerFileName = fileName.ToLower();
             int imageIndex;
-            if (endString.EndsWith(".msh"))
+            if (lowerFileName.EndsWith(".msh"))
             {
                 imageIndex = 2;
             }
-            else if (endString.EndsWith(".anm"))
+            else if (lowerFileName.EndsWith(".anm"))
             {
                 imageIndex = 3;
             }
@@ -128,7 +128,7 @@ namespace BitmapCreator
             }
             nodeCollection.Add(node);
 
-            node.Tag = endString;
+            node.Tag = lowerFileName;
         }
 
         private unsafe void UpdatePreviewSize()
