@@ -1,8 +1,6 @@
 using System;
 using System.Windows.Forms;
 
-using Point = System.Drawing.Point;
-
 namespace BitmapCreator
 {
     static class Program
