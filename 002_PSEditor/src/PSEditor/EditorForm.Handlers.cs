@@ -25,7 +25,7 @@ namespace PSEditor
 			effectData = EffectData.Create();
 			backend = PSBackend.Create(effect, RSDK.GetResourceManager(*RSDK.gameInstance));
 			Module1.ResetCamera(backend);
-			currentFile = (std.av*)Memory.New(24);
+			currentFile = (std.String*)Memory.New(24);
 			saveEffectDialog = new SaveFileDialog();
 			saveEffectDialog.Filter = "Effect files (*.eff)|*.eff|All files (*.*)|*.*";
 			saveEffectDialog.InitialDirectory = sourceDirectory;

@@ -58,7 +58,7 @@ namespace PSEditor
 		private System.Windows.Forms.Label label5;
 		private System.Windows.Forms.CheckBox loopingBox;
 
-        unsafe std.av* currentFile = null;
+        unsafe std.String* currentFile = null;
 
 		CurveForm cFormList = null;
 

@@ -68,7 +68,7 @@ namespace PSEditor
 			return e;
 		}
 
-		internal static unsafe void ResizePointList(std.ct* a, int count)
+		internal static unsafe void ResizePointList(std.PointList* a, int count)
 		{
 			int capacity = (int) (a->capacityEnd - a->begin);
 			if (count > capacity)
@@ -86,9 +86,9 @@ namespace PSEditor
 			a->end = a->begin + count;
 		}
 
-		internal static unsafe void PushPointList(std.cs* a, std.ct* list)
+		internal static unsafe void PushPointList(std.PointListVector* a, std.PointList* list)
 		{
-			std.ct* copy = (std.ct*) VectorPush((byte**) a, sizeof(std.ct));
+			std.PointList* copy = (std.PointList*) VectorPush((byte**) a, sizeof(std.PointList));
 			int count = (int) (list->end - list->begin);
 			ResizePointList(copy, count);
 			for (int i = 0; i < count; i++)
@@ -119,9 +119,9 @@ namespace PSEditor
 		}
 
 		// Point lists of the point manager: the curve's points (x a fraction of the domain).
-		static unsafe std.ct* PointList(PointManager* a)
+		static unsafe std.PointList* PointList(PointManager* a)
 		{
-			return (std.ct*) ((byte*) a + PointListOffset);
+			return (std.PointList*) ((byte*) a + PointListOffset);
 		}
 
 		internal static unsafe void LoadPointList(PointManager* a)
@@ -165,13 +165,13 @@ namespace PSEditor
 			for (uint i = 0; i < GetCurveCount(a); i++)
 			{
 				PointManager* manager = CurveHolderGetCurveData(a, i);
-				std.cs* history = (std.cs*) ((byte*) manager + PointHistoryOffset);
+				std.PointListVector* history = (std.PointListVector*) ((byte*) manager + PointHistoryOffset);
 				if (history->end == history->begin)
 				{
 					continue;
 				}
 				history->end--;
-				std.ct* last = history->end;
+				std.PointList* last = history->end;
 				int count = (int) (last->end - last->begin);
 				ResizePointList(PointList(manager), count);
 				for (int j = 0; j < count; j++)
@@ -230,7 +230,7 @@ namespace PSEditor
 		// Insert a point at u (fraction of the domain) into the point list and the curve; returns its index.
 		internal static unsafe int AddCurvePoint(PointManager* a, float u, float y)
 		{
-			std.ct* list = PointList(a);
+			std.PointList* list = PointList(a);
 			int count = (int) (list->end - list->begin);
 			int index = 0;
 			while (index < count && list->begin[index].x <= u)
@@ -251,7 +251,7 @@ namespace PSEditor
 		// Move point i, keeping it between its neighbours.
 		internal static unsafe void MoveCurvePoint(PointManager* a, int i, float u, float y)
 		{
-			std.ct* list = PointList(a);
+			std.PointList* list = PointList(a);
 			int count = (int) (list->end - list->begin);
 			if (i > 0 && u < list->begin[i - 1].x)
 			{
@@ -268,7 +268,7 @@ namespace PSEditor
 
 		internal static unsafe void RemoveCurvePoint(PointManager* a, int i)
 		{
-			std.ct* list = PointList(a);
+			std.PointList* list = PointList(a);
 			int count = (int) (list->end - list->begin);
 			for (int j = i; j < count - 1; j++)
 			{

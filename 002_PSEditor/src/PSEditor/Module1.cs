@@ -215,9 +215,9 @@ namespace PSEditor
 
 		internal static unsafe void SaveHistory(PSEditor.PointManager* a)
 		{
-			std.ct* v;
-			v = (std.ct*) ((byte*) a + PointListOffset);
-			PushPointList((std.cs*) ((byte*) a + PointHistoryOffset), v);
+			std.PointList* v;
+			v = (std.PointList*) ((byte*) a + PointListOffset);
+			PushPointList((std.PointListVector*) ((byte*) a + PointHistoryOffset), v);
 			ResizePointList(v, *(int*) ((byte*) a + PointCountOffset));
 		}
 

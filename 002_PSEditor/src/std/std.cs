@@ -5,25 +5,25 @@ namespace std
 {
 	// vector<GAME.Vec2>: a curve's point list.
 	[StructLayout(LayoutKind.Sequential, Size = 12)]
-	internal unsafe struct ct
+	internal unsafe struct PointList
 	{
 		public GAME.Vec2* begin;
 		public GAME.Vec2* end;
 		public GAME.Vec2* capacityEnd;
 	}
 
-	// vector<ct>: a curve's history of point lists.
+	// vector<PointList>: a curve's history of point lists.
 	[StructLayout(LayoutKind.Sequential, Size = 12)]
-	internal unsafe struct cs
+	internal unsafe struct PointListVector
 	{
-		public ct* begin;
-		public ct* end;
-		public ct* capacityEnd;
+		public PointList* begin;
+		public PointList* end;
+		public PointList* capacityEnd;
 	}
 
 	// string: the text sits in buf while capacity < 16, else at strptr.
 	[StructLayout(LayoutKind.Explicit, Size = 24)]
-	internal unsafe struct av
+	internal unsafe struct String
 	{
 		[FieldOffset(0)] public sbyte buf;
 		[FieldOffset(0)] public sbyte* strptr;
