@@ -110,24 +110,24 @@ namespace PSEditor
 
 		unsafe public void AddCurveData(GAME.CurveData* curveData)
 		{
-			if(PSEditor.Module1.GetCurveTransition(curveData) > domain)
+			if(PSEditor.Module1.GetCurveDomain(curveData) > domain)
 			{
-				domain = (float) PSEditor.Module1.GetCurveTransition(curveData);
+				domain = (float) PSEditor.Module1.GetCurveDomain(curveData);
 			}
 
-			if(PSEditor.Module1.GetCurveCount(curveHolder) == 0 && PSEditor.Module1.GetCurveTransition(curveData) < domain)
+			if(PSEditor.Module1.GetCurveCount(curveHolder) == 0 && PSEditor.Module1.GetCurveDomain(curveData) < domain)
 			{
-				domain = (float) PSEditor.Module1.GetCurveTransition(curveData);
+				domain = (float) PSEditor.Module1.GetCurveDomain(curveData);
 			}
 
-			if(PSEditor.Module1.GetCurveValue(curveData) > range)
+			if(PSEditor.Module1.GetCurveRange(curveData) > range)
 			{
-				range = (float) PSEditor.Module1.GetCurveValue(curveData);
+				range = (float) PSEditor.Module1.GetCurveRange(curveData);
 			}
 
-			if(PSEditor.Module1.GetCurveCount(curveHolder) == 0 && PSEditor.Module1.GetCurveValue(curveData) < range)
+			if(PSEditor.Module1.GetCurveCount(curveHolder) == 0 && PSEditor.Module1.GetCurveRange(curveData) < range)
 			{
-				range = (float) PSEditor.Module1.GetCurveValue(curveData);
+				range = (float) PSEditor.Module1.GetCurveRange(curveData);
 			}
 
 			PSEditor.Module1.CurveHolderAddCurveData(curveHolder, curveData);

@@ -1652,7 +1652,7 @@ namespace PSEditor
 
         private unsafe void simFlightBox_CheckedChanged(object sender, System.EventArgs e)
         {
-            Module1.SetFlag(backend, simFlightBox.Checked);
+            Module1.SetSimulateFlight(backend, simFlightBox.Checked);
         }
 
         private unsafe void menuItem4_Click(object sender, System.EventArgs e)
@@ -1662,7 +1662,7 @@ namespace PSEditor
 
         private unsafe void pauseCheckBox_CheckedChanged(object sender, System.EventArgs e)
         {
-            Module1.SetEffectFlag(backend, pauseCheckBox.Checked);
+            Module1.SetPaused(backend, pauseCheckBox.Checked);
         }
 
         private unsafe void randomOrientationBox_CheckedChanged(object sender, System.EventArgs e)

@@ -22,7 +22,7 @@ namespace PSEditor
 			return GAME.Effect.GetParticleCount(effect);
 		}
 
-		internal static unsafe void SetEffectOption(GAME.Effect* effect, bool paused)
+		internal static unsafe void SetEffectPaused(GAME.Effect* effect, bool paused)
 		{
 			GAME.Effect.SetPaused(effect, paused);
 		}

@@ -22,12 +22,12 @@ namespace PSEditor
 			return a->range;
 		}
 
-		internal static unsafe float GetCurveTransition(GAME.CurveData* a)
+		internal static unsafe float GetCurveDomain(GAME.CurveData* a)
 		{
 			return GetCurveWidth(a);
 		}
 
-		internal static unsafe float GetCurveValue(GAME.CurveData* a)
+		internal static unsafe float GetCurveRange(GAME.CurveData* a)
 		{
 			return GetCurveHeight(a);
 		}

@@ -18,8 +18,8 @@ namespace PSEditor
 	{
 		const int BackendRegionOffset = 8;
 		const int BackendLevelOffset = 12;
-		const int BackendFlagOffset = 16;
-		const int BackendEffectFlagOffset = 17;
+		const int BackendSimulateFlightOffset = 16;
+		const int BackendPausedOffset = 17;
 		const int BackendEntityOffset = 96;
 		const int BackendYawOffset = 104;
 		const int BackendPitchOffset = 108;
@@ -69,15 +69,15 @@ namespace PSEditor
 			return *(int*) ((byte*) a + BackendPeakParticleCountOffset);
 		}
 
-		internal static unsafe void SetEffectFlag(PSEditor.PSBackend* a, [MarshalAs(UnmanagedType.U1)] bool val)
+		internal static unsafe void SetPaused(PSEditor.PSBackend* a, [MarshalAs(UnmanagedType.U1)] bool val)
 		{
-			*(bool*) ((byte*) a + BackendEffectFlagOffset) = val;
-			SetEffectOption(*(GAME.Effect**) ((byte*) a + BackendEffectOffset), val);
+			*(bool*) ((byte*) a + BackendPausedOffset) = val;
+			SetEffectPaused(*(GAME.Effect**) ((byte*) a + BackendEffectOffset), val);
 		}
 
-		internal static unsafe void SetFlag(PSEditor.PSBackend* a, [MarshalAs(UnmanagedType.U1)] bool val)
+		internal static unsafe void SetSimulateFlight(PSEditor.PSBackend* a, [MarshalAs(UnmanagedType.U1)] bool val)
 		{
-			*(bool*) ((byte*) a + BackendFlagOffset) = val;
+			*(bool*) ((byte*) a + BackendSimulateFlightOffset) = val;
 		}
 
 		internal static unsafe void PanHorizontal(PSEditor.PSBackend* a, float u)
