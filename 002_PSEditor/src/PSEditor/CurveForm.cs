@@ -36,9 +36,8 @@ namespace PSEditor
 		private void InitializeComponent()
 		{
 			this.mainMenu = new System.Windows.Forms.MainMenu();
-			MenuItem item0 = new MenuItem();
-			this.menuItemCurve = item0;
-			this.mainMenu.MenuItems.Add(item0);
+			this.menuItemCurve = new MenuItem();
+			this.mainMenu.MenuItems.Add(this.menuItemCurve);
 			// 
 			// menuItemCurve
 			// 

@@ -1521,31 +1521,18 @@ namespace PSEditor
             EmitterData* data = RSDK.GetEmitterPointer(effectData, this.selectedEmitterItem.Index);
             decimal dvalue = emitterLifeSpanUpDown.Value;
             RSDK.UpdateCurveInt(data->emitScaleCurve, (float)dvalue);
-            dvalue = emitterLifeSpanUpDown.Value;
             RSDK.UpdateCurveInt(data->velCurve, (float)dvalue);
-            dvalue = emitterLifeSpanUpDown.Value;
             RSDK.UpdateCurveInt(data->rateCurve, (float)dvalue);
-            dvalue = emitterLifeSpanUpDown.Value;
             RSDK.UpdateCurveInt(data->xOffsetCurve, (float)dvalue);
-            dvalue = emitterLifeSpanUpDown.Value;
             RSDK.UpdateCurveInt(data->yOffsetCurve, (float)dvalue);
-            dvalue = emitterLifeSpanUpDown.Value;
             RSDK.UpdateCurveInt(data->zOffsetCurve, (float)dvalue);
-            dvalue = emitterLifeSpanUpDown.Value;
             RSDK.UpdateCurveInt(data->emitAngle, (float)dvalue);
-            dvalue = emitterLifeSpanUpDown.Value;
             RSDK.UpdateCurveInt(data->lightRadiusCurve, (float)dvalue);
-            dvalue = emitterLifeSpanUpDown.Value;
             RSDK.UpdateCurveInt(data->lightColorCurveR, (float)dvalue);
-            dvalue = emitterLifeSpanUpDown.Value;
             RSDK.UpdateCurveInt(data->lightColorCurveG, (float)dvalue);
-            dvalue = emitterLifeSpanUpDown.Value;
             RSDK.UpdateCurveInt(data->lightColorCurveB, (float)dvalue);
-            dvalue = emitterLifeSpanUpDown.Value;
             RSDK.UpdateCurveInt(data->xRotCurve, (float)dvalue);
-            dvalue = emitterLifeSpanUpDown.Value;
             RSDK.UpdateCurveInt(data->yRotCurve, (float)dvalue);
-            dvalue = emitterLifeSpanUpDown.Value;
             RSDK.UpdateCurveInt(data->zRotCurve, (float)dvalue);
             CurveForm f = this.cFormList;
             while (f != null)
@@ -1566,22 +1553,14 @@ namespace PSEditor
             EmitterData* data = RSDK.GetEmitterPointer(effectData, this.selectedEmitterItem.Index);
             decimal dvalue = particleLifeSpanUpDown.Value;
             RSDK.UpdateCurveInt(data->sizeCurve0, (float)dvalue);
-            dvalue = particleLifeSpanUpDown.Value;
             RSDK.UpdateCurveInt(data->rotationCurve0, (float)dvalue);
-            dvalue = particleLifeSpanUpDown.Value;
             RSDK.UpdateCurveInt(data->twirlCurve0, (float)dvalue);
-            dvalue = particleLifeSpanUpDown.Value;
             RSDK.UpdateCurveInt(data->stretchCurve, (float)dvalue);
             RSDK.UpdateCurveInt(data->frictionCurve, (float)dvalue);
-            dvalue = particleLifeSpanUpDown.Value;
             RSDK.UpdateCurveInt(data->gravityCurve, (float)dvalue);
-            dvalue = particleLifeSpanUpDown.Value;
             RSDK.UpdateCurveInt(data->colourCurve0, (float)dvalue);
-            dvalue = particleLifeSpanUpDown.Value;
             RSDK.UpdateCurveInt(data->colourCurve1, (float)dvalue);
-            dvalue = particleLifeSpanUpDown.Value;
             RSDK.UpdateCurveInt(data->colourCurve2, (float)dvalue);
-            dvalue = particleLifeSpanUpDown.Value;
             RSDK.UpdateCurveInt(data->alphaCurve, (float)dvalue);
             CurveForm f = this.cFormList;
             while (f != null)
@@ -1589,8 +1568,7 @@ namespace PSEditor
                 f.Refresh();
                 f = f.next;
             }
-            decimal decimalvalue = particleLifeSpanUpDown.Value;
-            RSDK.SetParticleValue(effectData, this.selectedEmitterItem.Index, 0, (float)decimal.ToDouble(decimalvalue));
+            RSDK.SetParticleValue(effectData, this.selectedEmitterItem.Index, 0, (float)decimal.ToDouble(dvalue));
         }
 
         private unsafe void debugLinesBox_CheckedChanged(object sender, System.EventArgs e)

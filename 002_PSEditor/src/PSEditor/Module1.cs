@@ -54,9 +54,8 @@ namespace PSEditor
 
 		internal static unsafe int UpdateParticleCount(PSEditor.PSBackend* a)
 		{
-			int num;
 			int* peak = (int*) ((byte*) a + BackendPeakParticleCountOffset);
-			num = GetEffectParticleCount(*(GAME.Effect**) ((byte*) a + BackendEffectOffset));
+			int num = GetEffectParticleCount(*(GAME.Effect**) ((byte*) a + BackendEffectOffset));
 			if (num > *peak)
 			{
 				*peak = num;
@@ -112,9 +111,8 @@ namespace PSEditor
 
 		internal static unsafe void Zoom(PSEditor.PSBackend* a, float z)
 		{
-			float num;
 			float* distance = (float*) ((byte*) a + BackendDistanceOffset);
-			num = (float) (*distance - z / 100d);
+			float num = (float) (*distance - z / 100d);
 			*distance = num;
 			if (num < 1)
 			{
@@ -144,12 +142,10 @@ namespace PSEditor
 
 		internal static unsafe void Update(PSEditor.PSBackend* a, int dt)
 		{
-			GAME.Timer* v;
-			GAME.Entity* entity;
-			v = (GAME.Timer*) ((byte*) a + BackendTimerOffset);
+			GAME.Timer* v = (GAME.Timer*) ((byte*) a + BackendTimerOffset);
 			UpdateTimer(v, false);
 			UpdateCamera(a);
-			entity = *(GAME.Entity**) ((byte*) a + BackendEntityOffset);
+			GAME.Entity* entity = *(GAME.Entity**) ((byte*) a + BackendEntityOffset);
 			if (entity != null)
 			{
 				UpdateEntity(entity, GetTimerTicks(v));
@@ -158,8 +154,7 @@ namespace PSEditor
 
 		internal static unsafe void ClearDecals(PSEditor.PSBackend* a)
 		{
-			GAME.DecalSet* v;
-			v = GetLevelDecalSet(*(GAME.Level**) ((byte*) a + BackendLevelOffset));
+			GAME.DecalSet* v = GetLevelDecalSet(*(GAME.Level**) ((byte*) a + BackendLevelOffset));
 			if (v != null)
 			{
 				ClearDecalSet(v);
@@ -168,12 +163,9 @@ namespace PSEditor
 
 		internal static unsafe float VectorLength(GAME.Vec2* a)
 		{
-			float v;
-			double X;
-			double Y;
-			Y = ((float*) a)[1];
-			X = ((float*) a)[0];
-			v = (float) ((X * X) + (Y * Y));
+			double Y = ((float*) a)[1];
+			double X = ((float*) a)[0];
+			float v = (float) ((X * X) + (Y * Y));
 			return SquareRoot(v);
 		}
 
@@ -202,10 +194,8 @@ namespace PSEditor
 		[return: MarshalAs(UnmanagedType.U1)]
 		internal static unsafe bool IsNearCurve(PSEditor.PointManager* a, float X, float Y)
 		{
-			float v;
-			float v0;
-			v0 = EvaluateCurve(*(GAME.CurveData**) ((byte*) a + PointCurveOffset), X);
-			v = (float) Math.Abs((double) (float) ((double) v0 - Y));
+			float v0 = EvaluateCurve(*(GAME.CurveData**) ((byte*) a + PointCurveOffset), X);
+			float v = Math.Abs((float) ((double) v0 - Y));
 			if (v < *(float*) ((byte*) a + PointHandleHeightOffset) * 0.5)
 			{
 				return true;
@@ -215,8 +205,7 @@ namespace PSEditor
 
 		internal static unsafe void SaveHistory(PSEditor.PointManager* a)
 		{
-			std.PointList* v;
-			v = (std.PointList*) ((byte*) a + PointListOffset);
+			std.PointList* v = (std.PointList*) ((byte*) a + PointListOffset);
 			PushPointList((std.PointListVector*) ((byte*) a + PointHistoryOffset), v);
 			ResizePointList(v, *(int*) ((byte*) a + PointCountOffset));
 		}
