@@ -390,14 +390,14 @@ namespace PSEditor
 					{
 						Color newColor = ColorLerp(color, Color.Black, this.alpha);
 						using (Brush brush = new SolidBrush(newColor))
-							e.Graphics.FillRectangle(brush, (int)boxWidth * k, (int)boxWidth * i,
+							e.Graphics.FillRectangle(brush, boxWidth * k, boxWidth * i,
 								boxWidth, boxWidth);
 					}
 					else
 					{
 						Color newColor = ColorLerp(color, Color.White, this.alpha);
 						using (Brush brush = new SolidBrush(newColor))
-							e.Graphics.FillRectangle(brush, (int)boxWidth * k, (int)boxWidth * i,
+							e.Graphics.FillRectangle(brush, boxWidth * k, boxWidth * i,
 								boxWidth, boxWidth);
 					}
 				}
@@ -460,7 +460,7 @@ namespace PSEditor
 			if (externalBlue != null)
 				*externalBlue = ((float)color.B / 255);
 			if (externalAlpha != null)
-				*externalAlpha = ((float)alpha);
+				*externalAlpha = alpha;
 			redLabel.Text = color.R.ToString();
 			greenLabel.Text = color.G.ToString();
 			blueLabel.Text = color.B.ToString();

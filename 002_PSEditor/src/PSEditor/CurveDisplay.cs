@@ -112,22 +112,22 @@ namespace PSEditor
 		{
 			if(PSEditor.Module1.GetCurveDomain(curveData) > domain)
 			{
-				domain = (float) PSEditor.Module1.GetCurveDomain(curveData);
+				domain = PSEditor.Module1.GetCurveDomain(curveData);
 			}
 
 			if(PSEditor.Module1.GetCurveCount(curveHolder) == 0 && PSEditor.Module1.GetCurveDomain(curveData) < domain)
 			{
-				domain = (float) PSEditor.Module1.GetCurveDomain(curveData);
+				domain = PSEditor.Module1.GetCurveDomain(curveData);
 			}
 
 			if(PSEditor.Module1.GetCurveRange(curveData) > range)
 			{
-				range = (float) PSEditor.Module1.GetCurveRange(curveData);
+				range = PSEditor.Module1.GetCurveRange(curveData);
 			}
 
 			if(PSEditor.Module1.GetCurveCount(curveHolder) == 0 && PSEditor.Module1.GetCurveRange(curveData) < range)
 			{
-				range = (float) PSEditor.Module1.GetCurveRange(curveData);
+				range = PSEditor.Module1.GetCurveRange(curveData);
 			}
 
 			PSEditor.Module1.CurveHolderAddCurveData(curveHolder, curveData);
@@ -326,7 +326,7 @@ namespace PSEditor
 			BoxFill(e, bgPoint0, bgPoint1, GAME.PSColor.ELEMENT_WHITE);
 
 			// Draw 11 evenly spaced tick lines across the horizon
-			float curve_xAxis_nPoint = ((float)(Size.Width - (float)(20.0))) / (float) 10.0f;
+			float curve_xAxis_nPoint = ((float)(Size.Width - (float)(20.0))) / 10.0f;
 
 			int index = 0;
 			for(float i = (float)10.0; i <= Size.Width - (float)(10.0); i += curve_xAxis_nPoint)
@@ -359,7 +359,7 @@ namespace PSEditor
 
 			// top and left border lines
 			Point upper = new Point((int)(Size.Width - (float)(10.0)), 22);
-			Point upper_l = new Point((int) (10), 22);
+			Point upper_l = new Point(10, 22);
 			DrawLine(e, upper_l, upper, GAME.PSColor.ELEMENT_BLACK, 2.0f);
 
 			Point lower = new Point(10, (int)(Size.Height - (float)(22.0)));
@@ -371,7 +371,7 @@ namespace PSEditor
 			Point f_up = new Point((int) (Size.Width - (float)(10.0)), 22);
 			DrawLine(e, f_up, front, GAME.PSColor.ELEMENT_BLACK, 2.0f);
 
-			Point back = new Point((int) (10), (int) (Size.Height - (float)(22.0)));
+			Point back = new Point(10, (int) (Size.Height - (float)(22.0)));
 			DrawLine(e, back, front, GAME.PSColor.ELEMENT_BLACK, 2.0f);
 
 			// Draw the line that indicates where the actual value is
@@ -412,7 +412,7 @@ namespace PSEditor
 
 		unsafe private void UpdateDomain()
 		{
-			this.domain = (float) PSEditor.Module1.CurveHolderGetDomain(curveHolder);
+			this.domain = PSEditor.Module1.CurveHolderGetDomain(curveHolder);
 			double* doublePtr = (double*) PSEditor.Module1.@new(8u);
 			if(doublePtr != null)
 			{

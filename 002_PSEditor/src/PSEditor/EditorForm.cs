@@ -128,7 +128,7 @@ namespace PSEditor
             if (currentFile->length < 1)
                 SaveAs();
             else
-                RSDK.CreateRSDKFile(effectData, (sbyte*)(currentFile->capacity >= 16 ? currentFile->strptr : &currentFile->buf), sourceFileSystem);
+                RSDK.CreateRSDKFile(effectData, currentFile->capacity >= 16 ? currentFile->strptr : &currentFile->buf, sourceFileSystem);
         }
 		private void InitializeComponent()
 		{

@@ -37,7 +37,7 @@ namespace PSEditor
 			curveDisplay = new CurveDisplay(false);
 			curveDisplay.Dock = DockStyle.Fill;
 			curvePanel.Controls.Add(curveDisplay);
-			CurveData * temp = (CurveData *)(CurveData *)Memory.New(56);
+			CurveData * temp = (CurveData *)Memory.New(56);
 			bool constructed = false;
 			try
 			{
@@ -50,7 +50,7 @@ namespace PSEditor
 			finally
 			{
 				if (!constructed)
-					Memory.Delete((void *)temp, 56);
+					Memory.Delete(temp, 56);
 			}
 		}
 
