@@ -9,7 +9,7 @@ using Xunit;
 
 namespace Tests.PSEditor
 {
-	// PSEditor's jobs through EditorForm and Module1, started in a folder with a texture, a shader and meshes.
+	// PSEditor's emitter, scene and file handling through EditorForm and Module1, started in a folder with a texture, a shader and meshes.
 	public unsafe class EditorTests : IDisposable
 	{
 		readonly string dir = Path.Combine(Path.GetTempPath(), "ps" + Guid.NewGuid().ToString("N"));
