@@ -103,10 +103,10 @@ namespace QuestEditor
         if ( tasks[i].GetUid() == 0 )
           tasks[i].SetUid( random.UInt() );
 
-        List<QuestNode> noddes = tasks[i].GetObjectives().GetNodes();
-        for ( int j=0; j<noddes.Count; ++j )
+        List<QuestNode> nodes = tasks[i].GetObjectives().GetNodes();
+        for ( int j=0; j<nodes.Count; ++j )
         {
-          QuestNode_Objective objective = noddes[j] as QuestNode_Objective;
+          QuestNode_Objective objective = nodes[j] as QuestNode_Objective;
           if ((objective != null) && (objective.GetUid() == 0 ))
             objective.SetUid( random.UInt() );
         }

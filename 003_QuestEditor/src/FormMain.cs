@@ -730,26 +730,26 @@ namespace QuestEditor
                 return;
 
             Common.QuestNode node = treeQuest.SelectedObject as Common.QuestNode;
-            Common.QuestNode_Text commonNode = null;
-            Common.QuestNodeContainer_Text commonContainer = null;
+            Common.QuestNode_Text textNode = null;
+            Common.QuestNodeContainer_Text textContainer = null;
 
             // select either option
             if (node != null)
             {
                 if (node is Common.QuestNode_Text)
-                    commonNode = (node as Common.QuestNode_Text);
+                    textNode = (node as Common.QuestNode_Text);
                 else if (node is Common.QuestNodeContainer_Text)
-                    commonContainer = (node as Common.QuestNodeContainer_Text);
+                    textContainer = (node as Common.QuestNodeContainer_Text);
             }
 
-            if (commonNode != null)
+            if (textNode != null)
             {
-                boxText.Text = commonNode.GetText(App.GetLanguage());
+                boxText.Text = textNode.GetText(App.GetLanguage());
                 boxText.Enabled = true;
             }
-            else if (commonContainer != null)
+            else if (textContainer != null)
             {
-                boxText.Text = commonContainer.GetText(App.GetLanguage());
+                boxText.Text = textContainer.GetText(App.GetLanguage());
                 boxText.Enabled = true;
             }
             else
