@@ -621,7 +621,7 @@ namespace QuestEditor
 			this.miOptionsCheckSpelling.Name = "miOptionsCheckSpelling";
 			this.miOptionsCheckSpelling.Size = new System.Drawing.Size(152, 22);
 			this.miOptionsCheckSpelling.Text = "Check Spelling";
-			this.miOptionsCheckSpelling.CheckedChanged += new System.EventHandler(this.boxCheckSpelling_CheckedChanged);
+			this.miOptionsCheckSpelling.CheckedChanged += new System.EventHandler(this.miOptionsCheckSpelling_CheckedChanged);
 			// 
 			// miTools
 			// 

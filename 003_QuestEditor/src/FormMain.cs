@@ -1550,7 +1550,7 @@ namespace QuestEditor
         /// With checking switched off, the box's text is reassigned to itself. With checking
         /// switched on, the current text is checked at once.
         /// </summary>
-        private void boxCheckSpelling_CheckedChanged(object sender, EventArgs e)
+        private void miOptionsCheckSpelling_CheckedChanged(object sender, EventArgs e)
         {
             if (miOptionsCheckSpelling.Checked == false)
             {
