@@ -74,7 +74,7 @@ namespace QuestEditor
         {
           // A quest read with a version below 9 starts out unsaved, so IsSaved reports false until
           // it is written again.
-          if ( q.GetVersion() < 9 )
+          if ( q.GetVersion() < Quest.Version )
             SetChanged();
 
           quest = q;
