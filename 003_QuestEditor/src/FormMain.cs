@@ -357,7 +357,7 @@ namespace QuestEditor
             else if (x is Common.QuestNode_Description)
                 return 2;
             else if (x is Common.QuestNode_ScriptableContainer)
-                return ((((Common.QuestNode_ScriptableContainer)x).GetContainerType() == Common.QuestNode_ScriptableContainer.Type.Objective)) ? 3 : 4;
+                return (((Common.QuestNode_ScriptableContainer)x).GetContainerType() == Common.QuestNode_ScriptableContainer.Type.Objective) ? 3 : 4;
             else if (x is Common.QuestNode_Objective)
                 return 5;
             else if (x is Common.QuestNode_Event)
