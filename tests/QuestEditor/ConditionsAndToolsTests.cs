@@ -1,4 +1,4 @@
-// Issue 4 jobs: conditions and actions in the tree, the script viewer, languages, spell checking,
+// Conditions and actions in the tree, the script viewer, languages, spell checking,
 // the custom dictionary and the build directory, through FormMain's own handlers.
 using System;
 using System.Collections.Generic;

@@ -1,4 +1,4 @@
-// Issue 3 jobs: start, quest files, recent files, settings and tree editing, through FormMain's
+// Start, quest files, recent files, settings and tree editing, through FormMain's
 // own handlers and App.
 using System;
 using System.Collections.Generic;

@@ -1,4 +1,4 @@
-// Faults in the rules the QuestEditor jobs rest on: which files are quests, old versions, lookups
+// Faults in the rules QuestEditor rests on: which files are quests, old versions, lookups
 // out of range and writes that can't happen.
 using System;
 using System.IO;
