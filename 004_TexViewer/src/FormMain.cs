@@ -111,7 +111,7 @@ namespace TexViewer
       uint knownVersion = 0x58;
       uint magicA = Utils.PackMagic('T', 'E', 'X', 'X');
 
-      int headerSize = 0;
+      int blockSize = 0;
       if (fileType == originalMagic)
       {
         bool supportedVersion = false;
@@ -120,14 +120,14 @@ namespace TexViewer
         {
           fileVersion = reader.ReadUInt32();
           framesPerSecond = (int)reader.ReadUInt32();
-          headerSize = (int)reader.ReadUInt32();
+          blockSize = (int)reader.ReadUInt32();
           uint flags = reader.ReadUInt32();
           if ((flags & 0x1) != 0)
           {
-            uint unknown2 = reader.ReadUInt32();
+            uint skipSize = reader.ReadUInt32();
             // When flag bit 0 is set, the next word is a byte count, and that many bytes are
             // skipped before the first block.
-            reader.BaseStream.Seek(unknown2, SeekOrigin.Current);
+            reader.BaseStream.Seek(skipSize, SeekOrigin.Current);
           }
           supportedVersion = true;
         }
@@ -136,24 +136,24 @@ namespace TexViewer
           // The older layouts have only a frame rate and a block size after the magic.
           fileVersion = 0;
           framesPerSecond = reader.ReadInt32();
-          headerSize = reader.ReadInt32();
+          blockSize = reader.ReadInt32();
           supportedVersion = true;
         }
         // This rejects a zero, negative or larger-than-file block size before it is used to
         // allocate buffers; an unrecognised layout leaves it at 0 and lands here too.
-        if (headerSize <= 0 || headerSize > reader.BaseStream.Length)
+        if (blockSize <= 0 || blockSize > reader.BaseStream.Length)
           supportedVersion = false;
         if (supportedVersion)
         {
           uint headerMagic = Utils.PackMagic('D', 'D', 'S');
           uint headerMagicTex = Utils.PackMagic('T', 'E', 'X');
-          // Every block has the same headerSize bytes. Reading stops at the first block the file
+          // Every block has the same blockSize bytes. Reading stops at the first block the file
           // ends within, or whose tag matches neither packed value.
           for (;;) // Load all Textures
           {
-            byte[] header = new byte[headerSize];
-            int read = reader.Read(header, 0, headerSize);
-            if (header == null || read != headerSize) break;
+            byte[] header = new byte[blockSize];
+            int read = reader.Read(header, 0, blockSize);
+            if (header == null || read != blockSize) break;
 
             DDSInfo info = new DDSInfo(header);
             bool headerValid = ((info.magic & 0x00FFFFFF) == headerMagic)|| ((info.magic & 0x00FFFFFF) == headerMagicTex);
@@ -168,7 +168,7 @@ namespace TexViewer
             DDSBitmapCollection bitmaps;
             try { bitmaps = new DDSBitmapCollection(info, header, reversed); }
             catch (InvalidDataException) { break; }
-            frames.Add(new Frame() { reversed = reversed, info = info, bitmaps = bitmaps, frameSize = headerSize });
+            frames.Add(new Frame() { reversed = reversed, info = info, bitmaps = bitmaps, frameSize = blockSize });
           };
         }
         // Zero frames covers every failure above: a bad layout, a bad size or a non-matching first
