@@ -109,7 +109,7 @@ namespace TexViewer
 				{
 					Marshal.Copy(newData, bufStart, bufPtr, bufLen);
 					bufStart += bufLen;
-					bufPtr = new IntPtr(bufPtr.ToInt64() + (long)bd.Stride);
+					bufPtr = new IntPtr(bufPtr.ToInt64() + bd.Stride);
 				}
 
 				bitmap.color.UnlockBits(bd);
@@ -135,7 +135,7 @@ namespace TexViewer
 				{
 					Marshal.Copy(colors, bufStart, bufPtr, bufLen);
 					bufStart += bufLen;
-					bufPtr = new IntPtr(bufPtr.ToInt64() + (long)bd.Stride);
+					bufPtr = new IntPtr(bufPtr.ToInt64() + bd.Stride);
 				}
 
 				bitmap.color.UnlockBits(bd);

@@ -109,7 +109,6 @@ namespace TexViewer
       uint originalVersion = 0x1;
       uint originalVersion2 = 0x2;
       uint knownVersion = 0x58;
-      uint magicA = Utils.PackMagic('T', 'E', 'X', 'X');
 
       int blockSize = 0;
       if (fileType == originalMagic)
