@@ -25,7 +25,7 @@ namespace Tests.TexViewer
 			return form;
 		}
 
-		// Job 1, layout 1: a 2D 32-bit texture with three mips, colour view opaque
+		// Layout 1: a 2D 32-bit texture with three mips, colour view opaque
 		[Fact]
 		public void OpenReads2DWithMips()
 		{
@@ -37,7 +37,7 @@ namespace Tests.TexViewer
 			Assert.Equal("mips.tex (2d)", Get<ToolStripStatusLabel>(form, "labelStatus").Text);
 		}
 
-		// Job 1, layout 2: a DXT1 cubemap gives six named faces, each with mips down to 1x1
+		// Layout 2: a DXT1 cubemap gives six named faces, each with mips down to 1x1
 		[Fact]
 		public void OpenReadsDxt1Cubemap()
 		{
@@ -51,7 +51,7 @@ namespace Tests.TexViewer
 			Assert.Equal("cube.tex (cubemap)", Get<ToolStripStatusLabel>(form, "labelStatus").Text);
 		}
 
-		// Job 1, layout 0x58 with its skipped bytes: a 24-bit frame and a DXT5 frame with reversed mips
+		// Layout 0x58 with its skipped bytes: a 24-bit frame and a DXT5 frame with reversed mips
 		[Fact]
 		public void OpenReadsNewLayoutWithTwoFrames()
 		{
@@ -91,7 +91,7 @@ namespace Tests.TexViewer
 			using (new FileStream(tiny, FileMode.Open, FileAccess.ReadWrite, FileShare.None)) { } // closed also when a read throws
 		}
 
-		// Job 2: frame, face and mip combos change the picture, which stays centred
+		// Frame, face and mip combos change the picture, which stays centred
 		[Fact]
 		public void CombosPickFrameFaceAndMip()
 		{
@@ -109,7 +109,7 @@ namespace Tests.TexViewer
 			Assert.Equal(Color.FromArgb(255, 0, 255, 255), Shown(form).GetPixel(0, 0));
 		}
 
-		// Job 3: View > Alpha shows the alpha channel as grey; a texture without alpha shows nothing,
+		// View > Alpha shows the alpha channel as grey; a texture without alpha shows nothing,
 		// and then there is nothing to save
 		[Fact]
 		public void AlphaViewToggles()
@@ -128,7 +128,7 @@ namespace Tests.TexViewer
 			Assert.False(Get<ToolStripMenuItem>(form, "miFileSaveAs").Enabled);
 		}
 
-		// Job 4: Close empties the viewer; Reload reopens a file opened from the command line
+		// Close empties the viewer; Reload reopens a file opened from the command line
 		[Fact]
 		public void CloseThenReload()
 		{
@@ -142,7 +142,7 @@ namespace Tests.TexViewer
 			Assert.Equal(64, Shown(form).Width);
 		}
 
-		// Job 5: the code under the Save As dialog writes the shown image in each format, top row first
+		// The code under the Save As dialog writes the shown image in each format, top row first
 		[Fact]
 		public void SaveAsWritesEachFormat()
 		{
@@ -174,7 +174,7 @@ namespace Tests.TexViewer
 			Assert.Equal(new uint[] { 0xFFFFFFFF, 0xFFFF0000 }, new[] { BitConverter.ToUInt32(tga, 18), BitConverter.ToUInt32(tga, 18 + 31 * 256) });
 		}
 
-		// Job 6: Info lists the header fields and each frame, also after a command-line open
+		// Info lists the header fields and each frame, also after a command-line open
 		[Fact]
 		public void InfoShowsHeaderAndFrames()
 		{
@@ -187,14 +187,14 @@ namespace Tests.TexViewer
 				Assert.Contains(line, text);
 		}
 
-		// Job 7: Help > About
+		// Help > About
 		[Fact]
 		public void AboutNamesTheProgram()
 		{
 			Assert.Contains("Texture Viewer", Get<Label>(new FormAbout(), "labelText").Text);
 		}
 
-		// Job 8: Tools > Set File Association registers .tex with the open command
+		// Tools > Set File Association registers .tex with the open command
 		[Fact]
 		public void FileAssociationRegistersTex()
 		{
