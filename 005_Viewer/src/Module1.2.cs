@@ -8,43 +8,43 @@ using static GAME.ViewerEngine;
 
 internal partial class Module1
 {
-    internal static unsafe void PushBackString(aw* vector, ak* value)
+    internal static unsafe void PushBackString(StringVector* vector, StdString* value)
     {
-        ak* last = *(ak**)((byte*)vector + 4);
-        if (value < last && *(ak**)vector <= value)
+        StdString* last = *(StdString**)((byte*)vector + 4);
+        if (value < last && *(StdString**)vector <= value)
         {
             long index = ((byte*)value - *(byte**)vector) / 24;
-            if (last == *(ak**)((byte*)vector + 8))
+            if (last == *(StdString**)((byte*)vector + 8))
             {
-                apw(vector, 1u);
+                ReserveStrings(vector, 1u);
             }
-            ak* slot = *(ak**)((byte*)vector + 4);
+            StdString* slot = *(StdString**)((byte*)vector + 4);
             if (slot != null)
             {
-                akp(slot, (ak*)(*(byte**)vector + index * 24));
+                CopyConstructString(slot, (StdString*)(*(byte**)vector + index * 24));
             }
         }
         else
         {
-            if (last == *(ak**)((byte*)vector + 8))
+            if (last == *(StdString**)((byte*)vector + 8))
             {
-                apw(vector, 1u);
+                ReserveStrings(vector, 1u);
             }
-            ark((bf*)vector, *(ak**)((byte*)vector + 4), value);
+            ConstructString((StringAllocator*)vector, *(StdString**)((byte*)vector + 4), value);
         }
         *(byte**)((byte*)vector + 4) += 24;
     }
 
-    internal static unsafe ak* AssignString(ak* target, ak* source)
+    internal static unsafe StdString* AssignString(StdString* target, StdString* source)
     {
         if (target != source)
         {
-            akn(target, source, 0u, uint.MaxValue);
+            AssignSubstring(target, source, 0u, uint.MaxValue);
         }
         return target;
     }
 
-    internal static unsafe void TidyCreateEntities(cv* vector)
+    internal static unsafe void TidyCreateEntities(CreateEntityVector* vector)
     {
         byte* first = *(byte**)vector;
         if (first != null)
@@ -62,7 +62,7 @@ internal partial class Module1
         }
     }
 
-    internal static unsafe void TidyEditorAttachPoints(cy* vector)
+    internal static unsafe void TidyEditorAttachPoints(EditorAttachPointVector* vector)
     {
         byte* first = *(byte**)vector;
         if (first != null)
@@ -80,7 +80,7 @@ internal partial class Module1
         }
     }
 
-    internal static unsafe void DestroyLastEditorAttachPoints(cy* vector, uint count)
+    internal static unsafe void DestroyLastEditorAttachPoints(EditorAttachPointVector* vector, uint count)
     {
         byte* last = *(byte**)((byte*)vector + 4);
         byte* newLast = last - count * 120u;
@@ -91,7 +91,7 @@ internal partial class Module1
         *(byte**)((byte*)vector + 4) = newLast;
     }
 
-    internal static unsafe void TidyPointerVector(cz* vector)
+    internal static unsafe void TidyPointerVector(PointerVector* vector)
     {
         byte* first = *(byte**)vector;
         if (first != null)
@@ -103,7 +103,7 @@ internal partial class Module1
         }
     }
 
-    internal static unsafe void Tidy52ByteVector(db* vector)
+    internal static unsafe void Tidy52ByteVector(JointDescriptionVector* vector)
     {
         byte* first = *(byte**)vector;
         if (first != null)
@@ -115,7 +115,7 @@ internal partial class Module1
         }
     }
 
-    internal static unsafe void TidyRigidBodyDescriptions(dd* vector)
+    internal static unsafe void TidyRigidBodyDescriptions(RigidBodyDescriptionVector* vector)
     {
         byte* first = *(byte**)vector;
         if (first != null)
@@ -141,16 +141,16 @@ internal partial class Module1
     {
     }
 
-    internal static unsafe void ReleaseSingleNode(di* holder)
+    internal static unsafe void ReleaseSingleNode(SingleNodeHolder* holder)
     {
         Deallocate(*(void**)holder, 1u, 8u);
         *(void**)holder = null;
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
-    internal static unsafe bool StringEquals(ak* left, ak* right)
+    internal static unsafe bool StringEquals(StdString* left, StdString* right)
     {
-        return akl(left, right) == 0;
+        return CompareStrings(left, right) == 0;
     }
 
     internal static unsafe GAME.MIFManager.EditorAttachPoint* CopyEditorAttachPoints(GAME.MIFManager.EditorAttachPoint* first, GAME.MIFManager.EditorAttachPoint* last, GAME.MIFManager.EditorAttachPoint* dest)
@@ -169,7 +169,7 @@ internal partial class Module1
         byte* target = (byte*)dest;
         for (byte* source = (byte*)first; source != (byte*)last; source += 28, target += 28)
         {
-            MoveAssignString((ak*)target, (ak*)source);
+            MoveAssignString((StdString*)target, (StdString*)source);
             *(int*)(target + 24) = *(int*)(source + 24);
         }
         return (GAME.AttachedEntity*)target;
@@ -180,7 +180,7 @@ internal partial class Module1
         byte* target = (byte*)dest;
         for (byte* source = (byte*)first; source != (byte*)last; source += 28, target += 28)
         {
-            AssignString((ak*)target, (ak*)source);
+            AssignString((StdString*)target, (StdString*)source);
             *(int*)(target + 24) = *(int*)(source + 24);
         }
         return (GAME.AttachedEntity*)target;
@@ -199,11 +199,11 @@ internal partial class Module1
         return whitespace || IsSeparatorPunctuation(tokenizer, c);
     }
 
-    internal static unsafe df* MoveAssignVector(df* target, df* source)
+    internal static unsafe AttachedEntityVector* MoveAssignVector(AttachedEntityVector* target, AttachedEntityVector* source)
     {
         if (target != source)
         {
-            apr(target);
+            TidyAttachedEntities(target);
             *(int*)target = *(int*)source;
             *(int*)((byte*)target + 4) = *(int*)((byte*)source + 4);
             *(int*)((byte*)target + 8) = *(int*)((byte*)source + 8);
@@ -221,44 +221,44 @@ internal partial class Module1
         return (GAME.JointDescription*)((byte*)dest + size);
     }
 
-    internal static unsafe GAME.JointDescription* UninitializedCopyJointDescriptions(GAME.JointDescription* first, GAME.JointDescription* last, GAME.JointDescription* dest, dk* allocator)
+    internal static unsafe GAME.JointDescription* UninitializedCopyJointDescriptions(GAME.JointDescription* first, GAME.JointDescription* last, GAME.JointDescription* dest, JointDescriptionAllocator* allocator)
     {
         _Any_tag anyTag = default(_Any_tag);
         _General_ptr_iterator_tag iteratorTag = default(_General_ptr_iterator_tag);
         return asd(first, last, dest, allocator, iteratorTag, anyTag);
     }
 
-    internal static unsafe bd* End(aw* vector, bd* result)
+    internal static unsafe StringVectorConstIterator* End(StringVector* vector, StringVectorConstIterator* result)
     {
         *(int*)result = *(int*)((byte*)vector + 4);
         return result;
     }
 
-    internal static unsafe bd* Begin(aw* vector, bd* result)
+    internal static unsafe StringVectorConstIterator* Begin(StringVector* vector, StringVectorConstIterator* result)
     {
         *(int*)result = *(int*)vector;
         return result;
     }
 
-    internal static unsafe cl* End(dd* vector, cl* result)
+    internal static unsafe RigidBodyDescriptionConstIterator* End(RigidBodyDescriptionVector* vector, RigidBodyDescriptionConstIterator* result)
     {
         *(int*)result = *(int*)((byte*)vector + 4);
         return result;
     }
 
-    internal static unsafe cl* Begin(dd* vector, cl* result)
+    internal static unsafe RigidBodyDescriptionConstIterator* Begin(RigidBodyDescriptionVector* vector, RigidBodyDescriptionConstIterator* result)
     {
         *(int*)result = *(int*)vector;
         return result;
     }
 
-    internal static unsafe cb* End(df* vector, cb* result)
+    internal static unsafe AttachedEntityConstIterator* End(AttachedEntityVector* vector, AttachedEntityConstIterator* result)
     {
         *(int*)result = *(int*)((byte*)vector + 4);
         return result;
     }
 
-    internal static unsafe cb* Begin(df* vector, cb* result)
+    internal static unsafe AttachedEntityConstIterator* Begin(AttachedEntityVector* vector, AttachedEntityConstIterator* result)
     {
         *(int*)result = *(int*)vector;
         return result;
@@ -271,7 +271,7 @@ internal partial class Module1
         return (GAME.MIFManager.RigidBodyUndo**)((byte*)dest + size);
     }
 
-    internal static unsafe df* MoveConstructVector(df* target, df* source)
+    internal static unsafe AttachedEntityVector* MoveConstructVector(AttachedEntityVector* target, AttachedEntityVector* source)
     {
         *(int*)target = *(int*)source;
         *(int*)((byte*)target + 4) = *(int*)((byte*)source + 4);
@@ -439,13 +439,13 @@ internal partial class Module1
     [return: MarshalAs(UnmanagedType.U1)]
     internal static unsafe bool IsPrimaryMaskBitSet(Viewer.ViewerBackend* backend, int i)
     {
-        return awp((ej*)((byte*)backend + 464), (uint)i);
+        return BitVectorAt((BitVector*)((byte*)backend + 464), (uint)i);
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
     internal static unsafe bool IsSecondaryMaskBitSet(Viewer.ViewerBackend* backend, int i)
     {
-        return awp((ej*)((byte*)backend + 488), (uint)i);
+        return BitVectorAt((BitVector*)((byte*)backend + 488), (uint)i);
     }
 
     internal static unsafe void SetViewAnimation(Viewer.ViewerBackend* backend, [MarshalAs(UnmanagedType.U1)] bool viewAnimation)
@@ -513,7 +513,7 @@ internal partial class Module1
         ami(manager, selected, newBone);
     }
 
-    internal static unsafe void SetSelectedAttachPointRecord(Viewer.ViewerBackend* backend, ak* recordName)
+    internal static unsafe void SetSelectedAttachPointRecord(Viewer.ViewerBackend* backend, StdString* recordName)
     {
         GAME.MIFManager* manager = (GAME.MIFManager*)((byte*)backend + 60);
         int selected = GetSelectedAttachPoint(manager);
@@ -539,21 +539,21 @@ internal partial class Module1
         return GetAttachPointEntryCount(manager, selected);
     }
 
-    internal static unsafe ak* GetSelectedAttachPointOption(Viewer.ViewerBackend* backend, int i)
+    internal static unsafe StdString* GetSelectedAttachPointOption(Viewer.ViewerBackend* backend, int i)
     {
         GAME.MIFManager* manager = (GAME.MIFManager*)((byte*)backend + 60);
         int selected = GetSelectedAttachPoint(manager);
         return amn(manager, selected, i);
     }
 
-    internal static unsafe ak* GetCurrentName(Viewer.ViewerBackend* backend)
+    internal static unsafe StdString* GetCurrentName(Viewer.ViewerBackend* backend)
     {
-        return (ak*)((byte*)backend + 12);
+        return (StdString*)((byte*)backend + 12);
     }
 
-    internal static unsafe mem.aq* GetHandle(Viewer.ViewerBackend* backend)
+    internal static unsafe mem.StringVectorHolder* GetHandle(Viewer.ViewerBackend* backend)
     {
-        return (mem.aq*)((byte*)backend + 36);
+        return (mem.StringVectorHolder*)((byte*)backend + 36);
     }
 
     internal static unsafe void SetGizmoMode(Viewer.ViewerBackend* backend, GAME.TransformGizmo.Mode mode)
@@ -699,12 +699,12 @@ internal partial class Module1
         ams((GAME.MIFManager*)((byte*)backend + 60));
     }
 
-    internal static unsafe void DestroyEc(mem.ec* value)
+    internal static unsafe void DestroyEc(mem.Vector48Holder* value)
     {
-        Tidy48ByteVector((eh*)value);
+        Tidy48ByteVector((Vector48*)value);
     }
 
-    internal static unsafe void DestroySoundEntry(ed* entry)
+    internal static unsafe void DestroySoundEntry(SoundEntry* entry)
     {
         bhl((GAME.SoundDescriptor*)((byte*)entry + 4));
     }
@@ -719,59 +719,59 @@ internal partial class Module1
         *(uint*)((byte*)backend + 684) = j;
     }
 
-    internal static unsafe dv* End(eg* tree, dv* result)
+    internal static unsafe SoundTreeIterator* End(SoundTree* tree, SoundTreeIterator* result)
     {
         *(int*)result = *(int*)tree;
         return result;
     }
 
-    internal static unsafe ee* End(eg* tree, ee* result)
+    internal static unsafe SoundTreeConstIterator* End(SoundTree* tree, SoundTreeConstIterator* result)
     {
         *(int*)result = *(int*)tree;
         return result;
     }
 
-    internal static unsafe eb* ConstructTree(eb* tree)
+    internal static unsafe SoundTreeHolder* ConstructTree(SoundTreeHolder* tree)
     {
         *(void**)tree = null;
         *(int*)((byte*)tree + 4) = 0;
-        *(void**)tree = axu((em*)tree);
+        *(void**)tree = NewTreeHeadNode((SoundTreeValue*)tree);
         return tree;
     }
 
-    internal static unsafe void DestroyBitVector(ej* bits)
+    internal static unsafe void DestroyBitVector(BitVector* bits)
     {
-        axo((ep*)bits);
+        TidyBitVectorWords((BitVectorWords*)bits);
     }
 
-    internal static unsafe ak* AssignCString(ak* text, sbyte* source)
+    internal static unsafe StdString* AssignCString(StdString* text, sbyte* source)
     {
         sbyte* end = source;
         while (*end != 0)
         {
             end++;
         }
-        return apx(text, source, (uint)(end - source));
+        return AssignChars(text, source, (uint)(end - source));
     }
 
-    internal static unsafe void FreeTreeHead(em* tree)
+    internal static unsafe void FreeTreeHead(SoundTreeValue* tree)
     {
         Deallocate(*(void**)tree, 1u, 104u);
     }
 
-    internal static unsafe void EraseSubtree(eg* tree, el* node)
+    internal static unsafe void EraseSubtree(SoundTree* tree, SoundTreeNode* node)
     {
         while (*((sbyte*)node + 13) == 0)
         {
-            EraseSubtree(tree, *(el**)((byte*)node + 8));
-            el* next = *(el**)node;
+            EraseSubtree(tree, *(SoundTreeNode**)((byte*)node + 8));
+            SoundTreeNode* next = *(SoundTreeNode**)node;
             bhl((GAME.SoundDescriptor*)((byte*)node + 20));
             Deallocate(node, 1u, 104u);
             node = next;
         }
     }
 
-    internal static unsafe void Tidy48ByteVector(eh* vector)
+    internal static unsafe void Tidy48ByteVector(Vector48* vector)
     {
         byte* first = *(byte**)vector;
         if (first != null)
@@ -783,37 +783,37 @@ internal partial class Module1
         }
     }
 
-    internal static unsafe dx* End(ej* bits, dx* result)
+    internal static unsafe BitConstIterator* End(BitVector* bits, BitConstIterator* result)
     {
         Begin(bits, result);
         uint size = *(uint*)((byte*)bits + 12);
         if (size > 0u)
         {
-            AdvanceBitIterator((dw*)result, (int)size);
+            AdvanceBitIterator((BitIterator*)result, (int)size);
         }
         return result;
     }
 
-    internal static unsafe dw* Begin(ej* bits, dw* result)
+    internal static unsafe BitIterator* Begin(BitVector* bits, BitIterator* result)
     {
         *(int*)result = *(int*)bits;
         *(int*)((byte*)result + 4) = 0;
         return result;
     }
 
-    internal static unsafe dx* Begin(ej* bits, dx* result)
+    internal static unsafe BitConstIterator* Begin(BitVector* bits, BitConstIterator* result)
     {
         *(int*)result = *(int*)bits;
         *(int*)((byte*)result + 4) = 0;
         return result;
     }
 
-    internal static unsafe void DestroyBitStorage(ep* storage)
+    internal static unsafe void DestroyBitStorage(BitVectorWords* storage)
     {
-        axo(storage);
+        TidyBitVectorWords(storage);
     }
 
-    internal static unsafe dw* AdvanceBitIterator(dw* iterator, int offset)
+    internal static unsafe BitIterator* AdvanceBitIterator(BitIterator* iterator, int offset)
     {
         int position = offset + *(int*)((byte*)iterator + 4);
         if (offset < 0 && *(uint*)((byte*)iterator + 4) < (uint)(-offset))

@@ -17,20 +17,20 @@ internal partial class Module1
 {
     // ---- strings (x86 std::string) ----
 
-    internal static unsafe string ReadString(ak* s)
+    internal static unsafe string ReadString(StdString* s)
     {
         sbyte* chars = *(uint*)((byte*)s + 20) >= 16 ? *(sbyte**)s : (sbyte*)s;
         return new string(chars, 0, *(int*)((byte*)s + 16));
     }
 
-    internal static unsafe void InitString(ak* s)
+    internal static unsafe void InitString(StdString* s)
     {
         *(int*)((byte*)s + 16) = 0;
         *(int*)((byte*)s + 20) = 15;
         *(byte*)s = 0;
     }
 
-    internal static unsafe void WriteString(ak* s, string value)
+    internal static unsafe void WriteString(StdString* s, string value)
     {
         IntPtr text = Marshal.StringToHGlobalAnsi(value ?? "");
         AssignCString(s, (sbyte*)text);
@@ -91,7 +91,7 @@ internal partial class Module1
         ClearAll(self);
         DestroyRigidBodyList(GetRigidBodies(self));
         DestroyJointList(GetJoints(self));
-        DestroyEditorAttachPointVector((cy*)((uint)self + 84));
+        DestroyEditorAttachPointVector((EditorAttachPointVector*)((uint)self + 84));
     }
 
     // The skeleton comes from the mesh of the entity at +4, the bones' positions from the pose at +60.
@@ -136,7 +136,7 @@ internal partial class Module1
     {
         AttachPoint* point = GetAttachPoint(self, (uint)index);
         if (point != null)
-            AssignCString((ak*)((byte*)point + 56), name);
+            AssignCString((StdString*)((byte*)point + 56), name);
     }
 
     // bone, by name (the point keeps its offset)
@@ -149,21 +149,21 @@ internal partial class Module1
     }
 
     // record: its options are the comma-separated entity names it holds; the first one is chosen
-    internal static unsafe void amj(MIFManager* self, int index, ak* record)
+    internal static unsafe void amj(MIFManager* self, int index, StdString* record)
     {
         AttachPoint* point = GetAttachPoint(self, (uint)index);
         if (point == null)
             return;
-        AssignString((ak*)((byte*)point + 80), record);
-        df* options = (df*)((byte*)point + 104);
-        apr(options);
+        AssignString((StdString*)((byte*)point + 80), record);
+        AttachedEntityVector* options = (AttachedEntityVector*)((byte*)point + 104);
+        TidyAttachedEntities(options);
         foreach (string option in ReadString(record).Split(','))
         {
             if (option.Trim().Length == 0)
                 continue;
             byte* entity = VectorAppend(options, 28);
-            InitString((ak*)entity);
-            WriteString((ak*)entity, option.Trim());
+            InitString((StdString*)entity);
+            WriteString((StdString*)entity, option.Trim());
             *(int*)(entity + 24) = GetAttachPointEntryCount(self, index) == 1 ? 1 : 0;
         }
     }
@@ -180,12 +180,12 @@ internal partial class Module1
     }
 
     // name of option i
-    internal static unsafe ak* amn(MIFManager* self, int index, int option)
+    internal static unsafe StdString* amn(MIFManager* self, int index, int option)
     {
         AttachPoint* point = GetAttachPoint(self, (uint)index);
         if (point == null || option < 0 || option >= GetAttachPointEntryCount(self, index))
             return null;
-        return (ak*)(*(byte**)((byte*)point + 104) + option * 28);
+        return (StdString*)(*(byte**)((byte*)point + 104) + option * 28);
     }
 
     // refresh: the gizmo follows the (changed) selected point
@@ -219,7 +219,7 @@ internal partial class Module1
             offset[9] = m[9] - bone.x;
             offset[10] = m[10] - bone.y;
             offset[11] = m[11] - bone.z;
-            *((byte*)GetEditorAttachPoint((cy*)((uint)self + 84), (uint)selected)) = 1;
+            *((byte*)GetEditorAttachPoint((EditorAttachPointVector*)((uint)self + 84), (uint)selected)) = 1;
             return;
         }
         memmove(gizmo, point, 36);
@@ -232,14 +232,14 @@ internal partial class Module1
     internal static unsafe void amq(AttachPoint* self, AttachPoint* source)
     {
         memmove(self, source, 56);
-        akp((ak*)((byte*)self + 56), (ak*)((byte*)source + 56));
-        akp((ak*)((byte*)self + 80), (ak*)((byte*)source + 80));
+        CopyConstructString((StdString*)((byte*)self + 56), (StdString*)((byte*)source + 56));
+        CopyConstructString((StdString*)((byte*)self + 80), (StdString*)((byte*)source + 80));
         int* options = (int*)((byte*)self + 104);
         options[0] = options[1] = options[2] = 0;
         for (byte* entity = *(byte**)((byte*)source + 104); entity != *(byte**)((byte*)source + 108); entity += 28)
         {
             byte* copy = VectorAppend(options, 28);
-            akp((ak*)copy, (ak*)entity);
+            CopyConstructString((StdString*)copy, (StdString*)entity);
             *(int*)(copy + 24) = *(int*)(entity + 24);
         }
     }
@@ -255,9 +255,9 @@ internal partial class Module1
 
     internal static unsafe void amr(AttachPoint* self)
     {
-        akt((ak*)((byte*)self + 56), true, 0u);
-        akt((ak*)((byte*)self + 80), true, 0u);
-        apr((df*)((byte*)self + 104));
+        TidyString((StdString*)((byte*)self + 56), true, 0u);
+        TidyString((StdString*)((byte*)self + 80), true, 0u);
+        TidyAttachedEntities((AttachedEntityVector*)((byte*)self + 104));
     }
 
     internal static unsafe void NewAttachPoint(Viewer.ViewerBackend* backend)
@@ -268,13 +268,13 @@ internal partial class Module1
             point[i] = 0;
         bgt((Coords*)(point + 4));
         *(int*)(point + 4 + 48) = GetBoneCount(self) > 0 ? 0 : -1;
-        InitString((ak*)(point + 4 + 56));
-        InitString((ak*)(point + 4 + 80));
+        InitString((StdString*)(point + 4 + 56));
+        InitString((StdString*)(point + 4 + 80));
         int number = GetAttachPointCount(self) + 1;
         while (FindAttachPoint(self, "AttachPoint" + number) != -1)
             number++;
-        WriteString((ak*)(point + 4 + 56), "AttachPoint" + number);
-        PushBackEditorAttachPoint((cy*)((uint)self + 84), (MIFManager.EditorAttachPoint*)point);
+        WriteString((StdString*)(point + 4 + 56), "AttachPoint" + number);
+        PushBackEditorAttachPoint((EditorAttachPointVector*)((uint)self + 84), (MIFManager.EditorAttachPoint*)point);
         amr((AttachPoint*)(point + 4));
         SetSelectedAttachPoint(self, GetAttachPointCount(self) - 1);
         anx(self);
@@ -288,7 +288,7 @@ internal partial class Module1
         if (point == null)
             return;
         amr(point);
-        VectorErase((cy*)((uint)self + 84), 120, (uint)selected);
+        VectorErase((EditorAttachPointVector*)((uint)self + 84), 120, (uint)selected);
         SetSelectedAttachPoint(self, -1);
         anx(self);
     }
@@ -296,7 +296,7 @@ internal partial class Module1
     internal static unsafe int FindAttachPoint(MIFManager* self, string name)
     {
         for (int i = 0; i < GetAttachPointCount(self); i++)
-            if (ReadString((ak*)((byte*)GetAttachPoint(self, (uint)i) + 56)) == name)
+            if (ReadString((StdString*)((byte*)GetAttachPoint(self, (uint)i) + 56)) == name)
                 return i;
         return -1;
     }
@@ -478,7 +478,7 @@ internal partial class Module1
         SetEntity(self, (Entity*)entity);
         SetPose(self, GetSkeletalPose(backend));
         ClearAll(self);
-        ClearEditorAttachPoints((cy*)((uint)self + 84));
+        ClearEditorAttachPoints((EditorAttachPointVector*)((uint)self + 84));
         SetSelectedAttachPoint(self, -1);
         MeshFile mesh = GetMeshFile(self);
         if (mesh != null)
@@ -537,8 +537,8 @@ internal partial class Module1
             for (int o = 0; o < GetAttachPointEntryCount(self, i); o++)
                 if (*(int*)(*(byte**)(point + 104) + o * 28 + 24) != 0)
                     option = o;
-            text.Append("attach " + Quote(ReadString((ak*)(point + 56))) + " " + Quote(bone >= 0 && bone < GetBoneCount(self) ? GetMeshFile(self).Bones[bone].Name : "-")
-                + " " + Quote(ReadString((ak*)(point + 80))) + " " + option);
+            text.Append("attach " + Quote(ReadString((StdString*)(point + 56))) + " " + Quote(bone >= 0 && bone < GetBoneCount(self) ? GetMeshFile(self).Bones[bone].Name : "-")
+                + " " + Quote(ReadString((StdString*)(point + 80))) + " " + option);
             for (int k = 9; k < 21; k++)
                 text.Append(" " + F(((float*)point)[k % 12]));
             text.AppendLine();
@@ -546,13 +546,13 @@ internal partial class Module1
         for (uint i = 0; i < GetRigidBodyCount(self); i++)
         {
             byte* body = (byte*)GetRigidBody(self, i);
-            text.Append("body " + Quote(ReadString((ak*)body)) + " " + *(int*)(body + 28) + " " + *(int*)(body + 104));
+            text.Append("body " + Quote(ReadString((StdString*)body)) + " " + *(int*)(body + 28) + " " + *(int*)(body + 104));
             foreach (int offset in new int[] { 108, 112, 116 })
                 text.Append(" " + F(*(float*)(body + offset)));
             text.Append(" " + body[120] + " " + F(*(float*)(body + 124)) + " " + F(*(float*)(body + 128)) + " " + F(*(float*)(body + 132))
                 + " " + F(*(float*)(body + 136)) + " " + body[200] + " " + F(*(float*)(body + 44)) + " " + F(*(float*)(body + 48)) + " " + F(*(float*)(body + 52)));
             for (byte* fused = *(byte**)(body + 32); fused != *(byte**)(body + 36); fused += 76)
-                text.Append(" " + Quote(ReadString((ak*)fused)));
+                text.Append(" " + Quote(ReadString((StdString*)fused)));
             text.AppendLine();
         }
         for (uint i = 0; i < GetJointCount(self); i++)
@@ -600,7 +600,7 @@ internal partial class Module1
             ClearAll(self);
             if (attachPoints)
             {
-                ClearEditorAttachPoints((cy*)((uint)self + 84));
+                ClearEditorAttachPoints((EditorAttachPointVector*)((uint)self + 84));
                 SetSelectedAttachPoint(self, -1);
             }
             foreach (string[] w in lines)
@@ -610,13 +610,13 @@ internal partial class Module1
                     NewAttachPoint(backend);
                     int index = GetAttachPointCount(self) - 1;
                     byte* point = (byte*)GetAttachPoint(self, (uint)index);
-                    WriteString((ak*)(point + 56), w[1]);
+                    WriteString((StdString*)(point + 56), w[1]);
                     *(int*)(point + 48) = FindBone(self, w[2]);
-                    ak record;
+                    StdString record;
                     InitString(&record);
                     WriteString(&record, w[3]);
                     amj(self, index, &record);
-                    akt(&record, true, 0u);
+                    TidyString(&record, true, 0u);
                     aml(self, index, int.Parse(w[4], CultureInfo.InvariantCulture));
                     for (int k = 9; k < 21; k++)
                         ((float*)point)[k % 12] = P(w[k - 4]);

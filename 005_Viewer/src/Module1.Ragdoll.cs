@@ -16,8 +16,8 @@ internal partial class Module1
     {
         for (int i = 0; i < 204; i++)
             body[i] = 0;
-        InitString((ak*)body);
-        WriteString((ak*)body, name);
+        InitString((StdString*)body);
+        WriteString((StdString*)body, name);
         *(int*)(body + 24) = bone;
         *(int*)(body + 28) = parent;
         *(float*)(body + 108) = *(float*)(body + 112) = *(float*)(body + 116) = 0.1f;
@@ -30,19 +30,19 @@ internal partial class Module1
     internal static unsafe void AddFusedBone(byte* body, string name, int bone)
     {
         byte* fused = stackalloc byte[76];
-        InitString((ak*)fused);
-        WriteString((ak*)fused, name);
+        InitString((StdString*)fused);
+        WriteString((StdString*)fused, name);
         *(int*)(fused + 24) = bone;
         bgt((Coords*)(fused + 28));
-        PushBackFusedBone((dg*)(body + 32), (FusedBone*)fused);
-        akt((ak*)fused, true, 0u);
+        PushBackFusedBone((FusedBoneVector*)(body + 32), (FusedBone*)fused);
+        TidyString((StdString*)fused, true, 0u);
     }
 
     // RigidBodyDescription copy-construct and destroy; FusedBone copy-construct; joint push_back
     internal static unsafe void beu(RigidBodyDescription* self, RigidBodyDescription* source)
     {
         memmove(self, source, 204);
-        akp((ak*)self, (ak*)source);
+        CopyConstructString((StdString*)self, (StdString*)source);
         int* fused = (int*)((byte*)self + 32);
         fused[0] = fused[1] = fused[2] = 0;
         for (byte* item = *(byte**)((byte*)source + 32); item != *(byte**)((byte*)source + 36); item += 76)
@@ -51,19 +51,19 @@ internal partial class Module1
 
     internal static unsafe void beq(RigidBodyDescription* self)
     {
-        akt((ak*)self, true, 0u);
+        TidyString((StdString*)self, true, 0u);
         for (byte* item = *(byte**)((byte*)self + 32); item != *(byte**)((byte*)self + 36); item += 76)
-            akt((ak*)item, true, 0u);
+            TidyString((StdString*)item, true, 0u);
         FreeVector((byte*)self + 32, 76);
     }
 
     internal static unsafe void ber(FusedBone* self, FusedBone* source)
     {
         memmove(self, source, 76);
-        akp((ak*)self, (ak*)source);
+        CopyConstructString((StdString*)self, (StdString*)source);
     }
 
-    internal static unsafe void aom(db* self, JointDescription* joint)
+    internal static unsafe void aom(JointDescriptionVector* self, JointDescription* joint)
     {
         memmove(VectorAppend(self, 52), joint, 52);
     }
@@ -144,14 +144,14 @@ internal partial class Module1
             ends[0] = ends[0] == (int)index ? parent : ends[0];
             if (ends[1] == (int)index || ends[0] < 0)
             {
-                VectorErase((db*)((uint)self + 264), 52, j);
+                VectorErase((JointDescriptionVector*)((uint)self + 264), 52, j);
                 continue;
             }
             ends[0] -= ends[0] > (int)index ? 1 : 0;
             ends[1] -= ends[1] > (int)index ? 1 : 0;
         }
         beq(GetRigidBody(self, index));
-        VectorErase((dd*)((uint)self + 252), 204, index);
+        VectorErase((RigidBodyDescriptionVector*)((uint)self + 252), 204, index);
         return true;
     }
 
@@ -166,7 +166,7 @@ internal partial class Module1
         byte* target = (byte*)GetRigidBody(self, (uint)bodies[0]);
         Vec3 c = *(Vec3*)(target + 44), e = *(Vec3*)(target + 108);
         Vec3 min = new Vec3(c.x - e.x, c.y - e.y, c.z - e.z), max = new Vec3(c.x + e.x, c.y + e.y, c.z + e.z);
-        string name = ReadString((ak*)target);
+        string name = ReadString((StdString*)target);
         for (int i = 1; i < bodies.Count; i++)
         {
             byte* body = (byte*)GetRigidBody(self, (uint)bodies[i]);
@@ -174,12 +174,12 @@ internal partial class Module1
             e = *(Vec3*)(body + 108);
             min = new Vec3(Math.Min(min.x, c.x - e.x), Math.Min(min.y, c.y - e.y), Math.Min(min.z, c.z - e.z));
             max = new Vec3(Math.Max(max.x, c.x + e.x), Math.Max(max.y, c.y + e.y), Math.Max(max.z, c.z + e.z));
-            name += "+" + ReadString((ak*)body);
-            AddFusedBone(target, ReadString((ak*)body), *(int*)(body + 24));
+            name += "+" + ReadString((StdString*)body);
+            AddFusedBone(target, ReadString((StdString*)body), *(int*)(body + 24));
             for (byte* fused = *(byte**)(body + 32); fused != *(byte**)(body + 36); fused += 76)
-                AddFusedBone(target, ReadString((ak*)fused), *(int*)(fused + 24));
+                AddFusedBone(target, ReadString((StdString*)fused), *(int*)(fused + 24));
         }
-        WriteString((ak*)target, name);
+        WriteString((StdString*)target, name);
         *(Vec3*)(target + 44) = new Vec3((min.x + max.x) / 2, (min.y + max.y) / 2, (min.z + max.z) / 2);
         *(Vec3*)(target + 108) = new Vec3((max.x - min.x) / 2, (max.y - min.y) / 2, (max.z - min.z) / 2);
         for (int i = bodies.Count - 1; i > 0; i--)
@@ -205,7 +205,7 @@ internal partial class Module1
     }
 
     // Sizes the bits to count; new bodies start enabled.
-    internal static unsafe void ResizeBits(ej* bits, uint count)
+    internal static unsafe void ResizeBits(BitVector* bits, uint count)
     {
         int* v = (int*)bits;
         uint size = (uint)v[3], words = (count + 31) / 32;
@@ -228,7 +228,7 @@ internal partial class Module1
     internal static unsafe void RefreshRagdoll(Viewer.ViewerBackend* backend)
     {
         MIFManager* self = GetMifManager(backend);
-        ResizeBits((ej*)((byte*)backend + 464), GetRigidBodyCount(self));
+        ResizeBits((BitVector*)((byte*)backend + 464), GetRigidBodyCount(self));
         List<RagdollBody> bodies = new List<RagdollBody>();
         for (uint i = 0; i < GetRigidBodyCount(self); i++)
         {

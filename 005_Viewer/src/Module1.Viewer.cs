@@ -18,7 +18,7 @@ internal partial class Module1
         std.Crt.delete(_Ptr);
     }
 
-    internal static unsafe JointDescription* asd(JointDescription* first, JointDescription* last, JointDescription* dest, std.dk* allocator, std._General_ptr_iterator_tag iteratorTag, std._Any_tag anyTag)
+    internal static unsafe JointDescription* asd(JointDescription* first, JointDescription* last, JointDescription* dest, std.JointDescriptionAllocator* allocator, std._General_ptr_iterator_tag iteratorTag, std._Any_tag anyTag)
     {
         return CopyJointDescriptions(first, last, dest);
     }

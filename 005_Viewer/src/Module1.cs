@@ -14,7 +14,7 @@ internal partial class Module1
             return null;
 
         if (uint.MaxValue / _Sz < _Count)
-            bei();
+            ThrowBadArrayNewLength();
 
         void* _Ptr;
         var _Bytes = _Count * _Sz;
@@ -22,7 +22,7 @@ internal partial class Module1
         {
             var _Overflow = _Bytes + 35u;
             if (_Overflow <= _Bytes)
-                bei();
+                ThrowBadArrayNewLength();
 
             var _Block = (uint)@new(_Overflow);
             if (_Block == 0)
@@ -68,35 +68,35 @@ internal partial class Module1
         delete(_Ptr);
     }
 
-    internal static unsafe void DestroyStringListHolder(mem.aq* self)
+    internal static unsafe void DestroyStringListHolder(mem.StringVectorHolder* self)
     {
-        var tmp0_this = (std.aw*)self;
-        akr(tmp0_this);
+        var tmp0_this = (std.StringVector*)self;
+        TidyStringVector(tmp0_this);
     }
 
-    internal static unsafe std.al* StringVectorEnd(std.aw* self, std.al* result)
+    internal static unsafe std.StringVectorIterator* StringVectorEnd(std.StringVector* self, std.StringVectorIterator* result)
     {
         *(int*)result = *(int*)((uint)self + 4);
         return result;
     }
 
-    internal static unsafe std.al* StringVectorBegin(std.aw* self, std.al* result)
+    internal static unsafe std.StringVectorIterator* StringVectorBegin(std.StringVector* self, std.StringVectorIterator* result)
     {
         *(int*)result = *(int*)self;
         return result;
     }
 
-    internal static unsafe void DestroyStringVector(std.aw* self)
+    internal static unsafe void DestroyStringVector(std.StringVector* self)
     {
         var tmp0_this = self;
-        akr(tmp0_this);
+        TidyStringVector(tmp0_this);
     }
 
-    internal static unsafe void DestroyStringValue(std.ax* self)
+    internal static unsafe void DestroyStringValue(std.StringValue* self)
     {
     }
 
-    internal static unsafe void DestroyStringBuffer(std.ay._Bxty* self)
+    internal static unsafe void DestroyStringBuffer(std.StringStorage._Bxty* self)
     {
     }
 
@@ -167,11 +167,11 @@ internal partial class Module1
         return _Left_size < _Right_size ? -1 : (_Left_size > _Right_size ? 1 : 0);
     }
 
-    internal static unsafe void SwapStrings(std.ak* self, std.ak* _Right)
+    internal static unsafe void SwapStrings(std.StdString* self, std.StdString* _Right)
     {
         if (self != _Right)
         {
-            akz(self, _Right);
+            SwapStringBuffers(self, _Right);
             uint _Tsize = *(uint*)((uint)self + 16);
             *(uint*)((uint)self + 16) = *(uint*)((uint)_Right + 16);
             *(uint*)((uint)_Right + 16) = _Tsize;
@@ -181,7 +181,7 @@ internal partial class Module1
         }
     }
 
-    internal static unsafe void TakeStringContents(std.ak* self, std.ak* _Right)
+    internal static unsafe void TakeStringContents(std.StdString* self, std.StdString* _Right)
     {
         if (*(uint*)((uint)_Right + 20) < 16)
         {
@@ -202,22 +202,22 @@ internal partial class Module1
         *(int*)((uint)self + 16) = *(int*)((uint)_Right + 16);
         *(int*)((uint)self + 20) = *(int*)((uint)_Right + 20);
         var tmp0_this = _Right;
-        akt(tmp0_this, false, 0u);
+        TidyString(tmp0_this, false, 0u);
     }
 
-    internal static unsafe std.bh* PartitionByMedianGuess(std.bh* self, std.ak* _First, std.ak* _Last, std.ao* _Pred)
+    internal static unsafe std.StringPointerPair* PartitionByMedianGuess(std.StringPointerPair* self, std.StdString* _First, std.StdString* _Last, std.StringLess* _Pred)
     {
-        var _Mid = (std.ak*)(((uint)_Last - (uint)_First) / 24 / 2 * 24 + (uint)_First);
-        GuessMedian(_First, _Mid, (std.ak*)((uint)_Last - 24), _Pred);
+        var _Mid = (std.StdString*)(((uint)_Last - (uint)_First) / 24 / 2 * 24 + (uint)_First);
+        GuessMedian(_First, _Mid, (std.StdString*)((uint)_Last - 24), _Pred);
 
         var _Pfirst = _Mid;
-        var _Plast = (std.ak*)((uint)_Pfirst + 24);
+        var _Plast = (std.StdString*)((uint)_Pfirst + 24);
 
         if ((uint)_First < (uint)_Pfirst)
         {
-            while (akl((std.ak*)((uint)_Pfirst - 24), _Pfirst) >= 0 && akl(_Pfirst, (std.ak*)((uint)_Pfirst - 24)) >= 0)
+            while (CompareStrings((std.StdString*)((uint)_Pfirst - 24), _Pfirst) >= 0 && CompareStrings(_Pfirst, (std.StdString*)((uint)_Pfirst - 24)) >= 0)
             {
-                _Pfirst = (std.ak*)((uint)_Pfirst - 24);
+                _Pfirst = (std.StdString*)((uint)_Pfirst - 24);
                 if ((uint)_First >= (uint)_Pfirst)
                     break;
             }
@@ -225,9 +225,9 @@ internal partial class Module1
 
         if ((uint)_Plast < (uint)_Last)
         {
-            while (akl(_Plast, _Pfirst) >= 0 && akl(_Pfirst, _Plast) >= 0)
+            while (CompareStrings(_Plast, _Pfirst) >= 0 && CompareStrings(_Pfirst, _Plast) >= 0)
             {
-                _Plast = (std.ak*)((uint)_Plast + 24);
+                _Plast = (std.StdString*)((uint)_Plast + 24);
                 if ((uint)_Plast >= (uint)_Last)
                     break;
             }
@@ -242,41 +242,41 @@ internal partial class Module1
             {
                 do
                 {
-                    if (akl(_Pfirst, _Mid2) >= 0)
+                    if (CompareStrings(_Pfirst, _Mid2) >= 0)
                     {
-                        if (akl(_Mid2, _Pfirst) < 0)
+                        if (CompareStrings(_Mid2, _Pfirst) < 0)
                             break;
 
                         var _Prev = _Plast;
-                        _Plast = (std.ak*)((uint)_Plast + 24);
+                        _Plast = (std.StdString*)((uint)_Plast + 24);
                         if (_Prev != _Mid2)
                         {
-                            SwapStrings((std.ak*)((uint)_Plast - 24), _Mid2);
+                            SwapStrings((std.StdString*)((uint)_Plast - 24), _Mid2);
                         }
                     }
-                    _Mid2 = (std.ak*)((uint)_Mid2 + 24);
+                    _Mid2 = (std.StdString*)((uint)_Mid2 + 24);
                 }
                 while ((uint)_Mid2 < (uint)_Last);
             }
 
             if ((uint)_First < (uint)_Mid1)
             {
-                var _Prev = (std.ak*)((uint)_Mid1 - 24);
+                var _Prev = (std.StdString*)((uint)_Mid1 - 24);
                 do
                 {
-                    if (akl(_Prev, _Pfirst) >= 0)
+                    if (CompareStrings(_Prev, _Pfirst) >= 0)
                     {
-                        if (akl(_Pfirst, _Prev) < 0)
+                        if (CompareStrings(_Pfirst, _Prev) < 0)
                             break;
 
-                        _Pfirst = (std.ak*)((uint)_Pfirst - 24);
+                        _Pfirst = (std.StdString*)((uint)_Pfirst - 24);
                         if (_Pfirst != _Prev)
                         {
                             SwapStrings(_Pfirst, _Prev);
                         }
                     }
-                    _Mid1 = (std.ak*)((uint)_Mid1 - 24);
-                    _Prev = (std.ak*)((uint)_Prev - 24);
+                    _Mid1 = (std.StdString*)((uint)_Mid1 - 24);
+                    _Prev = (std.StdString*)((uint)_Prev - 24);
                 }
                 while ((uint)_First < (uint)_Mid1);
             }
@@ -291,30 +291,30 @@ internal partial class Module1
                     SwapStrings(_Pfirst, _Plast);
                 }
 
-                _Plast = (std.ak*)((uint)_Plast + 24);
+                _Plast = (std.StdString*)((uint)_Plast + 24);
                 var _Plast_0 = _Mid2;
                 var _Pfirst_0 = _Pfirst;
-                _Pfirst = (std.ak*)((uint)_Pfirst + 24);
-                _Mid2 = (std.ak*)((uint)_Mid2 + 24);
+                _Pfirst = (std.StdString*)((uint)_Pfirst + 24);
+                _Mid2 = (std.StdString*)((uint)_Mid2 + 24);
                 SwapStrings(_Pfirst_0, _Plast_0);
             }
             else if (_Mid2 == _Last)
             {
-                _Mid1 = (std.ak*)((uint)_Mid1 - 24);
-                _Pfirst = (std.ak*)((uint)_Pfirst - 24);
+                _Mid1 = (std.StdString*)((uint)_Mid1 - 24);
+                _Pfirst = (std.StdString*)((uint)_Pfirst - 24);
                 if (_Mid1 != _Pfirst)
                 {
                     SwapStrings(_Mid1, _Pfirst);
                 }
 
-                _Plast = (std.ak*)((uint)_Plast - 24);
+                _Plast = (std.StdString*)((uint)_Plast - 24);
                 SwapStrings(_Pfirst, _Plast);
             }
             else
             {
-                _Mid1 = (std.ak*)((uint)_Mid1 - 24);
+                _Mid1 = (std.StdString*)((uint)_Mid1 - 24);
                 SwapStrings(_Mid2, _Mid1);
-                _Mid2 = (std.ak*)((uint)_Mid2 + 24);
+                _Mid2 = (std.StdString*)((uint)_Mid2 + 24);
             }
         }
 
@@ -323,19 +323,19 @@ internal partial class Module1
         return self;
     }
 
-    internal static unsafe std.ak* MoveAssignString(std.ak* self, std.ak* _Right)
+    internal static unsafe std.StdString* MoveAssignString(std.StdString* self, std.StdString* _Right)
     {
         if (self != _Right)
         {
             var tmp0_this = self;
-            akt(tmp0_this, true, 0u);
+            TidyString(tmp0_this, true, 0u);
             var tmp1_this = self;
             TakeStringContents(tmp1_this, _Right);
         }
         return self;
     }
 
-    internal static unsafe void GuessMedian(std.ak* _First, std.ak* _Mid, std.ak* _Last, std.ao* _Pred)
+    internal static unsafe void GuessMedian(std.StdString* _First, std.StdString* _Mid, std.StdString* _Last, std.StringLess* _Pred)
     {
         var _Size = (int)(((uint)_Last - (uint)_First) / 24);
         if (40 < _Size)
@@ -343,11 +343,11 @@ internal partial class Module1
             var _Delta = (uint)((_Size + 1) / 8);
             var _Deltalo = (int)_Delta * 48;
             var _Deltahi = (int)_Delta * 24;
-            MedianOfThree(_First, (std.ak*)((uint)_First + _Deltahi), (std.ak*)(_Deltalo + (uint)_First), _Pred);
-            MedianOfThree((std.ak*)((uint)_Mid - _Deltahi), _Mid, (std.ak*)(_Deltahi + (uint)_Mid), _Pred);
-            var _Plast = (std.ak*)((uint)_Last - _Deltahi);
-            MedianOfThree((std.ak*)((uint)_Last - _Deltalo), _Plast, _Last, _Pred);
-            MedianOfThree((std.ak*)((uint)_First + _Deltahi), _Mid, _Plast, _Pred);
+            MedianOfThree(_First, (std.StdString*)((uint)_First + _Deltahi), (std.StdString*)(_Deltalo + (uint)_First), _Pred);
+            MedianOfThree((std.StdString*)((uint)_Mid - _Deltahi), _Mid, (std.StdString*)(_Deltahi + (uint)_Mid), _Pred);
+            var _Plast = (std.StdString*)((uint)_Last - _Deltahi);
+            MedianOfThree((std.StdString*)((uint)_Last - _Deltalo), _Plast, _Last, _Pred);
+            MedianOfThree((std.StdString*)((uint)_First + _Deltahi), _Mid, _Plast, _Pred);
         }
         else
         {
@@ -355,7 +355,7 @@ internal partial class Module1
         }
     }
 
-    internal static unsafe void PopHeapHole(std.ak* _First, int _Hole, int _Bottom, std.ak* _Val, std.ao* _Pred)
+    internal static unsafe void PopHeapHole(std.StdString* _First, int _Hole, int _Bottom, std.StdString* _Val, std.StringLess* _Pred)
     {
         var _Idx = _Hole;
         var _Bottom0 = _Hole;
@@ -363,19 +363,19 @@ internal partial class Module1
         for (_Idx0 = (_Bottom - 1) / 2; _Hole < _Idx0;)
         {
             _Bottom0 = _Bottom0 * 2 + 2;
-            if (akl((std.ak*)((uint)_First + _Bottom0 * 24), (std.ak*)((uint)_First + _Bottom0 * 24 - 24)) < 0)
+            if (CompareStrings((std.StdString*)((uint)_First + _Bottom0 * 24), (std.StdString*)((uint)_First + _Bottom0 * 24 - 24)) < 0)
                 --_Bottom0;
 
-            var tmp0_this = (std.ak*)((uint)_First + _Hole * 24);
-            var tmp1_this = (std.ak*)((uint)_First + _Bottom0 * 24);
+            var tmp0_this = (std.StdString*)((uint)_First + _Hole * 24);
+            var tmp1_this = (std.StdString*)((uint)_First + _Bottom0 * 24);
             MoveAssignString(tmp0_this, tmp1_this);
             _Hole = _Bottom0;
         }
 
         if (_Bottom0 == _Idx0 && _Bottom % 2 == 0)
         {
-            var tmp2_this = (std.ak*)((uint)_First + _Hole * 24);
-            var tmp3_this = (std.ak*)((uint)_First + _Bottom * 24 - 24);
+            var tmp2_this = (std.StdString*)((uint)_First + _Hole * 24);
+            var tmp3_this = (std.StdString*)((uint)_First + _Bottom * 24 - 24);
             MoveAssignString(tmp2_this, tmp3_this);
             _Hole = _Bottom - 1;
         }
@@ -383,37 +383,37 @@ internal partial class Module1
         PushHeap(_First, _Hole, _Idx, _Val, _Pred);
     }
 
-    internal static unsafe void MedianOfThree(std.ak* _First, std.ak* _Mid, std.ak* _Last, std.ao* _Pred)
+    internal static unsafe void MedianOfThree(std.StdString* _First, std.StdString* _Mid, std.StdString* _Last, std.StringLess* _Pred)
     {
-        if (akl(_Mid, _First) < 0)
+        if (CompareStrings(_Mid, _First) < 0)
         {
             SwapStrings(_Mid, _First);
         }
 
-        if (akl(_Last, _Mid) < 0)
+        if (CompareStrings(_Last, _Mid) < 0)
         {
             SwapStrings(_Last, _Mid);
-            if (akl(_Mid, _First) < 0)
+            if (CompareStrings(_Mid, _First) < 0)
                 SwapStrings(_Mid, _First);
         }
     }
 
-    internal static unsafe void PushHeap(std.ak* _First, int _Hole, int _Top, std.ak* _Val, std.ao* _Pred)
+    internal static unsafe void PushHeap(std.StdString* _First, int _Hole, int _Top, std.StdString* _Val, std.StringLess* _Pred)
     {
         for (var _Idx = (_Hole - 1) / 2; _Top < _Hole;)
         {
-            var _Newval = (std.ak*)((uint)_First + _Idx * 24);
-            if (akl(_Newval, _Val) >= 0)
+            var _Newval = (std.StdString*)((uint)_First + _Idx * 24);
+            if (CompareStrings(_Newval, _Val) >= 0)
                 break;
 
-            var tmp0_this = (std.ak*)((uint)_First + _Hole * 24);
+            var tmp0_this = (std.StdString*)((uint)_First + _Hole * 24);
             var tmp1_this = _Newval;
             MoveAssignString(tmp0_this, tmp1_this);
             _Hole = _Idx;
             _Idx = (_Idx - 1) / 2;
         }
 
-        var tmp2_this = (std.ak*)((uint)_First + _Hole * 24);
+        var tmp2_this = (std.StdString*)((uint)_First + _Hole * 24);
         var tmp3_this = _Val;
         MoveAssignString(tmp2_this, tmp3_this);
     }
@@ -499,15 +499,15 @@ internal partial class Module1
     }
 
 
-    internal static unsafe void DestroyRigidBodyList(mem.cp* self)
+    internal static unsafe void DestroyRigidBodyList(mem.RigidBodyList* self)
     {
-        var tmp0_this = (std.dd*)self;
+        var tmp0_this = (std.RigidBodyDescriptionVector*)self;
         TidyRigidBodyDescriptions(tmp0_this);
     }
 
-    internal static unsafe void DestroyJointList(mem.cq* self)
+    internal static unsafe void DestroyJointList(mem.JointList* self)
     {
-        var tmp0_this = (std.db*)self;
+        var tmp0_this = (std.JointDescriptionVector*)self;
         Tidy52ByteVector(tmp0_this);
     }
 
@@ -516,9 +516,9 @@ internal partial class Module1
         *(int*)((uint)self + 4) = (int)entity;
     }
 
-    internal static unsafe void DestroyCsVector(mem.cs* self)
+    internal static unsafe void DestroyCsVector(mem.PointerVectorHolder* self)
     {
-        var tmp0_this = (std.cz*)self;
+        var tmp0_this = (std.PointerVector*)self;
         TidyPointerVector(tmp0_this);
     }
 
@@ -535,7 +535,7 @@ internal partial class Module1
 
     internal static unsafe GAME.AttachPoint* GetAttachPoint(MIFManager* self, uint index)
     {
-        var tmp0_this = (std.cy*)((uint)self + 84);
+        var tmp0_this = (std.EditorAttachPointVector*)((uint)self + 84);
         if (index >= (uint)((*(int*)((uint)tmp0_this + 4) - *(int*)tmp0_this) / 120))
             return null;
 
@@ -554,7 +554,7 @@ internal partial class Module1
 
     internal static unsafe int GetAttachPointEntryCount(MIFManager* self, int attachPoint)
     {
-        var tmp0_this = (std.df*)(*(int*)((uint)self + 84) + attachPoint * 120 + 108);
+        var tmp0_this = (std.AttachedEntityVector*)(*(int*)((uint)self + 84) + attachPoint * 120 + 108);
         return (*(int*)((uint)tmp0_this + 4) - *(int*)tmp0_this) / 28;
     }
 
@@ -572,32 +572,32 @@ internal partial class Module1
 
     internal static unsafe void DestroyCu(GAME.cu* self)
     {
-        var tmp0_this = (std.aw*)self;
-        akr(tmp0_this);
+        var tmp0_this = (std.StringVector*)self;
+        TidyStringVector(tmp0_this);
     }
 
     internal static unsafe void ClearAll(MIFManager* self)
     {
-        var tmp0_this = (std.dd*)((uint)self + 252);
+        var tmp0_this = (std.RigidBodyDescriptionVector*)((uint)self + 252);
         ClearRigidBodies(tmp0_this);
 
         *(int*)((uint)self + 268) = *(int*)((uint)self + 264);
         while (*(int*)((uint)self + 292) != 0)
         {
-            var tmp1_this = (std.cw*)((uint)self + 276);
-            apf(tmp1_this);
+            var tmp1_this = (std.PointerDeque*)((uint)self + 276);
+            PopBackDeque(tmp1_this);
         }
 
         while (*(int*)((uint)self + 312) != 0)
         {
-            var tmp2_this = (std.cw*)((uint)self + 296);
-            apf(tmp2_this);
+            var tmp2_this = (std.PointerDeque*)((uint)self + 296);
+            PopBackDeque(tmp2_this);
         }
     }
 
     internal static unsafe void DestroyRigidBodyUndo(MIFManager.RigidBodyUndo* self)
     {
-        var tmp0_this = (std.dd*)self;
+        var tmp0_this = (std.RigidBodyDescriptionVector*)self;
         TidyRigidBodyDescriptions(tmp0_this);
     }
 
@@ -626,14 +626,14 @@ internal partial class Module1
         return (RigidBodyDescription*)((int)(_Pos * 204u) + *(int*)((uint)self + 252));
     }
 
-    internal static unsafe mem.cp* GetRigidBodies(MIFManager* self)
+    internal static unsafe mem.RigidBodyList* GetRigidBodies(MIFManager* self)
     {
-        return (mem.cp*)((uint)self + 252);
+        return (mem.RigidBodyList*)((uint)self + 252);
     }
 
     internal static unsafe void AddRigidBody(MIFManager* self, RigidBodyDescription* rigidBody)
     {
-        var tmp0_this = (std.dd*)((uint)self + 252);
+        var tmp0_this = (std.RigidBodyDescriptionVector*)((uint)self + 252);
         PushBackRigidBody(tmp0_this, rigidBody);
     }
 
@@ -652,33 +652,33 @@ internal partial class Module1
         return (GAME.JointDescription*)((int)(_Pos * 52u) + *(int*)((uint)self + 264));
     }
 
-    internal static unsafe mem.cq* GetJoints(MIFManager* self)
+    internal static unsafe mem.JointList* GetJoints(MIFManager* self)
     {
-        return (mem.cq*)((uint)self + 264);
+        return (mem.JointList*)((uint)self + 264);
     }
 
     internal static unsafe void AddJoint(MIFManager* self, JointDescription* joint)
     {
-        var tmp0_this = (std.db*)((uint)self + 264);
+        var tmp0_this = (std.JointDescriptionVector*)((uint)self + 264);
         aom(tmp0_this, joint);
     }
 
-    internal static unsafe CreateEntity* GetCreateEntity(std.cv* self, uint _Pos)
+    internal static unsafe CreateEntity* GetCreateEntity(std.CreateEntityVector* self, uint _Pos)
     {
         return (CreateEntity*)((int)(_Pos * 48u) + *(int*)self);
     }
 
-    internal static unsafe uint GetCreateEntityCount(std.cv* self)
+    internal static unsafe uint GetCreateEntityCount(std.CreateEntityVector* self)
     {
         return (uint)((*(int*)((uint)self + 4) - *(int*)self) / 48);
     }
 
-    internal static unsafe void DestroyCreateEntityVector(std.cv* self)
+    internal static unsafe void DestroyCreateEntityVector(std.CreateEntityVector* self)
     {
         TidyCreateEntities(self);
     }
 
-    internal static unsafe void ClearEditorAttachPoints(std.cy* self)
+    internal static unsafe void ClearEditorAttachPoints(std.EditorAttachPointVector* self)
     {
         var _First = *(int*)self;
         var _Last = *(int*)((uint)self + 4);
@@ -695,7 +695,7 @@ internal partial class Module1
         *(int*)((uint)self + 4) = *(int*)self;
     }
 
-    internal static unsafe void PushBackEditorAttachPoint(std.cy* self, GAME.MIFManager.EditorAttachPoint* _Val)
+    internal static unsafe void PushBackEditorAttachPoint(std.EditorAttachPointVector* self, GAME.MIFManager.EditorAttachPoint* _Val)
     {
         var _Myptr = *(int*)((uint)self + 4);
         if ((uint)_Val < (uint)_Myptr && !((uint)(*(int*)self) > (uint)_Val))
@@ -704,7 +704,7 @@ internal partial class Module1
             var _Off = ((uint)_Val - (uint)_Lo) / 120;
             if (_Myptr == *(int*)((uint)self + 8))
             {
-                apj(self, 1u);
+                ReserveEditorAttachPoints(self, 1u);
             }
 
             var _First = (MIFManager.EditorAttachPoint*)(*(int*)((uint)self + 4));
@@ -734,7 +734,7 @@ internal partial class Module1
         {
             if (_Myptr == *(int*)((uint)self + 8))
             {
-                apj(self, 1u);
+                ReserveEditorAttachPoints(self, 1u);
             }
 
             var _First = (MIFManager.EditorAttachPoint*)(*(int*)((uint)self + 4));
@@ -760,46 +760,46 @@ internal partial class Module1
         }
     }
 
-    internal static unsafe MIFManager.EditorAttachPoint* GetEditorAttachPoint(std.cy* self, uint _Pos)
+    internal static unsafe MIFManager.EditorAttachPoint* GetEditorAttachPoint(std.EditorAttachPointVector* self, uint _Pos)
     {
         return (MIFManager.EditorAttachPoint*)((int)(_Pos * 120u) + *(int*)self);
     }
 
-    internal static unsafe uint GetEditorAttachPointCount(std.cy* self)
+    internal static unsafe uint GetEditorAttachPointCount(std.EditorAttachPointVector* self)
     {
         return (uint)((*(int*)((uint)self + 4) - *(int*)self) / 120);
     }
 
-    internal static unsafe std.cx* EditorAttachPointsEnd(std.cy* self, std.cx* result)
+    internal static unsafe std.EditorAttachPointIterator* EditorAttachPointsEnd(std.EditorAttachPointVector* self, std.EditorAttachPointIterator* result)
     {
         *(int*)result = *(int*)((uint)self + 4);
         return result;
     }
 
-    internal static unsafe std.cx* EditorAttachPointsBegin(std.cy* self, std.cx* result)
+    internal static unsafe std.EditorAttachPointIterator* EditorAttachPointsBegin(std.EditorAttachPointVector* self, std.EditorAttachPointIterator* result)
     {
         *(int*)result = *(int*)self;
         return result;
     }
 
-    internal static unsafe void DestroyEditorAttachPointVector(std.cy* self)
+    internal static unsafe void DestroyEditorAttachPointVector(std.EditorAttachPointVector* self)
     {
         TidyEditorAttachPoints(self);
     }
 
-    internal static unsafe std.da* JointsEnd(std.db* self, std.da* result)
+    internal static unsafe std.JointDescriptionIterator* JointsEnd(std.JointDescriptionVector* self, std.JointDescriptionIterator* result)
     {
         *(int*)result = *(int*)((uint)self + 4);
         return result;
     }
 
-    internal static unsafe std.da* JointsBegin(std.db* self, std.da* result)
+    internal static unsafe std.JointDescriptionIterator* JointsBegin(std.JointDescriptionVector* self, std.JointDescriptionIterator* result)
     {
         *(int*)result = *(int*)self;
         return result;
     }
 
-    internal static unsafe void ClearRigidBodies(std.dd* self)
+    internal static unsafe void ClearRigidBodies(std.RigidBodyDescriptionVector* self)
     {
         var _First = *(int*)self;
         var _Last = *(int*)((uint)self + 4);
@@ -815,7 +815,7 @@ internal partial class Module1
         *(int*)((uint)self + 4) = *(int*)self;
     }
 
-    internal static unsafe void PushBackRigidBody(std.dd* self, RigidBodyDescription* _Val)
+    internal static unsafe void PushBackRigidBody(std.RigidBodyDescriptionVector* self, RigidBodyDescription* _Val)
     {
         var _Myptr = *(int*)((uint)self + 4);
         if ((uint)_Val < (uint)_Myptr && !((uint)(*(int*)self) > (uint)_Val))
@@ -824,7 +824,7 @@ internal partial class Module1
             var _Off = ((uint)_Val - (uint)_Lo) / 204;
             if (_Myptr == *(int*)((uint)self + 8))
             {
-                app(self, 1u);
+                ReserveRigidBodyDescriptions(self, 1u);
             }
 
             var _First = (RigidBodyDescription*)(*(int*)((uint)self + 4));
@@ -852,7 +852,7 @@ internal partial class Module1
         {
             if (_Myptr == *(int*)((uint)self + 8))
             {
-                app(self, 1u);
+                ReserveRigidBodyDescriptions(self, 1u);
             }
 
             var _First = (RigidBodyDescription*)(*(int*)((uint)self + 4));
@@ -876,19 +876,19 @@ internal partial class Module1
         }
     }
 
-    internal static unsafe std.dc* RigidBodiesBegin(std.dd* self, std.dc* result)
+    internal static unsafe std.RigidBodyDescriptionIterator* RigidBodiesBegin(std.RigidBodyDescriptionVector* self, std.RigidBodyDescriptionIterator* result)
     {
         *(int*)result = *(int*)self;
         return result;
     }
 
-    internal static unsafe std.de* AttachPointEntriesBegin(std.df* self, std.de* result)
+    internal static unsafe std.AttachedEntityIterator* AttachPointEntriesBegin(std.AttachedEntityVector* self, std.AttachedEntityIterator* result)
     {
         *(int*)result = *(int*)self;
         return result;
     }
 
-    internal static unsafe void PushBackFusedBone(std.dg* self, FusedBone* _Val)
+    internal static unsafe void PushBackFusedBone(std.FusedBoneVector* self, FusedBone* _Val)
     {
         var _Myptr = *(int*)((uint)self + 4);
         if ((uint)_Val < (uint)_Myptr && !((uint)(*(int*)self) > (uint)_Val))
@@ -897,7 +897,7 @@ internal partial class Module1
             var _Off = ((uint)_Val - (uint)_Lo) / 76;
             if (_Myptr == *(int*)((uint)self + 8))
             {
-                apv(self, 1u);
+                ReserveFusedBones(self, 1u);
             }
 
             var _First = (FusedBone*)(*(int*)((uint)self + 4));
@@ -925,7 +925,7 @@ internal partial class Module1
         {
             if (_Myptr == *(int*)((uint)self + 8))
             {
-                apv(self, 1u);
+                ReserveFusedBones(self, 1u);
             }
 
             var _First = (FusedBone*)(*(int*)((uint)self + 4));

@@ -7,43 +7,43 @@ using System.Runtime.InteropServices;
 
 namespace std
 {
-	[StructLayout(LayoutKind.Sequential, Size = 24)] public struct ak { }	// string
-	[StructLayout(LayoutKind.Sequential, Size = 24)] public struct ax { }	// string value
-	public struct ay { [StructLayout(LayoutKind.Sequential, Size = 16)] public struct _Bxty { } }	// string buffer union
-	[StructLayout(LayoutKind.Sequential, Size = 12)] public struct aw { }	// vector<string>
-	[StructLayout(LayoutKind.Sequential, Size = 4)] public struct al { }	// vector<string> iterator
-	[StructLayout(LayoutKind.Sequential, Size = 4)] public struct bd { }	// vector<string> iterator
-	public struct bf { }	// allocator<string>
-	public struct ao { }	// less<string>
-	[StructLayout(LayoutKind.Sequential, Size = 8)] public struct bh { }	// iterator pair
-	[StructLayout(LayoutKind.Sequential, Size = 12)] public struct cv { }	// vector of 48-byte CreateEntity
-	[StructLayout(LayoutKind.Sequential, Size = 12)] public struct cy { }	// vector of 120-byte EditorAttachPoint
-	[StructLayout(LayoutKind.Sequential, Size = 4)] public struct cx { }
-	[StructLayout(LayoutKind.Sequential, Size = 12)] public struct cz { }	// vector<T*>
-	[StructLayout(LayoutKind.Sequential, Size = 12)] public struct db { }	// vector of 52-byte JointDescription
-	[StructLayout(LayoutKind.Sequential, Size = 4)] public struct da { }
-	public struct dk { }
-	[StructLayout(LayoutKind.Sequential, Size = 12)] public struct dd { }	// vector of 204-byte RigidBodyDescription
-	[StructLayout(LayoutKind.Sequential, Size = 4)] public struct dc { }
-	[StructLayout(LayoutKind.Sequential, Size = 4)] public struct cl { }
-	[StructLayout(LayoutKind.Sequential, Size = 12)] public struct df { }	// vector of 28-byte AttachedEntity
-	[StructLayout(LayoutKind.Sequential, Size = 4)] public struct de { }
-	[StructLayout(LayoutKind.Sequential, Size = 4)] public struct cb { }
-	[StructLayout(LayoutKind.Sequential, Size = 12)] public struct dg { }	// vector of 76-byte FusedBone
-	[StructLayout(LayoutKind.Sequential, Size = 20)] public struct cw { }	// deque<T*>
-	[StructLayout(LayoutKind.Sequential, Size = 16)] public struct ej { }	// vector<bool>
-	[StructLayout(LayoutKind.Sequential, Size = 12)] public struct ep { }	// its vector<unsigned int>
-	[StructLayout(LayoutKind.Sequential, Size = 8)] public struct dw { }	// bit iterators
-	[StructLayout(LayoutKind.Sequential, Size = 8)] public struct dx { }
-	[StructLayout(LayoutKind.Sequential, Size = 8)] public struct eg { }	// tree: head +0, size +4
-	[StructLayout(LayoutKind.Sequential, Size = 8)] public struct eb { }
-	[StructLayout(LayoutKind.Sequential, Size = 8)] public struct em { }
-	[StructLayout(LayoutKind.Sequential, Size = 104)] public struct el { }	// tree node
-	[StructLayout(LayoutKind.Sequential, Size = 4)] public struct dv { }
-	[StructLayout(LayoutKind.Sequential, Size = 4)] public struct ee { }
-	[StructLayout(LayoutKind.Sequential, Size = 88)] public struct ed { }	// tree value pair
-	[StructLayout(LayoutKind.Sequential, Size = 4)] public struct di { }
-	[StructLayout(LayoutKind.Sequential, Size = 12)] public struct eh { }	// vector of 48-byte items
+	[StructLayout(LayoutKind.Sequential, Size = 24)] public struct StdString { }	// string
+	[StructLayout(LayoutKind.Sequential, Size = 24)] public struct StringValue { }	// string value
+	public struct StringStorage { [StructLayout(LayoutKind.Sequential, Size = 16)] public struct _Bxty { } }	// string buffer union
+	[StructLayout(LayoutKind.Sequential, Size = 12)] public struct StringVector { }	// vector<string>
+	[StructLayout(LayoutKind.Sequential, Size = 4)] public struct StringVectorIterator { }	// vector<string> iterator
+	[StructLayout(LayoutKind.Sequential, Size = 4)] public struct StringVectorConstIterator { }	// vector<string> iterator
+	public struct StringAllocator { }	// allocator<string>
+	public struct StringLess { }	// less<string>
+	[StructLayout(LayoutKind.Sequential, Size = 8)] public struct StringPointerPair { }	// iterator pair
+	[StructLayout(LayoutKind.Sequential, Size = 12)] public struct CreateEntityVector { }	// vector of 48-byte CreateEntity
+	[StructLayout(LayoutKind.Sequential, Size = 12)] public struct EditorAttachPointVector { }	// vector of 120-byte EditorAttachPoint
+	[StructLayout(LayoutKind.Sequential, Size = 4)] public struct EditorAttachPointIterator { }
+	[StructLayout(LayoutKind.Sequential, Size = 12)] public struct PointerVector { }	// vector<T*>
+	[StructLayout(LayoutKind.Sequential, Size = 12)] public struct JointDescriptionVector { }	// vector of 52-byte JointDescription
+	[StructLayout(LayoutKind.Sequential, Size = 4)] public struct JointDescriptionIterator { }
+	public struct JointDescriptionAllocator { }
+	[StructLayout(LayoutKind.Sequential, Size = 12)] public struct RigidBodyDescriptionVector { }	// vector of 204-byte RigidBodyDescription
+	[StructLayout(LayoutKind.Sequential, Size = 4)] public struct RigidBodyDescriptionIterator { }
+	[StructLayout(LayoutKind.Sequential, Size = 4)] public struct RigidBodyDescriptionConstIterator { }
+	[StructLayout(LayoutKind.Sequential, Size = 12)] public struct AttachedEntityVector { }	// vector of 28-byte AttachedEntity
+	[StructLayout(LayoutKind.Sequential, Size = 4)] public struct AttachedEntityIterator { }
+	[StructLayout(LayoutKind.Sequential, Size = 4)] public struct AttachedEntityConstIterator { }
+	[StructLayout(LayoutKind.Sequential, Size = 12)] public struct FusedBoneVector { }	// vector of 76-byte FusedBone
+	[StructLayout(LayoutKind.Sequential, Size = 20)] public struct PointerDeque { }	// deque<T*>
+	[StructLayout(LayoutKind.Sequential, Size = 16)] public struct BitVector { }	// vector<bool>
+	[StructLayout(LayoutKind.Sequential, Size = 12)] public struct BitVectorWords { }	// its vector<unsigned int>
+	[StructLayout(LayoutKind.Sequential, Size = 8)] public struct BitIterator { }	// bit iterators
+	[StructLayout(LayoutKind.Sequential, Size = 8)] public struct BitConstIterator { }
+	[StructLayout(LayoutKind.Sequential, Size = 8)] public struct SoundTree { }	// tree: head +0, size +4
+	[StructLayout(LayoutKind.Sequential, Size = 8)] public struct SoundTreeHolder { }
+	[StructLayout(LayoutKind.Sequential, Size = 8)] public struct SoundTreeValue { }
+	[StructLayout(LayoutKind.Sequential, Size = 104)] public struct SoundTreeNode { }	// tree node
+	[StructLayout(LayoutKind.Sequential, Size = 4)] public struct SoundTreeIterator { }
+	[StructLayout(LayoutKind.Sequential, Size = 4)] public struct SoundTreeConstIterator { }
+	[StructLayout(LayoutKind.Sequential, Size = 88)] public struct SoundEntry { }	// tree value pair
+	[StructLayout(LayoutKind.Sequential, Size = 4)] public struct SingleNodeHolder { }
+	[StructLayout(LayoutKind.Sequential, Size = 12)] public struct Vector48 { }	// vector of 48-byte items
 	public struct dq { }
 	public struct dr { }
 	public struct _Container_base12 { }
@@ -75,7 +75,7 @@ namespace std
 			throw new InvalidOperationException("invalid parameter");
 		}
 
-		public static void bei()
+		public static void ThrowBadArrayNewLength()
 		{
 			throw new OutOfMemoryException("bad array new length");
 		}
@@ -109,12 +109,12 @@ namespace std
 		}
 
 		// --- string ---
-		static uint Size(ak* s) { return *(uint*)((byte*)s + 16); }
-		static uint Capacity(ak* s) { return *(uint*)((byte*)s + 20); }
-		static sbyte* Chars(ak* s) { return Capacity(s) >= 16 ? *(sbyte**)s : (sbyte*)s; }
+		static uint Size(StdString* s) { return *(uint*)((byte*)s + 16); }
+		static uint Capacity(StdString* s) { return *(uint*)((byte*)s + 20); }
+		static sbyte* Chars(StdString* s) { return Capacity(s) >= 16 ? *(sbyte**)s : (sbyte*)s; }
 
 		// _Tidy: frees a heap buffer (keeping the first newSize chars inline) and leaves a short string.
-		public static void akt(ak* s, bool built, uint newSize)
+		public static void TidyString(StdString* s, bool built, uint newSize)
 		{
 			if (built && Capacity(s) >= 16)
 			{
@@ -129,7 +129,7 @@ namespace std
 		}
 
 		// assign(const char*, size)
-		public static ak* apx(ak* s, sbyte* source, uint count)
+		public static StdString* AssignChars(StdString* s, sbyte* source, uint count)
 		{
 			uint capacity = Capacity(s) < 16 ? 15 : Capacity(s);
 			if (count > capacity)
@@ -137,7 +137,7 @@ namespace std
 				uint newCapacity = count | 15;
 				sbyte* p = (sbyte*)Allocate(newCapacity + 1);
 				memmove(p, source, count);
-				akt(s, true, 0);
+				TidyString(s, true, 0);
 				*(sbyte**)s = p;
 				*(uint*)((byte*)s + 20) = newCapacity;
 			}
@@ -149,24 +149,24 @@ namespace std
 		}
 
 		// assign(const string&, offset, count)
-		public static ak* akn(ak* s, ak* source, uint offset, uint count)
+		public static StdString* AssignSubstring(StdString* s, StdString* source, uint offset, uint count)
 		{
 			uint size = Size(source);
 			if (offset > size)
 				throw new ArgumentOutOfRangeException("offset");
-			return apx(s, Chars(source) + offset, Math.Min(count, size - offset));
+			return AssignChars(s, Chars(source) + offset, Math.Min(count, size - offset));
 		}
 
 		// copy constructor
-		public static void akp(ak* s, ak* source)
+		public static void CopyConstructString(StdString* s, StdString* source)
 		{
 			*(uint*)((byte*)s + 20) = 15;
 			*(uint*)((byte*)s + 16) = 0;
 			*(sbyte*)s = 0;
-			apx(s, Chars(source), Size(source));
+			AssignChars(s, Chars(source), Size(source));
 		}
 
-		public static int akl(ak* left, ak* right)
+		public static int CompareStrings(StdString* left, StdString* right)
 		{
 			uint l = Size(left), r = Size(right);
 			byte* a = (byte*)Chars(left), b = (byte*)Chars(right);
@@ -177,7 +177,7 @@ namespace std
 		}
 
 		// swaps the 16-byte buffer unions
-		public static void akz(ak* left, ak* right)
+		public static void SwapStringBuffers(StdString* left, StdString* right)
 		{
 			for (int i = 0; i < 16; i++)
 			{
@@ -188,9 +188,9 @@ namespace std
 		}
 
 		// allocator<string>::construct(where, value)
-		public static void ark(bf* allocator, ak* where, ak* value)
+		public static void ConstructString(StringAllocator* allocator, StdString* where, StdString* value)
 		{
-			akp(where, value);
+			CopyConstructString(where, value);
 		}
 
 		// --- vectors ---
@@ -219,35 +219,35 @@ namespace std
 			v[0] = v[1] = v[2] = 0;
 		}
 
-		public static void apw(aw* vector, uint count) { Reserve(vector, count, 24); }
-		public static void apj(cy* vector, uint count) { Reserve(vector, count, 120); }
-		public static void app(dd* vector, uint count) { Reserve(vector, count, 204); }
-		public static void apv(dg* vector, uint count) { Reserve(vector, count, 76); }
+		public static void ReserveStrings(StringVector* vector, uint count) { Reserve(vector, count, 24); }
+		public static void ReserveEditorAttachPoints(EditorAttachPointVector* vector, uint count) { Reserve(vector, count, 120); }
+		public static void ReserveRigidBodyDescriptions(RigidBodyDescriptionVector* vector, uint count) { Reserve(vector, count, 204); }
+		public static void ReserveFusedBones(FusedBoneVector* vector, uint count) { Reserve(vector, count, 76); }
 
 		// vector<string> tidy
-		public static void akr(aw* vector)
+		public static void TidyStringVector(StringVector* vector)
 		{
 			for (int s = *(int*)vector; s != *((int*)vector + 1); s += 24)
-				akt((ak*)s, true, 0);
+				TidyString((StdString*)s, true, 0);
 			Tidy(vector, 24);
 		}
 
 		// vector of 28-byte entries that begin with a string
-		public static void apr(df* vector)
+		public static void TidyAttachedEntities(AttachedEntityVector* vector)
 		{
 			for (int s = *(int*)vector; s != *((int*)vector + 1); s += 28)
-				akt((ak*)s, true, 0);
+				TidyString((StdString*)s, true, 0);
 			Tidy(vector, 28);
 		}
 
 		// vector<unsigned int> tidy (vector<bool> storage)
-		public static void axo(ep* storage)
+		public static void TidyBitVectorWords(BitVectorWords* storage)
 		{
 			Tidy(storage, 4);
 		}
 
 		// vector<bool>::at
-		public static bool awp(ej* bits, uint index)
+		public static bool BitVectorAt(BitVector* bits, uint index)
 		{
 			if (index >= *(uint*)((byte*)bits + 12))
 				throw new ArgumentOutOfRangeException("index", "invalid vector<bool> subscript");
@@ -255,7 +255,7 @@ namespace std
 		}
 
 		// deque<T*>::pop_back
-		public static void apf(cw* deque)
+		public static void PopBackDeque(PointerDeque* deque)
 		{
 			int* d = (int*)deque;
 			if (--d[4] == 0)
@@ -263,7 +263,7 @@ namespace std
 		}
 
 		// tree: a new head node (left, parent, right point to itself; black; nil)
-		public static void* axu(em* tree)
+		public static void* NewTreeHeadNode(SoundTreeValue* tree)
 		{
 			byte* node = (byte*)Allocate(104);
 			*(int*)node = *(int*)(node + 4) = *(int*)(node + 8) = (int)node;
@@ -276,9 +276,9 @@ namespace std
 
 namespace mem
 {
-	[StructLayout(LayoutKind.Sequential, Size = 12)] public struct aq { }	// vector<string> holder
-	[StructLayout(LayoutKind.Sequential, Size = 12)] public struct cp { }	// vector of RigidBodyDescription
-	[StructLayout(LayoutKind.Sequential, Size = 12)] public struct cq { }	// vector of JointDescription
-	[StructLayout(LayoutKind.Sequential, Size = 12)] public struct cs { }	// vector<T*>
-	[StructLayout(LayoutKind.Sequential, Size = 12)] public struct ec { }	// vector of 48-byte items
+	[StructLayout(LayoutKind.Sequential, Size = 12)] public struct StringVectorHolder { }	// vector<string> holder
+	[StructLayout(LayoutKind.Sequential, Size = 12)] public struct RigidBodyList { }	// vector of RigidBodyDescription
+	[StructLayout(LayoutKind.Sequential, Size = 12)] public struct JointList { }	// vector of JointDescription
+	[StructLayout(LayoutKind.Sequential, Size = 12)] public struct PointerVectorHolder { }	// vector<T*>
+	[StructLayout(LayoutKind.Sequential, Size = 12)] public struct Vector48Holder { }	// vector of 48-byte items
 }

@@ -35,7 +35,7 @@ namespace Tests.Viewer
 
 		public void Click(string handler) { Call(Form, handler, null, EventArgs.Empty); }
 
-		public string Name(uint point) { return Module1.ReadString((std.ak*)((byte*)Module1.GetAttachPoint(Mif, point) + 56)); }
+		public string Name(uint point) { return Module1.ReadString((std.StdString*)((byte*)Module1.GetAttachPoint(Mif, point) + 56)); }
 	}
 
 	[Collection("Viewer")]
@@ -88,7 +88,7 @@ namespace Tests.Viewer
 			byte* point = (byte*)Module1.GetAttachPoint(rig.Mif, 0);
 			Assert.Equal("a rather long weapon point name", rig.Name(0));
 			Assert.Equal(3, *(int*)(point + 48));
-			Assert.Equal("sword.msh, axe", Module1.ReadString((std.ak*)(point + 80)));
+			Assert.Equal("sword.msh, axe", Module1.ReadString((std.StdString*)(point + 80)));
 			Assert.Equal(0, *(int*)(*(byte**)(point + 104) + 24));
 			Assert.Equal(1, *(int*)(*(byte**)(point + 104) + 28 + 24));
 			PointForm.Close();
@@ -194,7 +194,7 @@ namespace Tests.Viewer
 			Module1.FuseRigidBodies(rig.Backend, new System.Collections.Generic.List<int> { 1, 2 });
 			rig.Click("menuItemFileSaveMIF_Click");
 			Assert.True(ViewerBackend.Load(rig.Backend, "man.msh"));
-			Assert.Equal("spine+head", Module1.ReadString((std.ak*)Module1.GetRigidBody(rig.Mif, 1)));
+			Assert.Equal("spine+head", Module1.ReadString((std.StdString*)Module1.GetRigidBody(rig.Mif, 1)));
 			Assert.Equal(1, *(int*)((byte*)Module1.GetRigidBody(rig.Mif, 1) + 24));
 		}
 	}

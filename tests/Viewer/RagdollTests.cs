@@ -19,7 +19,7 @@ namespace Tests.Viewer
 		uint Bodies { get { return Module1.GetRigidBodyCount(rig.Mif); } }
 		uint Joints { get { return Module1.GetJointCount(rig.Mif); } }
 		byte* Body(uint i) { return (byte*)Module1.GetRigidBody(rig.Mif, i); }
-		string BodyName(uint i) { return Module1.ReadString((std.ak*)Body(i)); }
+		string BodyName(uint i) { return Module1.ReadString((std.StdString*)Body(i)); }
 		IntPtr Entity { get { return (IntPtr)(*(int*)((byte*)rig.Backend + 56)); } }
 
 		// A skeleton whose arm has a hand, with the default physics data.
@@ -106,7 +106,7 @@ namespace Tests.Viewer
 			form.fuseButton_Click(null, EventArgs.Empty);
 			Assert.Equal(4u, Bodies);
 			Assert.Equal("spine+head", BodyName(1));
-			Assert.Equal("head", Module1.ReadString(*(std.ak**)(Body(1) + 32)));
+			Assert.Equal("head", Module1.ReadString(*(std.StdString**)(Body(1) + 32)));
 			list.SetItemChecked(0, true);
 			form.Close();
 			Assert.Equal(0, Body(0)[201]);

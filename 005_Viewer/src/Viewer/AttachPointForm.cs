@@ -92,9 +92,9 @@ namespace Viewer
 				control.Enabled = attachPoint != null;
 			if (attachPoint != null)
 			{
-				this.nameBox.Text = Module1.ReadString((std.ak*)((byte*)attachPoint + 56));
+				this.nameBox.Text = Module1.ReadString((std.StdString*)((byte*)attachPoint + 56));
 				this.boneCombo.SelectedIndex = Math.Min(*(int*)((byte*)attachPoint + 48), this.boneCombo.Items.Count - 1);
-				this.recordBox.Text = Module1.ReadString((std.ak*)((byte*)attachPoint + 80));
+				this.recordBox.Text = Module1.ReadString((std.StdString*)((byte*)attachPoint + 80));
 				this.FillOptions(attachPoint);
 			}
 			else
@@ -138,11 +138,11 @@ namespace Viewer
 		{
 			if (this.filling)
 				return;
-			std.ak record;
+			std.StdString record;
 			Module1.InitString(&record);
 			Module1.WriteString(&record, this.recordBox.Text);
 			Module1.SetSelectedAttachPointRecord(this.viewer.Backend, &record);
-			std.Crt.akt(&record, true, 0u);
+			std.Crt.TidyString(&record, true, 0u);
 			Module1.RefreshAttachPoints(this.viewer.Backend);
 			this.filling = true;
 			this.FillOptions(Module1.GetSelectedAttachPoint(this.viewer.Backend));

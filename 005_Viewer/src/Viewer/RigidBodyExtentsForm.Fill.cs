@@ -9,7 +9,7 @@ namespace Viewer
 			this.RigidBodyListBox.Items.Clear();
 			for (uint body = 0; body < Module1.GetRigidBodyCount(manager); body++)
 			{
-				this.RigidBodyListBox.Items.Add(Module1.ReadString((std.ak*)Module1.GetRigidBody(manager, body)));
+				this.RigidBodyListBox.Items.Add(Module1.ReadString((std.StdString*)Module1.GetRigidBody(manager, body)));
 			}
 		}
 	}

@@ -44,7 +44,7 @@ namespace Viewer
 			for (uint body = 0; body < Module1.GetRigidBodyCount(manager); body++)
 			{
 				((byte*)Module1.GetRigidBody(manager, body))[201] = 0;
-				this.bodyList.Items.Add(Module1.ReadString((std.ak*)Module1.GetRigidBody(manager, body)));
+				this.bodyList.Items.Add(Module1.ReadString((std.StdString*)Module1.GetRigidBody(manager, body)));
 			}
 		}
 

@@ -49,7 +49,7 @@ namespace Viewer
 			for (uint joint = 0; joint < Module1.GetJointCount(manager); joint++)
 			{
 				int* ends = (int*)Module1.GetJoint(manager, joint);
-				this.jointList.Items.Add(Module1.ReadString((std.ak*)Module1.GetRigidBody(manager, (uint)ends[0])) + " - " + Module1.ReadString((std.ak*)Module1.GetRigidBody(manager, (uint)ends[1])));
+				this.jointList.Items.Add(Module1.ReadString((std.StdString*)Module1.GetRigidBody(manager, (uint)ends[0])) + " - " + Module1.ReadString((std.StdString*)Module1.GetRigidBody(manager, (uint)ends[1])));
 			}
 			this.EnableValues();
 		}

@@ -46,9 +46,9 @@ namespace Viewer
 			GAME.ViewerEntity* entity = *(GAME.ViewerEntity**)((byte*)backend + 56);
 			GAME.ViewerEngine.baw(entity);
 			Module1.DestroyMifManager(Module1.GetMifManager(backend));
-			Module1.DestroyBitVector((std.ej*)((byte*)backend + 464));
-			Module1.DestroyBitVector((std.ej*)((byte*)backend + 488));
-			std.Crt.akt(Module1.GetCurrentName(backend), true, 0);
+			Module1.DestroyBitVector((std.BitVector*)((byte*)backend + 464));
+			Module1.DestroyBitVector((std.BitVector*)((byte*)backend + 488));
+			std.Crt.TidyString(Module1.GetCurrentName(backend), true, 0);
 			GAME.ViewerEngine.DestroyEntity(entity);
 			GAME.Memory.Delete(backend, (uint)sizeof(ViewerBackend));
 		}
@@ -164,14 +164,14 @@ namespace Viewer
 						GAME.AttachPoint* point = Module1.GetAttachPoint(mif, i);
 						PointF p = GAME.ViewerEngine.Project(camera, viewport, Module1.GetAttachPointPosition(mif, point));
 						g.FillRectangle(i == Module1.GetSelectedAttachPoint(mif) ? Brushes.Yellow : Brushes.Cyan, p.X - 3, p.Y - 3, 6, 6);
-						string label = Module1.ReadString((std.ak*)((byte*)point + 56));
+						string label = Module1.ReadString((std.StdString*)((byte*)point + 56));
 						for (int e = 0; b[481] != 0 && e < Module1.GetAttachPointEntryCount(mif, (int)i); e++)
 						{
 							byte* entry = *(byte**)((byte*)point + 104) + e * 28;
 							if (*(int*)(entry + 24) == 1)
 							{
 								g.DrawRectangle(Pens.Cyan, p.X - 8, p.Y - 8, 16, 16);
-								label += " [" + Module1.ReadString((std.ak*)entry) + "]";
+								label += " [" + Module1.ReadString((std.StdString*)entry) + "]";
 							}
 						}
 						g.DrawString(label, font, Brushes.Cyan, p.X + 5, p.Y - 6);
