@@ -52,7 +52,7 @@ internal partial class Module1
             byte* last = *(byte**)((byte*)vector + 4);
             for (byte* item = first; item != last; item += 48)
             {
-                ask((GAME.CreateEntity*)item, 0u);
+                DestroyCreateEntity((GAME.CreateEntity*)item, 0u);
             }
             first = *(byte**)vector;
             Deallocate(first, (uint)((*(byte**)((byte*)vector + 8) - first) / 48), 48u);
@@ -187,13 +187,13 @@ internal partial class Module1
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
-    internal static unsafe bool IsSeparatorPunctuation(GAME.cu* tokenizer, sbyte c)
+    internal static unsafe bool IsSeparatorPunctuation(GAME.Tokenizer* tokenizer, sbyte c)
     {
         return c > 0 && c != '-' && c != '.' && c != '_' && ispunct(c) != 0;
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
-    internal static unsafe bool IsDelimiter(GAME.cu* tokenizer, sbyte c)
+    internal static unsafe bool IsDelimiter(GAME.Tokenizer* tokenizer, sbyte c)
     {
         bool whitespace = c > 0 && (isspace(c) != 0 || c == '\n' || c == '\r');
         return whitespace || IsSeparatorPunctuation(tokenizer, c);
@@ -312,7 +312,7 @@ internal partial class Module1
         byte* gizmo = (byte*)manager;
         for (int index = 0; index < 8; index++)
         {
-            bgu(baj(entity), index, (GAME.Vec3*)((byte*)bfw((GAME.TransformGizmo*)gizmo) + 36));
+            SetLatticeCorner(GetEntityLattice(entity), index, (GAME.Vec3*)((byte*)bfw((GAME.TransformGizmo*)gizmo) + 36));
             gizmo += 148;
         }
     }
@@ -382,10 +382,10 @@ internal partial class Module1
 
     internal static unsafe void ReadCoords(GAME.BinaryReader* reader, GAME.Coords* value)
     {
-        ate(reader, (GAME.Vec3*)value);
-        ate(reader, (GAME.Vec3*)((byte*)value + 12));
-        ate(reader, (GAME.Vec3*)((byte*)value + 24));
-        ate(reader, (GAME.Vec3*)((byte*)value + 36));
+        ReadVec3(reader, (GAME.Vec3*)value);
+        ReadVec3(reader, (GAME.Vec3*)((byte*)value + 12));
+        ReadVec3(reader, (GAME.Vec3*)((byte*)value + 24));
+        ReadVec3(reader, (GAME.Vec3*)((byte*)value + 36));
     }
 
     internal static unsafe GAME.PhysicsRigidBody2.CreateParams* InitRigidBodyCreateParams(GAME.PhysicsRigidBody2.CreateParams* createParams)
@@ -394,7 +394,7 @@ internal partial class Module1
         *(int*)p = 0;
         *(sbyte*)(p + 4) = 1;
         *(int*)(p + 8) = 0;
-        bgt((GAME.Coords*)(p + 12));
+        SetIdentity((GAME.Coords*)(p + 12));
         *(float*)(p + 60) = 0f;
         *(float*)(p + 64) = 0f;
         *(float*)(p + 68) = 0f;
@@ -427,7 +427,7 @@ internal partial class Module1
         {
             asp((Viewer.FFDManager*)((byte*)backend + 688), entity);
         }
-        bah(entity, ffdMode);
+        SetEntityFfd(entity, ffdMode);
         *(bool*)((byte*)backend + 484) = ffdMode;
     }
 
@@ -450,7 +450,7 @@ internal partial class Module1
 
     internal static unsafe void SetViewAnimation(Viewer.ViewerBackend* backend, [MarshalAs(UnmanagedType.U1)] bool viewAnimation)
     {
-        baf(*(GAME.ViewerEntity**)((byte*)backend + 56), viewAnimation);
+        SetEntityAnimate(*(GAME.ViewerEntity**)((byte*)backend + 56), viewAnimation);
     }
 
     internal static unsafe void SetViewAttachments(Viewer.ViewerBackend* backend, [MarshalAs(UnmanagedType.U1)] bool viewAttachments)
@@ -465,10 +465,10 @@ internal partial class Module1
 
     internal static unsafe int GetMeshElementCount(Viewer.ViewerBackend* backend)
     {
-        GAME.GraphicsMesh* mesh = bal(*(GAME.ViewerEntity**)((byte*)backend + 56));
+        GAME.GraphicsMesh* mesh = GetEntityMesh(*(GAME.ViewerEntity**)((byte*)backend + 56));
         if (mesh != null)
         {
-            return (int)bee(mesh);
+            return (int)GetMeshBoneCount(mesh);
         }
         return 0;
     }
@@ -568,23 +568,23 @@ internal partial class Module1
 
     internal static unsafe void SetEntityOption(Viewer.ViewerBackend* backend, [MarshalAs(UnmanagedType.U1)] bool value)
     {
-        bag(*(GAME.ViewerEntity**)((byte*)backend + 56), value);
+        SetEntityLockRootBone(*(GAME.ViewerEntity**)((byte*)backend + 56), value);
     }
 
     internal static unsafe void SetSimulationEnabled(Viewer.ViewerBackend* backend, [MarshalAs(UnmanagedType.U1)] bool state)
     {
         *(bool*)((byte*)backend + 1888) = state;
         GAME.ViewerEntity* entity = *(GAME.ViewerEntity**)((byte*)backend + 56);
-        ban(entity, 0);
-        if (bal(entity) != null)
+        SetEntityTime(entity, 0);
+        if (GetEntityMesh(entity) != null)
         {
             if (state)
             {
-                bav(entity, *((byte*)backend + 1889) != 0);
+                StartSimulation(entity, *((byte*)backend + 1889) != 0);
             }
             else
             {
-                baw(entity);
+                StopSimulation(entity);
             }
         }
     }
@@ -622,11 +622,11 @@ internal partial class Module1
 
     internal static unsafe void SetTime(Viewer.ViewerBackend* backend, int time)
     {
-        GAME.GraphicsAnim* animation = bam(*(GAME.ViewerEntity**)((byte*)backend + 56));
+        GAME.GraphicsAnim* animation = GetEntityAnimation(*(GAME.ViewerEntity**)((byte*)backend + 56));
         if (animation != null)
         {
-            double duration = (float)(bgx(animation) - 1u) * 1000d;
-            float length = (float)Math.Floor((float)(duration / (float)bgw(animation)) + 0.5f);
+            double duration = (float)(GetAnimationFrameCount(animation) - 1u) * 1000d;
+            float length = (float)Math.Floor((float)(duration / (float)GetAnimationFps(animation)) + 0.5f);
             *(int*)((byte*)backend + 456) = (int)WrapRange(time, 0f, length + 1f);
         }
         else
@@ -686,12 +686,12 @@ internal partial class Module1
 
     internal static unsafe GAME.GraphicsMesh* GetMesh(Viewer.ViewerBackend* backend)
     {
-        return bal(*(GAME.ViewerEntity**)((byte*)backend + 56));
+        return GetEntityMesh(*(GAME.ViewerEntity**)((byte*)backend + 56));
     }
 
     internal static unsafe GAME.GraphicsAnim* GetAnimation(Viewer.ViewerBackend* backend)
     {
-        return bam(*(GAME.ViewerEntity**)((byte*)backend + 56));
+        return GetEntityAnimation(*(GAME.ViewerEntity**)((byte*)backend + 56));
     }
 
     internal static unsafe void UpdateMifManager(Viewer.ViewerBackend* backend)
@@ -706,12 +706,12 @@ internal partial class Module1
 
     internal static unsafe void DestroySoundEntry(SoundEntry* entry)
     {
-        bhl((GAME.SoundDescriptor*)((byte*)entry + 4));
+        DestroySoundDescriptor((GAME.SoundDescriptor*)((byte*)entry + 4));
     }
 
     internal static unsafe GAME.SkeletalPose* GetSkeletalPose(Viewer.ViewerBackend* backend)
     {
-        return bao(*(GAME.ViewerEntity**)((byte*)backend + 56));
+        return GetEntityPose(*(GAME.ViewerEntity**)((byte*)backend + 56));
     }
 
     internal static unsafe void SetSelectedJoint(Viewer.ViewerBackend* backend, uint j)
@@ -765,7 +765,7 @@ internal partial class Module1
         {
             EraseSubtree(tree, *(SoundTreeNode**)((byte*)node + 8));
             SoundTreeNode* next = *(SoundTreeNode**)node;
-            bhl((GAME.SoundDescriptor*)((byte*)node + 20));
+            DestroySoundDescriptor((GAME.SoundDescriptor*)((byte*)node + 20));
             Deallocate(node, 1u, 104u);
             node = next;
         }

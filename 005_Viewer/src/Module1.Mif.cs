@@ -266,7 +266,7 @@ internal partial class Module1
         byte* point = stackalloc byte[120];
         for (int i = 0; i < 120; i++)
             point[i] = 0;
-        bgt((Coords*)(point + 4));
+        SetIdentity((Coords*)(point + 4));
         *(int*)(point + 4 + 48) = GetBoneCount(self) > 0 ? 0 : -1;
         InitString((StdString*)(point + 4 + 56));
         InitString((StdString*)(point + 4 + 80));
@@ -309,7 +309,7 @@ internal partial class Module1
     {
         for (int i = 0; i < 148; i++)
             ((byte*)self)[i] = 0;
-        bgt((Coords*)self);
+        SetIdentity((Coords*)self);
         *(int*)((byte*)self + 52) = -1;
         *(int*)((byte*)self + 64) = 1;
         return self;
@@ -454,7 +454,7 @@ internal partial class Module1
     // FFD switched on: the gizmos start on the lattice's corners.
     internal static unsafe void asp(Viewer.FFDManager* manager, ViewerEntity* entity)
     {
-        FfdLattice* lattice = baj(entity);
+        FfdLattice* lattice = GetEntityLattice(entity);
         byte* gizmo = (byte*)manager;
         for (int index = 0; index < 8; index++)
         {

@@ -33,7 +33,7 @@ internal partial class Module1
         InitString((StdString*)fused);
         WriteString((StdString*)fused, name);
         *(int*)(fused + 24) = bone;
-        bgt((Coords*)(fused + 28));
+        SetIdentity((Coords*)(fused + 28));
         PushBackFusedBone((FusedBoneVector*)(body + 32), (FusedBone*)fused);
         TidyString((StdString*)fused, true, 0u);
     }

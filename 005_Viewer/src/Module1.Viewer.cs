@@ -126,7 +126,7 @@ internal partial class Module1
     // Despite its name: the animation's frames per second (frame * 1000 / GetDuration = ms).
     internal static unsafe int GetDuration(GraphicsAnim* anim)
     {
-        return (int)bgw(anim);
+        return (int)GetAnimationFps(anim);
     }
 
     [return: MarshalAs(UnmanagedType.U1)]

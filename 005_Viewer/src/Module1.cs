@@ -466,7 +466,7 @@ internal partial class Module1
 
     internal static unsafe GAME.Coords* MultiplyCoords(Coords* self, Coords* c1, Coords* c2)
     {
-        bgt(self);
+        SetIdentity(self);
         var r = (float*)self;
         var a = (float*)c1;
         var b = (float*)c2;
@@ -524,7 +524,7 @@ internal partial class Module1
 
     internal static unsafe void SetPose(MIFManager* self, SkeletalPose* pose)
     {
-        bep((SkeletalPose*)((uint)self + 60), pose);
+        AssignPose((SkeletalPose*)((uint)self + 60), pose);
         anx(self);
     }
 
@@ -570,7 +570,7 @@ internal partial class Module1
         bfv(tmp0_this, mode);
     }
 
-    internal static unsafe void DestroyCu(GAME.cu* self)
+    internal static unsafe void DestroyTokenizer(GAME.Tokenizer* self)
     {
         var tmp0_this = (std.StringVector*)self;
         TidyStringVector(tmp0_this);

@@ -1,6 +1,6 @@
 // Plain stand-in for the game engine's pieces the Viewer uses: the shown entity (a mesh and an animation in the
 // text forms of MeshFile.cs, its pose, animation and root-bone switches), its camera and viewport, a GDI+ canvas,
-// the lighting file, and the short-named engine entry points the Viewer's Module1 calls (imported there with
+// the lighting file, and the engine entry points the Viewer's Module1 calls (imported there with
 // "using static GAME.ViewerEngine"). Drawing is Render.cs's, with the overlays the View menu switches.
 using System;
 using System.Collections.Generic;
@@ -144,7 +144,7 @@ namespace GAME
 		public System.IO.BinaryReader Get() { return (System.IO.BinaryReader)GCHandle.FromIntPtr(reader).Target; }
 	}
 
-	[StructLayout(LayoutKind.Sequential, Size = 12)] public struct cu { }	// tokeniser: vector<string> at +0
+	[StructLayout(LayoutKind.Sequential, Size = 12)] public struct Tokenizer { }	// tokeniser: vector<string> at +0
 	[StructLayout(LayoutKind.Sequential, Size = 48)] public struct CreateEntity { }
 	[StructLayout(LayoutKind.Sequential, Size = 84)] public struct SoundDescriptor { }
 
@@ -168,24 +168,24 @@ namespace GAME
 			Memory.Delete(e, (uint)sizeof(ViewerEntity));
 		}
 
-		public static GraphicsMesh* bal(ViewerEntity* e) { return e->mesh; }
-		public static GraphicsAnim* bam(ViewerEntity* e) { return e->anim; }
-		public static void baf(ViewerEntity* e, bool animate) { e->animate = animate; ban(e, e->time); }
-		public static void bag(ViewerEntity* e, bool lockRootBone) { e->lockRootBone = lockRootBone; ban(e, e->time); }
-		public static void bah(ViewerEntity* e, bool ffd) { FfdLattice.Get((IntPtr)e)->enabled = ffd ? 1 : 0; }
-		public static FfdLattice* baj(ViewerEntity* e) { return FfdLattice.Get((IntPtr)e); }
-		public static void bgu(FfdLattice* lattice, int index, Vec3* point) { lattice->SetCorner(index, *point); }
-		public static SkeletalPose* bao(ViewerEntity* e) { return &e->pose; }
-		public static void bav(ViewerEntity* e, bool jointBreaking) { Simulation.Start((IntPtr)e, jointBreaking); }
-		public static void baw(ViewerEntity* e) { Simulation.Stop((IntPtr)e); }
-		public static uint bee(GraphicsMesh* m) { return (uint)m->GetFile().Bones.Count; }
-		public static uint bgw(GraphicsAnim* a) { return (uint)a->GetFile().Fps; }
-		public static uint bgx(GraphicsAnim* a) { return (uint)a->GetFile().Frames; }
+		public static GraphicsMesh* GetEntityMesh(ViewerEntity* e) { return e->mesh; }
+		public static GraphicsAnim* GetEntityAnimation(ViewerEntity* e) { return e->anim; }
+		public static void SetEntityAnimate(ViewerEntity* e, bool animate) { e->animate = animate; SetEntityTime(e, e->time); }
+		public static void SetEntityLockRootBone(ViewerEntity* e, bool lockRootBone) { e->lockRootBone = lockRootBone; SetEntityTime(e, e->time); }
+		public static void SetEntityFfd(ViewerEntity* e, bool ffd) { FfdLattice.Get((IntPtr)e)->enabled = ffd ? 1 : 0; }
+		public static FfdLattice* GetEntityLattice(ViewerEntity* e) { return FfdLattice.Get((IntPtr)e); }
+		public static void SetLatticeCorner(FfdLattice* lattice, int index, Vec3* point) { lattice->SetCorner(index, *point); }
+		public static SkeletalPose* GetEntityPose(ViewerEntity* e) { return &e->pose; }
+		public static void StartSimulation(ViewerEntity* e, bool jointBreaking) { Simulation.Start((IntPtr)e, jointBreaking); }
+		public static void StopSimulation(ViewerEntity* e) { Simulation.Stop((IntPtr)e); }
+		public static uint GetMeshBoneCount(GraphicsMesh* m) { return (uint)m->GetFile().Bones.Count; }
+		public static uint GetAnimationFps(GraphicsAnim* a) { return (uint)a->GetFile().Fps; }
+		public static uint GetAnimationFrameCount(GraphicsAnim* a) { return (uint)a->GetFile().Frames; }
 
 		// Sets the entity's time (ms) and poses its bones: bind pose plus the animation's offsets at that time
 		// (the root bone's own offset taken out while it is locked), or where a running ragdoll holds them (a bone
 		// without a body of its own follows the body of its nearest ancestor that has one).
-		public static void ban(ViewerEntity* e, int time)
+		public static void SetEntityTime(ViewerEntity* e, int time)
 		{
 			e->time = time;
 			e->pose.mesh = e->mesh;
@@ -211,12 +211,12 @@ namespace GAME
 						p = new Vec3(held.x + mesh.Bones[i].Position.x - mesh.Bones[a].Position.x, held.y + mesh.Bones[i].Position.y - mesh.Bones[a].Position.y, held.z + mesh.Bones[i].Position.z - mesh.Bones[a].Position.z);
 						break;
 					}
-				bgt(e->pose.bones + i);
+				SetIdentity(e->pose.bones + i);
 				*(Vec3*)((byte*)(e->pose.bones + i) + 36) = p;
 			}
 		}
 
-		public static void bgt(Coords* c)
+		public static void SetIdentity(Coords* c)
 		{
 			float* m = (float*)c;
 			for (int i = 0; i < 12; i++)
@@ -224,7 +224,7 @@ namespace GAME
 		}
 
 		// SkeletalPose assignment
-		public static void bep(SkeletalPose* target, SkeletalPose* source)
+		public static void AssignPose(SkeletalPose* target, SkeletalPose* source)
 		{
 			if (target->count != source->count)
 			{
@@ -236,7 +236,7 @@ namespace GAME
 			Buffer.MemoryCopy(source->bones, target->bones, source->count * sizeof(Coords), source->count * sizeof(Coords));
 		}
 
-		public static void ate(BinaryReader* reader, Vec3* v)
+		public static void ReadVec3(BinaryReader* reader, Vec3* v)
 		{
 			System.IO.BinaryReader r = reader->Get();
 			v->x = r.ReadSingle();
@@ -244,8 +244,8 @@ namespace GAME
 			v->z = r.ReadSingle();
 		}
 
-		public static void ask(CreateEntity* e, uint flags) { }
-		public static void bhl(SoundDescriptor* s) { }
+		public static void DestroyCreateEntity(CreateEntity* e, uint flags) { }
+		public static void DestroySoundDescriptor(SoundDescriptor* s) { }
 
 		// A lighting file: lines "light DX DY DZ R G B" (direction the light shines, colour 0-255), '#' comments.
 		// At least one light; false (and the lights unchanged) when a line can't be read.

@@ -44,7 +44,7 @@ namespace Viewer
 		internal static void Destroy(ViewerBackend* backend)
 		{
 			GAME.ViewerEntity* entity = *(GAME.ViewerEntity**)((byte*)backend + 56);
-			GAME.ViewerEngine.baw(entity);
+			GAME.ViewerEngine.StopSimulation(entity);
 			Module1.DestroyMifManager(Module1.GetMifManager(backend));
 			Module1.DestroyBitVector((std.BitVector*)((byte*)backend + 464));
 			Module1.DestroyBitVector((std.BitVector*)((byte*)backend + 488));
@@ -90,8 +90,8 @@ namespace Viewer
 		internal static void Update(ViewerBackend* backend)
 		{
 			GAME.ViewerEntity* entity = *(GAME.ViewerEntity**)((byte*)backend + 56);
-			GAME.ViewerEngine.ban(entity, Module1.GetTime(backend));
-			Module1.SetPose(Module1.GetMifManager(backend), GAME.ViewerEngine.bao(entity));
+			GAME.ViewerEngine.SetEntityTime(entity, Module1.GetTime(backend));
+			Module1.SetPose(Module1.GetMifManager(backend), GAME.ViewerEngine.GetEntityPose(entity));
 			Module1.UpdateMifManager(backend);
 		}
 
