@@ -70,7 +70,7 @@ internal partial class Module1
             byte* last = *(byte**)((byte*)vector + 4);
             for (byte* item = first; item != last; item += 120)
             {
-                amr((GAME.AttachPoint*)(item + 4));
+                DestroyAttachPoint((GAME.AttachPoint*)(item + 4));
             }
             first = *(byte**)vector;
             Deallocate(first, (uint)((*(byte**)((byte*)vector + 8) - first) / 120), 120u);
@@ -86,7 +86,7 @@ internal partial class Module1
         byte* newLast = last - count * 120u;
         for (byte* item = newLast; item != last; item += 120)
         {
-            amr((GAME.AttachPoint*)(item + 4));
+            DestroyAttachPoint((GAME.AttachPoint*)(item + 4));
         }
         *(byte**)((byte*)vector + 4) = newLast;
     }
@@ -103,7 +103,7 @@ internal partial class Module1
         }
     }
 
-    internal static unsafe void Tidy52ByteVector(JointDescriptionVector* vector)
+    internal static unsafe void TidyJointDescriptions(JointDescriptionVector* vector)
     {
         byte* first = *(byte**)vector;
         if (first != null)
@@ -123,7 +123,7 @@ internal partial class Module1
             byte* last = *(byte**)((byte*)vector + 4);
             for (byte* item = first; item != last; item += 204)
             {
-                beq((GAME.RigidBodyDescription*)item);
+                DestroyRigidBody((GAME.RigidBodyDescription*)item);
             }
             first = *(byte**)vector;
             Deallocate(first, (uint)((*(byte**)((byte*)vector + 8) - first) / 204), 204u);
@@ -159,7 +159,7 @@ internal partial class Module1
         for (byte* source = (byte*)first; source != (byte*)last; source += 120, target += 120)
         {
             *target = *source;
-            bod((GAME.AttachPoint*)(target + 4), (GAME.AttachPoint*)(source + 4));
+            AssignAttachPoint((GAME.AttachPoint*)(target + 4), (GAME.AttachPoint*)(source + 4));
         }
         return (GAME.MIFManager.EditorAttachPoint*)target;
     }
@@ -225,7 +225,7 @@ internal partial class Module1
     {
         _Any_tag anyTag = default(_Any_tag);
         _General_ptr_iterator_tag iteratorTag = default(_General_ptr_iterator_tag);
-        return asd(first, last, dest, allocator, iteratorTag, anyTag);
+        return UninitializedCopyTagged(first, last, dest, allocator, iteratorTag, anyTag);
     }
 
     internal static unsafe StringVectorConstIterator* End(StringVector* vector, StringVectorConstIterator* result)
@@ -287,7 +287,7 @@ internal partial class Module1
         byte* gizmo = (byte*)manager;
         for (int i = 0; i < 8; i++)
         {
-            bgl((GAME.TransformGizmo*)gizmo);
+            ConstructTransformGizmo((GAME.TransformGizmo*)gizmo);
             gizmo += 148;
         }
         return manager;
@@ -302,7 +302,7 @@ internal partial class Module1
         byte* gizmo = (byte*)manager;
         for (int i = 0; i < 8; i++)
         {
-            bfj((GAME.TransformGizmo*)gizmo, canvas, camera, viewport);
+            DrawTransformGizmo((GAME.TransformGizmo*)gizmo, canvas, camera, viewport);
             gizmo += 148;
         }
     }
@@ -312,7 +312,7 @@ internal partial class Module1
         byte* gizmo = (byte*)manager;
         for (int index = 0; index < 8; index++)
         {
-            SetLatticeCorner(GetEntityLattice(entity), index, (GAME.Vec3*)((byte*)bfw((GAME.TransformGizmo*)gizmo) + 36));
+            SetLatticeCorner(GetEntityLattice(entity), index, (GAME.Vec3*)((byte*)GetTransformGizmoCoords((GAME.TransformGizmo*)gizmo) + 36));
             gizmo += 148;
         }
     }
@@ -323,7 +323,7 @@ internal partial class Module1
         byte* gizmo = (byte*)manager;
         for (int i = 0; i < 8; i++)
         {
-            bgc((GAME.TransformGizmo*)gizmo, camera, viewport, button, state, position);
+            HandleTransformGizmoMouseButton((GAME.TransformGizmo*)gizmo, camera, viewport, button, state, position);
             gizmo += 148;
         }
         return true;
@@ -335,7 +335,7 @@ internal partial class Module1
         byte* gizmo = (byte*)manager;
         for (int i = 0; i < 8; i++)
         {
-            bfz((GAME.TransformGizmo*)gizmo, camera, viewport, position);
+            HandleTransformGizmoMouseMove((GAME.TransformGizmo*)gizmo, camera, viewport, position);
             gizmo += 148;
         }
         return true;
@@ -425,7 +425,7 @@ internal partial class Module1
         GAME.ViewerEntity* entity = *(GAME.ViewerEntity**)((byte*)backend + 56);
         if (ffdMode)
         {
-            asp((Viewer.FFDManager*)((byte*)backend + 688), entity);
+            PlaceFfdGizmos((Viewer.FFDManager*)((byte*)backend + 688), entity);
         }
         SetEntityFfd(entity, ffdMode);
         *(bool*)((byte*)backend + 484) = ffdMode;
@@ -503,33 +503,33 @@ internal partial class Module1
     {
         GAME.MIFManager* manager = (GAME.MIFManager*)((byte*)backend + 60);
         int selected = GetSelectedAttachPoint(manager);
-        amh(manager, selected, newName);
+        RenameAttachPoint(manager, selected, newName);
     }
 
     internal static unsafe void SetSelectedAttachPointBone(Viewer.ViewerBackend* backend, sbyte* newBone)
     {
         GAME.MIFManager* manager = (GAME.MIFManager*)((byte*)backend + 60);
         int selected = GetSelectedAttachPoint(manager);
-        ami(manager, selected, newBone);
+        SetAttachPointBone(manager, selected, newBone);
     }
 
     internal static unsafe void SetSelectedAttachPointRecord(Viewer.ViewerBackend* backend, StdString* recordName)
     {
         GAME.MIFManager* manager = (GAME.MIFManager*)((byte*)backend + 60);
         int selected = GetSelectedAttachPoint(manager);
-        amj(manager, selected, recordName);
+        SetAttachPointRecord(manager, selected, recordName);
     }
 
     internal static unsafe void RefreshAttachPoints(Viewer.ViewerBackend* backend)
     {
-        amo((GAME.MIFManager*)((byte*)backend + 60));
+        RefreshGizmo((GAME.MIFManager*)((byte*)backend + 60));
     }
 
     internal static unsafe void SetSelectedAttachPointOption(Viewer.ViewerBackend* backend, int i)
     {
         GAME.MIFManager* manager = (GAME.MIFManager*)((byte*)backend + 60);
         int selected = GetSelectedAttachPoint(manager);
-        aml(manager, selected, i);
+        ChooseAttachPointOption(manager, selected, i);
     }
 
     internal static unsafe int GetSelectedAttachPointOptionCount(Viewer.ViewerBackend* backend)
@@ -543,7 +543,7 @@ internal partial class Module1
     {
         GAME.MIFManager* manager = (GAME.MIFManager*)((byte*)backend + 60);
         int selected = GetSelectedAttachPoint(manager);
-        return amn(manager, selected, i);
+        return GetAttachPointOption(manager, selected, i);
     }
 
     internal static unsafe StdString* GetCurrentName(Viewer.ViewerBackend* backend)
@@ -602,22 +602,22 @@ internal partial class Module1
     internal static unsafe void SetCameraYaw(Viewer.ViewerBackend* backend, float cameraYaw)
     {
         *(float*)((byte*)backend + 520) = cameraYaw;
-        avy(backend);
+        UpdateCameraOrbit(backend);
     }
 
     internal static unsafe void SetCameraPitch(Viewer.ViewerBackend* backend, float cameraPitch)
     {
-        float limit = (float)(akb * 0.5 - aka);
+        float limit = (float)(Math.PI * 0.5 - PitchMargin);
         float pitch = cameraPitch > -limit ? cameraPitch : -limit;
         *(float*)((byte*)backend + 524) = pitch < limit ? pitch : limit;
-        avy(backend);
+        UpdateCameraOrbit(backend);
     }
 
     internal static unsafe void SetCameraDistance(Viewer.ViewerBackend* backend, float cameraDistance)
     {
         float distance = cameraDistance > 0.1f ? cameraDistance : 0.1f;
         *(float*)((byte*)backend + 528) = distance < 50f ? distance : 50f;
-        avy(backend);
+        UpdateCameraOrbit(backend);
     }
 
     internal static unsafe void SetTime(Viewer.ViewerBackend* backend, int time)
@@ -696,10 +696,10 @@ internal partial class Module1
 
     internal static unsafe void UpdateMifManager(Viewer.ViewerBackend* backend)
     {
-        ams((GAME.MIFManager*)((byte*)backend + 60));
+        UpdateSimulationAndGizmo((GAME.MIFManager*)((byte*)backend + 60));
     }
 
-    internal static unsafe void DestroyEc(mem.Vector48Holder* value)
+    internal static unsafe void DestroyVector48Holder(mem.Vector48Holder* value)
     {
         Tidy48ByteVector((Vector48*)value);
     }

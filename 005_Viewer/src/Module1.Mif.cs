@@ -83,7 +83,7 @@ internal partial class Module1
         for (int i = 0; i < 316; i++)
             ((byte*)self)[i] = 0;
         *(int*)((uint)self + 96) = -1;
-        bgl((TransformGizmo*)((uint)self + 104));
+        ConstructTransformGizmo((TransformGizmo*)((uint)self + 104));
     }
 
     internal static unsafe void DestroyMifManager(MIFManager* self)
@@ -132,7 +132,7 @@ internal partial class Module1
     }
 
     // rename
-    internal static unsafe void amh(MIFManager* self, int index, sbyte* name)
+    internal static unsafe void RenameAttachPoint(MIFManager* self, int index, sbyte* name)
     {
         AttachPoint* point = GetAttachPoint(self, (uint)index);
         if (point != null)
@@ -140,16 +140,16 @@ internal partial class Module1
     }
 
     // bone, by name (the point keeps its offset)
-    internal static unsafe void ami(MIFManager* self, int index, sbyte* bone)
+    internal static unsafe void SetAttachPointBone(MIFManager* self, int index, sbyte* bone)
     {
         AttachPoint* point = GetAttachPoint(self, (uint)index);
         if (point != null)
             *(int*)((byte*)point + 48) = FindBone(self, new string(bone));
-        anx(self);
+        SyncAttachPointGizmo(self);
     }
 
     // record: its options are the comma-separated entity names it holds; the first one is chosen
-    internal static unsafe void amj(MIFManager* self, int index, StdString* record)
+    internal static unsafe void SetAttachPointRecord(MIFManager* self, int index, StdString* record)
     {
         AttachPoint* point = GetAttachPoint(self, (uint)index);
         if (point == null)
@@ -169,7 +169,7 @@ internal partial class Module1
     }
 
     // chooses option i (the entity drawn at the point)
-    internal static unsafe void aml(MIFManager* self, int index, int option)
+    internal static unsafe void ChooseAttachPointOption(MIFManager* self, int index, int option)
     {
         AttachPoint* point = GetAttachPoint(self, (uint)index);
         if (point == null)
@@ -180,7 +180,7 @@ internal partial class Module1
     }
 
     // name of option i
-    internal static unsafe StdString* amn(MIFManager* self, int index, int option)
+    internal static unsafe StdString* GetAttachPointOption(MIFManager* self, int index, int option)
     {
         AttachPoint* point = GetAttachPoint(self, (uint)index);
         if (point == null || option < 0 || option >= GetAttachPointEntryCount(self, index))
@@ -189,20 +189,20 @@ internal partial class Module1
     }
 
     // refresh: the gizmo follows the (changed) selected point
-    internal static unsafe void amo(MIFManager* self)
+    internal static unsafe void RefreshGizmo(MIFManager* self)
     {
-        anx(self);
+        SyncAttachPointGizmo(self);
     }
 
     // per update: the physics steps and the gizmo follows the selected point
-    internal static unsafe void ams(MIFManager* self)
+    internal static unsafe void UpdateSimulationAndGizmo(MIFManager* self)
     {
         Simulation.Update();
-        anx(self);
+        SyncAttachPointGizmo(self);
     }
 
     // after a new pose: the gizmo sits on the selected attach point; while it is dragged the point follows it
-    internal static unsafe void anx(MIFManager* self)
+    internal static unsafe void SyncAttachPointGizmo(MIFManager* self)
     {
         TransformGizmo* gizmo = (TransformGizmo*)((uint)self + 104);
         int selected = GetSelectedAttachPoint(self);
@@ -229,7 +229,7 @@ internal partial class Module1
     }
 
     // copy-construct, assign, destroy
-    internal static unsafe void amq(AttachPoint* self, AttachPoint* source)
+    internal static unsafe void CopyConstructAttachPoint(AttachPoint* self, AttachPoint* source)
     {
         memmove(self, source, 56);
         CopyConstructString((StdString*)((byte*)self + 56), (StdString*)((byte*)source + 56));
@@ -244,16 +244,16 @@ internal partial class Module1
         }
     }
 
-    internal static unsafe void bod(AttachPoint* self, AttachPoint* source)
+    internal static unsafe void AssignAttachPoint(AttachPoint* self, AttachPoint* source)
     {
         if (self != source)
         {
-            amr(self);
-            amq(self, source);
+            DestroyAttachPoint(self);
+            CopyConstructAttachPoint(self, source);
         }
     }
 
-    internal static unsafe void amr(AttachPoint* self)
+    internal static unsafe void DestroyAttachPoint(AttachPoint* self)
     {
         TidyString((StdString*)((byte*)self + 56), true, 0u);
         TidyString((StdString*)((byte*)self + 80), true, 0u);
@@ -275,9 +275,9 @@ internal partial class Module1
             number++;
         WriteString((StdString*)(point + 4 + 56), "AttachPoint" + number);
         PushBackEditorAttachPoint((EditorAttachPointVector*)((uint)self + 84), (MIFManager.EditorAttachPoint*)point);
-        amr((AttachPoint*)(point + 4));
+        DestroyAttachPoint((AttachPoint*)(point + 4));
         SetSelectedAttachPoint(self, GetAttachPointCount(self) - 1);
-        anx(self);
+        SyncAttachPointGizmo(self);
     }
 
     internal static unsafe void DeleteAttachPoint(Viewer.ViewerBackend* backend)
@@ -287,10 +287,10 @@ internal partial class Module1
         AttachPoint* point = GetAttachPoint(self, (uint)selected);
         if (point == null)
             return;
-        amr(point);
+        DestroyAttachPoint(point);
         VectorErase((EditorAttachPointVector*)((uint)self + 84), 120, (uint)selected);
         SetSelectedAttachPoint(self, -1);
-        anx(self);
+        SyncAttachPointGizmo(self);
     }
 
     internal static unsafe int FindAttachPoint(MIFManager* self, string name)
@@ -305,7 +305,7 @@ internal partial class Module1
 
     const float GizmoPixels = 60f;
 
-    internal static unsafe TransformGizmo* bgl(TransformGizmo* self)
+    internal static unsafe TransformGizmo* ConstructTransformGizmo(TransformGizmo* self)
     {
         for (int i = 0; i < 148; i++)
             ((byte*)self)[i] = 0;
@@ -315,12 +315,12 @@ internal partial class Module1
         return self;
     }
 
-    internal static unsafe void bfv(TransformGizmo* self, TransformGizmo.Mode mode)
+    internal static unsafe void SetTransformGizmoMode(TransformGizmo* self, TransformGizmo.Mode mode)
     {
         *(int*)((byte*)self + 48) = (int)mode;
     }
 
-    internal static unsafe Coords* bfw(TransformGizmo* self)
+    internal static unsafe Coords* GetTransformGizmoCoords(TransformGizmo* self)
     {
         return (Coords*)self;
     }
@@ -351,7 +351,7 @@ internal partial class Module1
         return new Vec3(m[0], m[1], m[2]);
     }
 
-    internal static unsafe void bfj(TransformGizmo* self, GraphicsCanvas* canvas, Camera* camera, Viewport* viewport)
+    internal static unsafe void DrawTransformGizmo(TransformGizmo* self, GraphicsCanvas* canvas, Camera* camera, Viewport* viewport)
     {
         if (*(int*)((byte*)self + 64) == 0)
             return;
@@ -371,7 +371,7 @@ internal partial class Module1
     }
 
     // Mouse button (0 = left; state 1 = down, 0 = up) at a position 0..1 across and down the view; true when a handle was grabbed.
-    internal static unsafe bool bgc(TransformGizmo* self, Camera* camera, Viewport* viewport, int button, int state, Vec2* position)
+    internal static unsafe bool HandleTransformGizmoMouseButton(TransformGizmo* self, Camera* camera, Viewport* viewport, int button, int state, Vec2* position)
     {
         if (state == 0 || button != 0)
         {
@@ -396,7 +396,7 @@ internal partial class Module1
     }
 
     // Mouse move while a handle is held: along the arm in translate mode, about it in rotate mode.
-    internal static unsafe bool bfz(TransformGizmo* self, Camera* camera, Viewport* viewport, Vec2* position)
+    internal static unsafe bool HandleTransformGizmoMouseMove(TransformGizmo* self, Camera* camera, Viewport* viewport, Vec2* position)
     {
         int axis = *(int*)((byte*)self + 52);
         if (axis == -1)
@@ -452,13 +452,13 @@ internal partial class Module1
     // ---- FFD: the lattice of the entity, moved by the 8 gizmos ----
 
     // FFD switched on: the gizmos start on the lattice's corners.
-    internal static unsafe void asp(Viewer.FFDManager* manager, ViewerEntity* entity)
+    internal static unsafe void PlaceFfdGizmos(Viewer.FFDManager* manager, ViewerEntity* entity)
     {
         FfdLattice* lattice = GetEntityLattice(entity);
         byte* gizmo = (byte*)manager;
         for (int index = 0; index < 8; index++)
         {
-            *(Vec3*)((byte*)bfw((TransformGizmo*)gizmo) + 36) = lattice->GetCorner(index);
+            *(Vec3*)((byte*)GetTransformGizmoCoords((TransformGizmo*)gizmo) + 36) = lattice->GetCorner(index);
             gizmo += 148;
         }
     }
@@ -615,9 +615,9 @@ internal partial class Module1
                     StdString record;
                     InitString(&record);
                     WriteString(&record, w[3]);
-                    amj(self, index, &record);
+                    SetAttachPointRecord(self, index, &record);
                     TidyString(&record, true, 0u);
-                    aml(self, index, int.Parse(w[4], CultureInfo.InvariantCulture));
+                    ChooseAttachPointOption(self, index, int.Parse(w[4], CultureInfo.InvariantCulture));
                     for (int k = 9; k < 21; k++)
                         ((float*)point)[k % 12] = P(w[k - 4]);
                 }
@@ -639,7 +639,7 @@ internal partial class Module1
                     for (int k = 16; k < w.Length; k++)
                         AddFusedBone(body, w[k], FindBone(self, w[k]));
                     AddRigidBody(self, (RigidBodyDescription*)body);
-                    beq((RigidBodyDescription*)body);
+                    DestroyRigidBody((RigidBodyDescription*)body);
                 }
                 else if (w[0] == "joint" && w.Length >= 9)
                 {

@@ -39,17 +39,17 @@ internal partial class Module1
     }
 
     // RigidBodyDescription copy-construct and destroy; FusedBone copy-construct; joint push_back
-    internal static unsafe void beu(RigidBodyDescription* self, RigidBodyDescription* source)
+    internal static unsafe void CopyConstructRigidBody(RigidBodyDescription* self, RigidBodyDescription* source)
     {
         memmove(self, source, 204);
         CopyConstructString((StdString*)self, (StdString*)source);
         int* fused = (int*)((byte*)self + 32);
         fused[0] = fused[1] = fused[2] = 0;
         for (byte* item = *(byte**)((byte*)source + 32); item != *(byte**)((byte*)source + 36); item += 76)
-            ber((FusedBone*)VectorAppend(fused, 76), (FusedBone*)item);
+            CopyConstructFusedBone((FusedBone*)VectorAppend(fused, 76), (FusedBone*)item);
     }
 
-    internal static unsafe void beq(RigidBodyDescription* self)
+    internal static unsafe void DestroyRigidBody(RigidBodyDescription* self)
     {
         TidyString((StdString*)self, true, 0u);
         for (byte* item = *(byte**)((byte*)self + 32); item != *(byte**)((byte*)self + 36); item += 76)
@@ -57,13 +57,13 @@ internal partial class Module1
         FreeVector((byte*)self + 32, 76);
     }
 
-    internal static unsafe void ber(FusedBone* self, FusedBone* source)
+    internal static unsafe void CopyConstructFusedBone(FusedBone* self, FusedBone* source)
     {
         memmove(self, source, 76);
         CopyConstructString((StdString*)self, (StdString*)source);
     }
 
-    internal static unsafe void aom(JointDescriptionVector* self, JointDescription* joint)
+    internal static unsafe void PushBackJoint(JointDescriptionVector* self, JointDescription* joint)
     {
         memmove(VectorAppend(self, 52), joint, 52);
     }
@@ -98,7 +98,7 @@ internal partial class Module1
             *(float*)(body + 116) = dz / 2 + radius;
             *(Vec3*)(body + 44) = new Vec3((from.x + to.x) / 2, (from.y + to.y) / 2, (from.z + to.z) / 2);
             AddRigidBody(self, (RigidBodyDescription*)body);
-            beq((RigidBodyDescription*)body);
+            DestroyRigidBody((RigidBodyDescription*)body);
         }
     }
 
@@ -150,7 +150,7 @@ internal partial class Module1
             ends[0] -= ends[0] > (int)index ? 1 : 0;
             ends[1] -= ends[1] > (int)index ? 1 : 0;
         }
-        beq(GetRigidBody(self, index));
+        DestroyRigidBody(GetRigidBody(self, index));
         VectorErase((RigidBodyDescriptionVector*)((uint)self + 252), 204, index);
         return true;
     }

@@ -7,8 +7,7 @@ using static GAME.ViewerEngine;
 // The Viewer's own camera, frame, file and engine functions that ViewerForm calls through Module1.
 internal partial class Module1
 {
-    internal const double aka = 0.001;
-    internal const double akb = Math.PI;
+    internal const double PitchMargin = 0.001;
 
     // The engine's game instance (resources); set by ViewerForm_Load.
     internal static unsafe GAME.Game** Engine = (GAME.Game**)GAME.Memory.New(4u);
@@ -18,7 +17,7 @@ internal partial class Module1
         std.Crt.delete(_Ptr);
     }
 
-    internal static unsafe JointDescription* asd(JointDescription* first, JointDescription* last, JointDescription* dest, std.JointDescriptionAllocator* allocator, std._General_ptr_iterator_tag iteratorTag, std._Any_tag anyTag)
+    internal static unsafe JointDescription* UninitializedCopyTagged(JointDescription* first, JointDescription* last, JointDescription* dest, std.JointDescriptionAllocator* allocator, std._General_ptr_iterator_tag iteratorTag, std._Any_tag anyTag)
     {
         return CopyJointDescriptions(first, last, dest);
     }
@@ -29,7 +28,7 @@ internal partial class Module1
     }
 
     // Puts the camera on its orbit: yaw, pitch and distance about the target.
-    internal static unsafe void avy(Viewer.ViewerBackend* backend)
+    internal static unsafe void UpdateCameraOrbit(Viewer.ViewerBackend* backend)
     {
         Camera* camera = GetCamera(backend);
         camera->yaw = GetCameraYaw(backend);
@@ -57,7 +56,7 @@ internal partial class Module1
         float* m = (float*)&camera->eye;
         float d = -(float)(GetCameraDistance(backend) / 500d * x);
         camera->target = new Vec3(camera->target.x + m[0] * d, camera->target.y + m[1] * d, camera->target.z + m[2] * d);
-        avy(backend);
+        UpdateCameraOrbit(backend);
     }
 
     internal static unsafe void PanCameraY(Viewer.ViewerBackend* backend, float y)
@@ -66,7 +65,7 @@ internal partial class Module1
         float* m = (float*)&camera->eye;
         float d = (float)(GetCameraDistance(backend) / 500d * y);
         camera->target = new Vec3(camera->target.x + m[3] * d, camera->target.y + m[4] * d, camera->target.z + m[5] * d);
-        avy(backend);
+        UpdateCameraOrbit(backend);
     }
 
     // The mouse in the view (0..1 across and down); a dragged gizmo follows it.
@@ -81,7 +80,7 @@ internal partial class Module1
             HandleFfdMouseMove((Viewer.FFDManager*)((byte*)backend + 688), GetCamera(backend), viewport, position);
             ApplyFfdControlPoints((Viewer.FFDManager*)((byte*)backend + 688), *(ViewerEntity**)((byte*)backend + 56));
         }
-        bfz((TransformGizmo*)((byte*)GetMifManager(backend) + 104), GetCamera(backend), viewport, position);
+        HandleTransformGizmoMouseMove((TransformGizmo*)((byte*)GetMifManager(backend) + 104), GetCamera(backend), viewport, position);
     }
 
     // A mouse button over the view (state 1 = down, 0 = up) for the FFD and attach point gizmos; true when one took it.
@@ -99,7 +98,7 @@ internal partial class Module1
                 taken |= *(int*)((byte*)backend + 688 + i * 148 + 52) != -1;
             }
         }
-        return bgc((TransformGizmo*)((byte*)GetMifManager(backend) + 104), GetCamera(backend), viewport, button, state, position) || taken;
+        return HandleTransformGizmoMouseButton((TransformGizmo*)((byte*)GetMifManager(backend) + 104), GetCamera(backend), viewport, button, state, position) || taken;
     }
 
     // The rigid body whose centre is drawn nearest the mouse (within 8 pixels), or -1.

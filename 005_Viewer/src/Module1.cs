@@ -508,7 +508,7 @@ internal partial class Module1
     internal static unsafe void DestroyJointList(mem.JointList* self)
     {
         var tmp0_this = (std.JointDescriptionVector*)self;
-        Tidy52ByteVector(tmp0_this);
+        TidyJointDescriptions(tmp0_this);
     }
 
     internal static unsafe void SetEntity(MIFManager* self, Entity* entity)
@@ -516,7 +516,7 @@ internal partial class Module1
         *(int*)((uint)self + 4) = (int)entity;
     }
 
-    internal static unsafe void DestroyCsVector(mem.PointerVectorHolder* self)
+    internal static unsafe void DestroyPointerVectorHolder(mem.PointerVectorHolder* self)
     {
         var tmp0_this = (std.PointerVector*)self;
         TidyPointerVector(tmp0_this);
@@ -525,7 +525,7 @@ internal partial class Module1
     internal static unsafe void SetPose(MIFManager* self, SkeletalPose* pose)
     {
         AssignPose((SkeletalPose*)((uint)self + 60), pose);
-        anx(self);
+        SyncAttachPointGizmo(self);
     }
 
     internal static unsafe int GetAttachPointCount(MIFManager* self)
@@ -561,13 +561,13 @@ internal partial class Module1
     internal static unsafe void DestroyEditorAttachPoint(MIFManager.EditorAttachPoint* self)
     {
         var tmp0_this = (AttachPoint*)((uint)self + 4);
-        amr(tmp0_this);
+        DestroyAttachPoint(tmp0_this);
     }
 
     internal static unsafe void SetGizmoMode(MIFManager* self, TransformGizmo.Mode mode)
     {
         var tmp0_this = (TransformGizmo*)((uint)self + 104);
-        bfv(tmp0_this, mode);
+        SetTransformGizmoMode(tmp0_this, mode);
     }
 
     internal static unsafe void DestroyTokenizer(GAME.Tokenizer* self)
@@ -660,7 +660,7 @@ internal partial class Module1
     internal static unsafe void AddJoint(MIFManager* self, JointDescription* joint)
     {
         var tmp0_this = (std.JointDescriptionVector*)((uint)self + 264);
-        aom(tmp0_this, joint);
+        PushBackJoint(tmp0_this, joint);
     }
 
     internal static unsafe CreateEntity* GetCreateEntity(std.CreateEntityVector* self, uint _Pos)
@@ -687,7 +687,7 @@ internal partial class Module1
             do
             {
                 var tmp0_this = (GAME.AttachPoint*)(_First + 4);
-                amr(tmp0_this);
+                DestroyAttachPoint(tmp0_this);
                 _First += 120;
             }
             while (_First != _Last);
@@ -716,7 +716,7 @@ internal partial class Module1
                 if (_First != null)
                 {
                     *(byte*)_First = *(byte*)_Ptr;
-                    amq((GAME.AttachPoint*)((uint)_First + 4), (GAME.AttachPoint*)((uint)_Ptr + 4));
+                    CopyConstructAttachPoint((GAME.AttachPoint*)((uint)_First + 4), (GAME.AttachPoint*)((uint)_Ptr + 4));
                 }
                 _Constructed = true;
             }
@@ -744,7 +744,7 @@ internal partial class Module1
                 if (_First != null)
                 {
                     *(byte*)_First = *(byte*)_Val;
-                    amq((GAME.AttachPoint*)((uint)_First + 4), (GAME.AttachPoint*)((uint)_Val + 4));
+                    CopyConstructAttachPoint((GAME.AttachPoint*)((uint)_First + 4), (GAME.AttachPoint*)((uint)_Val + 4));
                 }
                 _Constructed = true;
             }
@@ -807,7 +807,7 @@ internal partial class Module1
         {
             do
             {
-                beq((RigidBodyDescription*)_First);
+                DestroyRigidBody((RigidBodyDescription*)_First);
                 _First += 204;
             }
             while (_First != _Last);
@@ -835,7 +835,7 @@ internal partial class Module1
             {
                 if (_First != null)
                 {
-                    beu(_First, _Ptr);
+                    CopyConstructRigidBody(_First, _Ptr);
                 }
                 _Constructed = true;
             }
@@ -861,7 +861,7 @@ internal partial class Module1
             {
                 if (_First != null)
                 {
-                    beu(_First, _Val);
+                    CopyConstructRigidBody(_First, _Val);
                 }
                 _Constructed = true;
             }
@@ -908,7 +908,7 @@ internal partial class Module1
             {
                 if (_First != null)
                 {
-                    ber(_First, _Ptr);
+                    CopyConstructFusedBone(_First, _Ptr);
                 }
                 _Constructed = true;
             }
@@ -934,7 +934,7 @@ internal partial class Module1
             {
                 if (_First != null)
                 {
-                    ber(_First, _Val);
+                    CopyConstructFusedBone(_First, _Val);
                 }
                 _Constructed = true;
             }

@@ -182,7 +182,7 @@ namespace Tests.Viewer
 			Assert.Equal(1, Module1.GetAttachPointCount(rig.Mif));
 			Assert.Equal("grip", rig.Name(0));
 			Assert.Equal(0.25f, ((float*)Module1.GetAttachPoint(rig.Mif, 0))[9]);
-			Assert.Equal("sword.msh", Module1.ReadString(Module1.amn(rig.Mif, 0, 0)));
+			Assert.Equal("sword.msh", Module1.ReadString(Module1.GetAttachPointOption(rig.Mif, 0, 0)));
 			Assert.Equal(5u, Module1.GetRigidBodyCount(rig.Mif));
 			Assert.Equal(4u, Module1.GetJointCount(rig.Mif));
 		}

@@ -37,7 +37,7 @@ namespace Viewer
 			*(float*)((byte*)backend + 520) = 0.6f;
 			*(float*)((byte*)backend + 524) = 0.3f;
 			*(float*)((byte*)backend + 528) = 10f;
-			Module1.avy(backend);
+			Module1.UpdateCameraOrbit(backend);
 			return backend;
 		}
 
@@ -178,7 +178,7 @@ namespace Viewer
 					}
 				if (b[484] != 0)
 					Module1.DrawFfdManager((FFDManager*)(b + 688), &canvas, camera, viewport);
-				Module1.bfj((GAME.TransformGizmo*)((byte*)mif + 104), &canvas, camera, viewport);
+				Module1.DrawTransformGizmo((GAME.TransformGizmo*)((byte*)mif + 104), &canvas, camera, viewport);
 				canvas.Destroy();
 			}
 			frontend->window->Present(frame);
