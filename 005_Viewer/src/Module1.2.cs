@@ -437,7 +437,7 @@ internal partial class Module1
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
-    internal static unsafe bool IsPrimaryMaskBitSet(Viewer.ViewerBackend* backend, int i)
+    internal static unsafe bool IsRigidBodyEnabled(Viewer.ViewerBackend* backend, int i)
     {
         return BitVectorAt((BitVector*)((byte*)backend + 464), (uint)i);
     }
@@ -458,7 +458,7 @@ internal partial class Module1
         *(bool*)((byte*)backend + 481) = viewAttachments;
     }
 
-    internal static unsafe void SetAuxiliaryView(Viewer.ViewerBackend* backend, [MarshalAs(UnmanagedType.U1)] bool state)
+    internal static unsafe void SetViewJoints(Viewer.ViewerBackend* backend, [MarshalAs(UnmanagedType.U1)] bool state)
     {
         *(bool*)((byte*)backend + 482) = state;
     }
@@ -566,7 +566,7 @@ internal partial class Module1
         return (GAME.MIFManager*)((byte*)backend + 60);
     }
 
-    internal static unsafe void SetEntityOption(Viewer.ViewerBackend* backend, [MarshalAs(UnmanagedType.U1)] bool value)
+    internal static unsafe void SetLockRootBone(Viewer.ViewerBackend* backend, [MarshalAs(UnmanagedType.U1)] bool value)
     {
         SetEntityLockRootBone(*(GAME.ViewerEntity**)((byte*)backend + 56), value);
     }
@@ -589,7 +589,7 @@ internal partial class Module1
         }
     }
 
-    internal static unsafe void SetSimulationVariant(Viewer.ViewerBackend* backend, [MarshalAs(UnmanagedType.U1)] bool state)
+    internal static unsafe void SetJointBreaking(Viewer.ViewerBackend* backend, [MarshalAs(UnmanagedType.U1)] bool state)
     {
         *(bool*)((byte*)backend + 1889) = state;
         if (*((byte*)backend + 1888) != 0)
@@ -640,7 +640,7 @@ internal partial class Module1
         *(bool*)((byte*)backend + 485) = wireframe;
     }
 
-    internal static unsafe void SetEnabled(Viewer.ViewerBackend* backend, [MarshalAs(UnmanagedType.U1)] bool enable)
+    internal static unsafe void SetViewGroundPlane(Viewer.ViewerBackend* backend, [MarshalAs(UnmanagedType.U1)] bool enable)
     {
         *(bool*)((byte*)backend + 483) = enable;
     }

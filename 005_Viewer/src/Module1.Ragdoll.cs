@@ -235,7 +235,7 @@ internal partial class Module1
             byte* body = (byte*)GetRigidBody(self, i);
             Vec3 c = *(Vec3*)(body + 44), bone = GetBindPosition(self, *(int*)(body + 24));
             c.y += *(float*)(body + 136);
-            bodies.Add(new RagdollBody { Bone = *(int*)(body + 24), Rest = c, BoneOffset = new Vec3(bone.x - c.x, bone.y - c.y, bone.z - c.z), Extents = *(Vec3*)(body + 108), Mass = *(float*)(body + 124), Enabled = IsPrimaryMaskBitSet(backend, (int)i) });
+            bodies.Add(new RagdollBody { Bone = *(int*)(body + 24), Rest = c, BoneOffset = new Vec3(bone.x - c.x, bone.y - c.y, bone.z - c.z), Extents = *(Vec3*)(body + 108), Mass = *(float*)(body + 124), Enabled = IsRigidBodyEnabled(backend, (int)i) });
         }
         List<RagdollJoint> joints = new List<RagdollJoint>();
         for (uint j = 0; j < GetJointCount(self); j++)

@@ -122,8 +122,8 @@ internal partial class Module1
         return picked;
     }
 
-    // Despite its name: the animation's frames per second (frame * 1000 / GetDuration = ms).
-    internal static unsafe int GetDuration(GraphicsAnim* anim)
+    // The animation's frames per second (frame * 1000 / GetFramesPerSecond = ms).
+    internal static unsafe int GetFramesPerSecond(GraphicsAnim* anim)
     {
         return (int)GetAnimationFps(anim);
     }

@@ -139,7 +139,7 @@ namespace Tests.Viewer
 			CheckedListBox items = Get<CheckedListBox>(bodies, "bodyList");
 			Assert.Equal(5, items.CheckedItems.Count);
 			items.SetItemChecked(0, false);
-			Assert.False(Module1.IsPrimaryMaskBitSet(rig.Backend, 0));
+			Assert.False(Module1.IsRigidBodyEnabled(rig.Backend, 0));
 		}
 
 		[Fact]
@@ -230,8 +230,8 @@ namespace Tests.Viewer
 			rig.Click("menuItemBuildDefaultPhysicsData_Click");
 			Module1.SetRigidBodyEnabled(rig.Backend, 1, false);
 			rig.Click("miActionToggleBodies_Click");
-			Assert.False(Module1.IsPrimaryMaskBitSet(rig.Backend, 0));
-			Assert.True(Module1.IsPrimaryMaskBitSet(rig.Backend, 1));
+			Assert.False(Module1.IsRigidBodyEnabled(rig.Backend, 0));
+			Assert.True(Module1.IsRigidBodyEnabled(rig.Backend, 1));
 		}
 
 		[Fact]

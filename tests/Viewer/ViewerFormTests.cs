@@ -246,7 +246,7 @@ namespace Tests.Viewer
 			File.WriteAllText(Path.Combine(dir, "Chars", "wave.anm"), "fps 25\nframes 4\n");
 			Click("menuItemFileReloadResources");
 			Assert.Equal(4, Module1.GetMesh(Backend)->GetFile().Bones.Count);
-			Assert.Equal(25, Module1.GetDuration(Module1.GetAnimation(Backend)));
+			Assert.Equal(25, Module1.GetFramesPerSecond(Module1.GetAnimation(Backend)));
 
 			string good = Path.Combine(dir, "sun.lighting"), bad = Path.Combine(dir, "bad.lighting");
 			File.WriteAllText(good, "# sun\nlight -1 -1 0 255 200 100\n");

@@ -30,7 +30,7 @@ namespace Viewer
 				byte* description = (byte*)Module1.GetRigidBody(manager, body);
 				int shape = *(int*)(description + 104);
 				this.bodyList.Items.Add(Module1.ReadString((std.StdString*)description) + " (" + (shape >= 0 && shape < 5 ? shapes[shape] : "?") + ", mass " + *(float*)(description + 124) + ")",
-					Module1.IsPrimaryMaskBitSet(backend, (int)body));
+					Module1.IsRigidBodyEnabled(backend, (int)body));
 			}
 			this.bodyList.ItemCheck += new ItemCheckEventHandler(this.bodyList_ItemCheck);
 		}

@@ -150,7 +150,7 @@ namespace Viewer
 				{
 					byte* body = (byte*)Module1.GetRigidBody(mif, i);
 					if (b[482] != 0 || body[201] != 0)
-						DrawBox(g, camera, viewport, Module1.GetRigidBodyPosition(backend, i), *(GAME.Vec3*)(body + 108), body[201] != 0 ? Color.Magenta : !Module1.IsPrimaryMaskBitSet(backend, (int)i) ? Color.DimGray : Color.Silver);
+						DrawBox(g, camera, viewport, Module1.GetRigidBodyPosition(backend, i), *(GAME.Vec3*)(body + 108), body[201] != 0 ? Color.Magenta : !Module1.IsRigidBodyEnabled(backend, (int)i) ? Color.DimGray : Color.Silver);
 				}
 				for (uint i = 0; b[482] != 0 && i < Module1.GetJointCount(mif); i++)
 				{

@@ -83,7 +83,7 @@ namespace Viewer
 			if (this.toolBarButtonPlay.Pushed && anim != null)
 			{
 				Native.SetTime(this.backend, Native.GetTime(this.backend) + (int)Math.Round(this.timer->GetElapsedMilliseconds()));
-				this.SetCurrentFrame(Native.GetTime(this.backend) * Native.GetDuration(anim) / 1000);
+				this.SetCurrentFrame(Native.GetTime(this.backend) * Native.GetFramesPerSecond(anim) / 1000);
 			}
 			ViewerBackend.Update(this.backend);
 			if (this.WindowState != FormWindowState.Minimized && this.displayPane.Visible)

@@ -535,7 +535,7 @@ namespace Viewer
 			// 
 			this.menuItemRagdollReset.Index = 0;
 			this.menuItemRagdollReset.Text = "&Clear Physics Data";
-			this.menuItemRagdollReset.Click += new System.EventHandler(this.menuItem14_Click);
+			this.menuItemRagdollReset.Click += new System.EventHandler(this.menuItemRagdollReset_Click);
 			// 
 			// menuItemBuildDefaultPhysicsData
 			// 
@@ -963,7 +963,7 @@ namespace Viewer
             if ((anim != null) && !this.toolBarButtonPlay.Pushed )
             {
                 num2 = this.keyFrameBar.CurrentFrame;
-                num3 = Native.GetDuration(anim);
+                num3 = Native.GetFramesPerSecond(anim);
                 num = (int)Math.Floor((float)((((float) num2) * 1000.0) / ((float) num3)) + 0.5f);
                 Native.SetTime(this.backend, num);
             }
@@ -1032,7 +1032,7 @@ namespace Viewer
             if (anim != null)
             {
                 num2 = this.keyFrameBar.CurrentFrame;
-                num = (num2 * 1000) / Native.GetDuration(anim);
+                num = (num2 * 1000) / Native.GetFramesPerSecond(anim);
                 Native.SetTime(this.backend, num);
                 this.SetCurrentFrame(this.keyFrameBar.CurrentFrame + numFrames);
             }
@@ -1114,7 +1114,7 @@ namespace Viewer
 		private unsafe void lockRootBone_Click(object sender, System.EventArgs e)
 		{
             this.lockRootBoneCheck.Checked = !this.lockRootBoneCheck.Checked;
-            Native.SetEntityOption(this.backend, this.lockRootBoneCheck.Checked);
+            Native.SetLockRootBone(this.backend, this.lockRootBoneCheck.Checked);
 		}
 		
 		private unsafe void menuItemAttachPointDelete_Click(object sender, System.EventArgs e)
@@ -1167,7 +1167,7 @@ namespace Viewer
 			}
 		}
 		
-		private unsafe void menuItem14_Click(object sender, System.EventArgs e)
+		private unsafe void menuItemRagdollReset_Click(object sender, System.EventArgs e)
 		{
 			ProcRagdollObject *  ragdoll;
 			
@@ -1236,7 +1236,7 @@ namespace Viewer
 		private unsafe void menuItemViewJoints_Click(object sender, System.EventArgs e)
 		{
             this.menuItemViewJoints.Checked = !this.menuItemViewJoints.Checked;
-            Native.SetAuxiliaryView(this.backend, this.menuItemViewJoints.Checked);
+            Native.SetViewJoints(this.backend, this.menuItemViewJoints.Checked);
 		}
 		
 		private unsafe void menuItemSetAutoJoints_Click(object sender, System.EventArgs e)
@@ -1292,7 +1292,7 @@ namespace Viewer
 		{
             this.menuItemDisableBreaking.Checked = !this.menuItemDisableBreaking.Checked;
             bool enable = !this.menuItemDisableBreaking.Checked;
-            Native.SetSimulationVariant(this.backend, enable);
+            Native.SetJointBreaking(this.backend, enable);
 		}
 		
 		private unsafe void menuItemPauseSimulation_Click(object sender, System.EventArgs e)
@@ -1347,7 +1347,7 @@ namespace Viewer
 		private unsafe void menuItemViewGroundPlane_Click(object sender, System.EventArgs e)
 		{
             this.menuItemViewGroundPlane.Checked = !this.menuItemViewGroundPlane.Checked;
-            Native.SetEnabled(this.backend, this.menuItemViewGroundPlane.Checked);
+            Native.SetViewGroundPlane(this.backend, this.menuItemViewGroundPlane.Checked);
 		}
 
 		private void ViewerForm_ResizeBegin(object sender, System.EventArgs e)
@@ -1361,7 +1361,7 @@ namespace Viewer
 			uint index;
 			for (index = 0; index < count; ++index)
 			{
-                bool enabled = !Native.IsPrimaryMaskBitSet(this.backend, (int)index);
+                bool enabled = !Native.IsRigidBodyEnabled(this.backend, (int)index);
                 Native.SetRigidBodyEnabled(this.backend, (int)index, enabled);
 			}
 		}
