@@ -6,6 +6,8 @@ using System.Runtime.InteropServices;
 using static std.Crt;
 using static GAME.ViewerEngine;
 
+// The ViewerBackend's view switches, camera, time and attach point accessors, the FFD manager, vector math, and the
+// string, vector, bit vector and tree helpers they use.
 internal partial class Module1
 {
     internal static unsafe void PushBackString(StringVector* vector, StdString* value)
