@@ -70,8 +70,7 @@ internal partial class Module1
 
     internal static unsafe void DestroyStringListHolder(mem.StringVectorHolder* self)
     {
-        var tmp0_this = (std.StringVector*)self;
-        TidyStringVector(tmp0_this);
+        TidyStringVector((std.StringVector*)self);
     }
 
     internal static unsafe std.StringVectorIterator* StringVectorEnd(std.StringVector* self, std.StringVectorIterator* result)
@@ -88,8 +87,7 @@ internal partial class Module1
 
     internal static unsafe void DestroyStringVector(std.StringVector* self)
     {
-        var tmp0_this = self;
-        TidyStringVector(tmp0_this);
+        TidyStringVector(self);
     }
 
     internal static unsafe void DestroyStringValue(std.StringValue* self)
@@ -116,10 +114,10 @@ internal partial class Module1
         if (_Count != 0)
         {
             uint _Nx;
-            var ptmp1_Right = _Right;
+            var _Right_ptr = _Right;
             var _Ans = 0;
             var _Ac_0 = *(byte*)_Left;
-            var _Bc_0 = *(byte*)ptmp1_Right;
+            var _Bc_0 = *(byte*)_Right_ptr;
             if (_Ac_0 < _Bc_0)
             {
                 _Ans = -1;
@@ -141,9 +139,9 @@ internal partial class Module1
                     else
                     {
                         _Nx--;
-                        ++ptmp1_Right;
-                        var _Ac = *(byte*)(_Diff + ptmp1_Right);
-                        var _Bc = *(byte*)ptmp1_Right;
+                        ++_Right_ptr;
+                        var _Ac = *(byte*)(_Diff + _Right_ptr);
+                        var _Bc = *(byte*)_Right_ptr;
                         if (_Ac < _Bc)
                         {
                             _Ans = -1;
@@ -201,8 +199,7 @@ internal partial class Module1
         }
         *(int*)((uint)self + 16) = *(int*)((uint)_Right + 16);
         *(int*)((uint)self + 20) = *(int*)((uint)_Right + 20);
-        var tmp0_this = _Right;
-        TidyString(tmp0_this, false, 0u);
+        TidyString(_Right, false, 0u);
     }
 
     internal static unsafe std.StringPointerPair* PartitionByMedianGuess(std.StringPointerPair* self, std.StdString* _First, std.StdString* _Last, std.StringLess* _Pred)
@@ -327,10 +324,8 @@ internal partial class Module1
     {
         if (self != _Right)
         {
-            var tmp0_this = self;
-            TidyString(tmp0_this, true, 0u);
-            var tmp1_this = self;
-            TakeStringContents(tmp1_this, _Right);
+            TidyString(self, true, 0u);
+            TakeStringContents(self, _Right);
         }
         return self;
     }
@@ -366,17 +361,13 @@ internal partial class Module1
             if (CompareStrings((std.StdString*)((uint)_First + _Bottom0 * 24), (std.StdString*)((uint)_First + _Bottom0 * 24 - 24)) < 0)
                 --_Bottom0;
 
-            var tmp0_this = (std.StdString*)((uint)_First + _Hole * 24);
-            var tmp1_this = (std.StdString*)((uint)_First + _Bottom0 * 24);
-            MoveAssignString(tmp0_this, tmp1_this);
+            MoveAssignString((std.StdString*)((uint)_First + _Hole * 24), (std.StdString*)((uint)_First + _Bottom0 * 24));
             _Hole = _Bottom0;
         }
 
         if (_Bottom0 == _Idx0 && _Bottom % 2 == 0)
         {
-            var tmp2_this = (std.StdString*)((uint)_First + _Hole * 24);
-            var tmp3_this = (std.StdString*)((uint)_First + _Bottom * 24 - 24);
-            MoveAssignString(tmp2_this, tmp3_this);
+            MoveAssignString((std.StdString*)((uint)_First + _Hole * 24), (std.StdString*)((uint)_First + _Bottom * 24 - 24));
             _Hole = _Bottom - 1;
         }
 
@@ -406,16 +397,12 @@ internal partial class Module1
             if (CompareStrings(_Newval, _Val) >= 0)
                 break;
 
-            var tmp0_this = (std.StdString*)((uint)_First + _Hole * 24);
-            var tmp1_this = _Newval;
-            MoveAssignString(tmp0_this, tmp1_this);
+            MoveAssignString((std.StdString*)((uint)_First + _Hole * 24), _Newval);
             _Hole = _Idx;
             _Idx = (_Idx - 1) / 2;
         }
 
-        var tmp2_this = (std.StdString*)((uint)_First + _Hole * 24);
-        var tmp3_this = _Val;
-        MoveAssignString(tmp2_this, tmp3_this);
+        MoveAssignString((std.StdString*)((uint)_First + _Hole * 24), _Val);
     }
 
     internal static unsafe void delete(void* _Ptr, void* _Place)
@@ -501,14 +488,12 @@ internal partial class Module1
 
     internal static unsafe void DestroyRigidBodyList(mem.RigidBodyList* self)
     {
-        var tmp0_this = (std.RigidBodyDescriptionVector*)self;
-        TidyRigidBodyDescriptions(tmp0_this);
+        TidyRigidBodyDescriptions((std.RigidBodyDescriptionVector*)self);
     }
 
     internal static unsafe void DestroyJointList(mem.JointList* self)
     {
-        var tmp0_this = (std.JointDescriptionVector*)self;
-        TidyJointDescriptions(tmp0_this);
+        TidyJointDescriptions((std.JointDescriptionVector*)self);
     }
 
     internal static unsafe void SetEntity(MIFManager* self, Entity* entity)
@@ -518,8 +503,7 @@ internal partial class Module1
 
     internal static unsafe void DestroyPointerVectorHolder(mem.PointerVectorHolder* self)
     {
-        var tmp0_this = (std.PointerVector*)self;
-        TidyPointerVector(tmp0_this);
+        TidyPointerVector((std.PointerVector*)self);
     }
 
     internal static unsafe void SetPose(MIFManager* self, SkeletalPose* pose)
@@ -535,11 +519,11 @@ internal partial class Module1
 
     internal static unsafe GAME.AttachPoint* GetAttachPoint(MIFManager* self, uint index)
     {
-        var tmp0_this = (std.EditorAttachPointVector*)((uint)self + 84);
-        if (index >= (uint)((*(int*)((uint)tmp0_this + 4) - *(int*)tmp0_this) / 120))
+        var points = (std.EditorAttachPointVector*)((uint)self + 84);
+        if (index >= (uint)((*(int*)((uint)points + 4) - *(int*)points) / 120))
             return null;
 
-        return (AttachPoint*)(*(int*)tmp0_this + (int)(index * 120u) + 4);
+        return (AttachPoint*)(*(int*)points + (int)(index * 120u) + 4);
     }
 
     internal static unsafe int GetSelectedAttachPoint(MIFManager* self)
@@ -554,51 +538,44 @@ internal partial class Module1
 
     internal static unsafe int GetAttachPointEntryCount(MIFManager* self, int attachPoint)
     {
-        var tmp0_this = (std.AttachedEntityVector*)(*(int*)((uint)self + 84) + attachPoint * 120 + 108);
-        return (*(int*)((uint)tmp0_this + 4) - *(int*)tmp0_this) / 28;
+        var attachedEntities = (std.AttachedEntityVector*)(*(int*)((uint)self + 84) + attachPoint * 120 + 108);
+        return (*(int*)((uint)attachedEntities + 4) - *(int*)attachedEntities) / 28;
     }
 
     internal static unsafe void DestroyEditorAttachPoint(MIFManager.EditorAttachPoint* self)
     {
-        var tmp0_this = (AttachPoint*)((uint)self + 4);
-        DestroyAttachPoint(tmp0_this);
+        DestroyAttachPoint((AttachPoint*)((uint)self + 4));
     }
 
     internal static unsafe void SetGizmoMode(MIFManager* self, TransformGizmo.Mode mode)
     {
-        var tmp0_this = (TransformGizmo*)((uint)self + 104);
-        SetTransformGizmoMode(tmp0_this, mode);
+        SetTransformGizmoMode((TransformGizmo*)((uint)self + 104), mode);
     }
 
     internal static unsafe void DestroyTokenizer(GAME.Tokenizer* self)
     {
-        var tmp0_this = (std.StringVector*)self;
-        TidyStringVector(tmp0_this);
+        TidyStringVector((std.StringVector*)self);
     }
 
     internal static unsafe void ClearAll(MIFManager* self)
     {
-        var tmp0_this = (std.RigidBodyDescriptionVector*)((uint)self + 252);
-        ClearRigidBodies(tmp0_this);
+        ClearRigidBodies((std.RigidBodyDescriptionVector*)((uint)self + 252));
 
         *(int*)((uint)self + 268) = *(int*)((uint)self + 264);
         while (*(int*)((uint)self + 292) != 0)
         {
-            var tmp1_this = (std.PointerDeque*)((uint)self + 276);
-            PopBackDeque(tmp1_this);
+            PopBackDeque((std.PointerDeque*)((uint)self + 276));
         }
 
         while (*(int*)((uint)self + 312) != 0)
         {
-            var tmp2_this = (std.PointerDeque*)((uint)self + 296);
-            PopBackDeque(tmp2_this);
+            PopBackDeque((std.PointerDeque*)((uint)self + 296));
         }
     }
 
     internal static unsafe void DestroyRigidBodyUndo(MIFManager.RigidBodyUndo* self)
     {
-        var tmp0_this = (std.RigidBodyDescriptionVector*)self;
-        TidyRigidBodyDescriptions(tmp0_this);
+        TidyRigidBodyDescriptions((std.RigidBodyDescriptionVector*)self);
     }
 
     internal static unsafe uint GetUndoCount(MIFManager* self)
@@ -633,8 +610,7 @@ internal partial class Module1
 
     internal static unsafe void AddRigidBody(MIFManager* self, RigidBodyDescription* rigidBody)
     {
-        var tmp0_this = (std.RigidBodyDescriptionVector*)((uint)self + 252);
-        PushBackRigidBody(tmp0_this, rigidBody);
+        PushBackRigidBody((std.RigidBodyDescriptionVector*)((uint)self + 252), rigidBody);
     }
 
     internal static unsafe uint GetJointCount(MIFManager* self)
@@ -659,8 +635,7 @@ internal partial class Module1
 
     internal static unsafe void AddJoint(MIFManager* self, JointDescription* joint)
     {
-        var tmp0_this = (std.JointDescriptionVector*)((uint)self + 264);
-        PushBackJoint(tmp0_this, joint);
+        PushBackJoint((std.JointDescriptionVector*)((uint)self + 264), joint);
     }
 
     internal static unsafe CreateEntity* GetCreateEntity(std.CreateEntityVector* self, uint _Pos)
@@ -686,8 +661,7 @@ internal partial class Module1
         {
             do
             {
-                var tmp0_this = (GAME.AttachPoint*)(_First + 4);
-                DestroyAttachPoint(tmp0_this);
+                DestroyAttachPoint((GAME.AttachPoint*)(_First + 4));
                 _First += 120;
             }
             while (_First != _Last);
