@@ -499,7 +499,7 @@ internal partial class Module1
         return s.Length == 0 || s.IndexOfAny(new char[] { ' ', '\t', '#', '"' }) >= 0 ? "\"" + s.Replace("\"", "'") + "\"" : s;
     }
 
-    static string F(float f)
+    static string FormatFloat(float f)
     {
         return f.ToString("R", CultureInfo.InvariantCulture);
     }
@@ -522,7 +522,7 @@ internal partial class Module1
         return lines;
     }
 
-    static float P(string s)
+    static float ParseFloat(string s)
     {
         return float.Parse(s, CultureInfo.InvariantCulture);
     }
@@ -540,7 +540,7 @@ internal partial class Module1
             text.Append("attach " + Quote(ReadString((StdString*)(point + 56))) + " " + Quote(bone >= 0 && bone < GetBoneCount(self) ? GetMeshFile(self).Bones[bone].Name : "-")
                 + " " + Quote(ReadString((StdString*)(point + 80))) + " " + option);
             for (int k = 9; k < 21; k++)
-                text.Append(" " + F(((float*)point)[k % 12]));
+                text.Append(" " + FormatFloat(((float*)point)[k % 12]));
             text.AppendLine();
         }
         for (uint i = 0; i < GetRigidBodyCount(self); i++)
@@ -548,9 +548,9 @@ internal partial class Module1
             byte* body = (byte*)GetRigidBody(self, i);
             text.Append("body " + Quote(ReadString((StdString*)body)) + " " + *(int*)(body + 28) + " " + *(int*)(body + 104));
             foreach (int offset in new int[] { 108, 112, 116 })
-                text.Append(" " + F(*(float*)(body + offset)));
-            text.Append(" " + body[120] + " " + F(*(float*)(body + 124)) + " " + F(*(float*)(body + 128)) + " " + F(*(float*)(body + 132))
-                + " " + F(*(float*)(body + 136)) + " " + body[200] + " " + F(*(float*)(body + 44)) + " " + F(*(float*)(body + 48)) + " " + F(*(float*)(body + 52)));
+                text.Append(" " + FormatFloat(*(float*)(body + offset)));
+            text.Append(" " + body[120] + " " + FormatFloat(*(float*)(body + 124)) + " " + FormatFloat(*(float*)(body + 128)) + " " + FormatFloat(*(float*)(body + 132))
+                + " " + FormatFloat(*(float*)(body + 136)) + " " + body[200] + " " + FormatFloat(*(float*)(body + 44)) + " " + FormatFloat(*(float*)(body + 48)) + " " + FormatFloat(*(float*)(body + 52)));
             for (byte* fused = *(byte**)(body + 32); fused != *(byte**)(body + 36); fused += 76)
                 text.Append(" " + Quote(ReadString((StdString*)fused)));
             text.AppendLine();
@@ -560,7 +560,7 @@ internal partial class Module1
             byte* joint = (byte*)GetJoint(self, i);
             text.Append("joint " + *(int*)joint + " " + *(int*)(joint + 4));
             for (int offset = 8; offset < 32; offset += 4)
-                text.Append(" " + F(*(float*)(joint + offset)));
+                text.Append(" " + FormatFloat(*(float*)(joint + offset)));
             text.AppendLine();
         }
         File.WriteAllText(path, text.ToString());
@@ -592,7 +592,7 @@ internal partial class Module1
                     continue;
                 for (int k = body ? 4 : 3; k < (body ? 16 : 9); k++)
                     if (!body || k != 7 && k != 12)
-                        P(w[k]);
+                        ParseFloat(w[k]);
                 int a = int.Parse(w[body ? 3 : 1], CultureInfo.InvariantCulture), b = int.Parse(w[2], CultureInfo.InvariantCulture);
                 if (b < (body ? -1 : 0) || b >= count || !body && (a < 0 || a >= count))
                     throw new FormatException();
@@ -619,23 +619,23 @@ internal partial class Module1
                     TidyString(&record, true, 0u);
                     ChooseAttachPointOption(self, index, int.Parse(w[4], CultureInfo.InvariantCulture));
                     for (int k = 9; k < 21; k++)
-                        ((float*)point)[k % 12] = P(w[k - 4]);
+                        ((float*)point)[k % 12] = ParseFloat(w[k - 4]);
                 }
                 else if (w[0] == "body" && w.Length >= 16)
                 {
                     byte* body = stackalloc byte[204];
                     InitRigidBody(body, w[1], FindBone(self, w[1].Split('+')[0]), int.Parse(w[2], CultureInfo.InvariantCulture));
                     *(int*)(body + 104) = int.Parse(w[3], CultureInfo.InvariantCulture);
-                    *(float*)(body + 108) = P(w[4]);
-                    *(float*)(body + 112) = P(w[5]);
-                    *(float*)(body + 116) = P(w[6]);
+                    *(float*)(body + 108) = ParseFloat(w[4]);
+                    *(float*)(body + 112) = ParseFloat(w[5]);
+                    *(float*)(body + 116) = ParseFloat(w[6]);
                     body[120] = (byte)(w[7] != "0" ? 1 : 0);
-                    *(float*)(body + 124) = P(w[8]);
-                    *(float*)(body + 128) = P(w[9]);
-                    *(float*)(body + 132) = P(w[10]);
-                    *(float*)(body + 136) = P(w[11]);
+                    *(float*)(body + 124) = ParseFloat(w[8]);
+                    *(float*)(body + 128) = ParseFloat(w[9]);
+                    *(float*)(body + 132) = ParseFloat(w[10]);
+                    *(float*)(body + 136) = ParseFloat(w[11]);
                     body[200] = (byte)(w[12] != "0" ? 1 : 0);
-                    *(Vec3*)(body + 44) = new Vec3(P(w[13]), P(w[14]), P(w[15]));
+                    *(Vec3*)(body + 44) = new Vec3(ParseFloat(w[13]), ParseFloat(w[14]), ParseFloat(w[15]));
                     for (int k = 16; k < w.Length; k++)
                         AddFusedBone(body, w[k], FindBone(self, w[k]));
                     AddRigidBody(self, (RigidBodyDescription*)body);
@@ -649,7 +649,7 @@ internal partial class Module1
                     *(int*)joint = int.Parse(w[1], CultureInfo.InvariantCulture);
                     *(int*)(joint + 4) = int.Parse(w[2], CultureInfo.InvariantCulture);
                     for (int k = 3; k < 9; k++)
-                        *(float*)(joint + 8 + (k - 3) * 4) = P(w[k]);
+                        *(float*)(joint + 8 + (k - 3) * 4) = ParseFloat(w[k]);
                     AddJoint(self, (JointDescription*)joint);
                 }
             }
