@@ -10,11 +10,11 @@ namespace PSEditor
 		}
 
 		// The orbit target: the pan moves it across the view (right and up).
-		internal static unsafe void UpdateCamera(PSBackend* a)
+		internal static unsafe void UpdateCamera(PSBackend* backend)
 		{
-			float yaw = *(float*) ((byte*) a + BackendYawOffset);
-			float panX = *(float*) ((byte*) a + BackendPanXOffset);
-			a->target = new GAME.Vec3((float) (-panX * Math.Cos(yaw)), *(float*) ((byte*) a + BackendPanYOffset), (float) (panX * Math.Sin(yaw)));
+			float yaw = *(float*) ((byte*) backend + BackendYawOffset);
+			float panX = *(float*) ((byte*) backend + BackendPanXOffset);
+			backend->target = new GAME.Vec3((float) (-panX * Math.Cos(yaw)), *(float*) ((byte*) backend + BackendPanYOffset), (float) (panX * Math.Sin(yaw)));
 		}
 
 		internal static unsafe int GetEffectParticleCount(GAME.Effect* effect)

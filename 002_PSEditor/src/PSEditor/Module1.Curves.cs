@@ -7,88 +7,88 @@ namespace PSEditor
 	{
 		const int HolderCurvesOffset = 4;
 
-		internal static unsafe float SquareRoot(float v)
+		internal static unsafe float SquareRoot(float value)
 		{
-			return (float) Math.Sqrt(v);
+			return (float) Math.Sqrt(value);
 		}
 
-		internal static unsafe float GetCurveWidth(GAME.CurveData* a)
+		internal static unsafe float GetCurveWidth(GAME.CurveData* curve)
 		{
-			return a->domain;
+			return curve->domain;
 		}
 
-		internal static unsafe float GetCurveHeight(GAME.CurveData* a)
+		internal static unsafe float GetCurveHeight(GAME.CurveData* curve)
 		{
-			return a->range;
+			return curve->range;
 		}
 
-		internal static unsafe float GetCurveDomain(GAME.CurveData* a)
+		internal static unsafe float GetCurveDomain(GAME.CurveData* curve)
 		{
-			return GetCurveWidth(a);
+			return GetCurveWidth(curve);
 		}
 
-		internal static unsafe float GetCurveRange(GAME.CurveData* a)
+		internal static unsafe float GetCurveRange(GAME.CurveData* curve)
 		{
-			return GetCurveHeight(a);
+			return GetCurveHeight(curve);
 		}
 
-		internal static unsafe float EvaluateCurve(GAME.CurveData* a, float X)
+		internal static unsafe float EvaluateCurve(GAME.CurveData* curve, float x)
 		{
-			return GAME.CurveData.EvaluateCurve(a, X);
+			return GAME.CurveData.EvaluateCurve(curve, x);
 		}
 
-		internal static unsafe GAME.CurveData* GetCurveValues(PointManager* a)
+		internal static unsafe GAME.CurveData* GetCurveValues(PointManager* manager)
 		{
-			return GetCurveData(a);
+			return GetCurveData(manager);
 		}
 
-		// vector push_back of one zeroed element of the given size; v points at begin/end/capacity.
-		static unsafe byte* VectorPush(byte** v, int size)
+		// vector push_back of one zeroed element of the given size; vector points at begin/end/capacity.
+		static unsafe byte* VectorPush(byte** vector, int size)
 		{
-			if (v[1] == v[2])
+			if (vector[1] == vector[2])
 			{
-				int used = (int) (v[1] - v[0]);
+				int used = (int) (vector[1] - vector[0]);
 				int capacity = used == 0 ? size * 4 : used * 2;
-				byte* p = (byte*) @new((uint) capacity);
+				byte* storage = (byte*) @new((uint) capacity);
 				for (int i = 0; i < used; i++)
 				{
-					p[i] = v[0][i];
+					storage[i] = vector[0][i];
 				}
-				GAME.Memory.Delete(v[0], (uint) (v[2] - v[0]));
-				v[0] = p;
-				v[1] = p + used;
-				v[2] = p + capacity;
+				GAME.Memory.Delete(vector[0], (uint) (vector[2] - vector[0]));
+				vector[0] = storage;
+				vector[1] = storage + used;
+				vector[2] = storage + capacity;
 			}
-			byte* e = v[1];
-			v[1] += size;
+			byte* element = vector[1];
+			vector[1] += size;
 			for (int i = 0; i < size; i++)
 			{
-				e[i] = 0;
+				element[i] = 0;
 			}
-			return e;
+			return element;
 		}
 
-		internal static unsafe void ResizePointList(std.PointList* a, int count)
+		internal static unsafe void ResizePointList(std.PointList* list, int count)
 		{
-			int capacity = (int) (a->capacityEnd - a->begin);
+			int capacity = (int) (list->capacityEnd - list->begin);
 			if (count > capacity)
 			{
-				GAME.Vec2* p = (GAME.Vec2*) @new((uint) (count * sizeof(GAME.Vec2)));
-				int used = (int) (a->end - a->begin);
+				GAME.Vec2* storage = (GAME.Vec2*) @new((uint) (count * sizeof(GAME.Vec2)));
+				int used = (int) (list->end - list->begin);
 				for (int i = 0; i < used; i++)
 				{
-					p[i] = a->begin[i];
+					storage[i] = list->begin[i];
 				}
-				GAME.Memory.Delete(a->begin, (uint) (capacity * sizeof(GAME.Vec2)));
-				a->begin = p;
-				a->capacityEnd = p + count;
+				GAME.Memory.Delete(list->begin, (uint) (capacity * sizeof(GAME.Vec2)));
+				list->begin = storage;
+				list->capacityEnd = storage + count;
 			}
-			a->end = a->begin + count;
+			list->end = list->begin + count;
 		}
 
-		internal static unsafe void PushPointList(std.PointListVector* a, std.PointList* list)
+		internal static unsafe void PushPointList(std.PointListVector* history, std.PointList* list)
 		{
-			std.PointList* copy = (std.PointList*) VectorPush((byte**) a, sizeof(std.PointList));
+			std.PointList* copy = (std.PointList*) VectorPush((byte**) history, sizeof(std.PointList));
 			int count = (int) (list->end - list->begin);
 			ResizePointList(copy, count);
 			for (int i = 0; i < count; i++)
@@ -97,74 +97,74 @@ namespace PSEditor
 			}
 		}
 
-		internal static unsafe CurveHolder* CurveHolderConstruct(CurveHolder* a)
+		internal static unsafe CurveHolder* CurveHolderConstruct(CurveHolder* holder)
 		{
 			for (int i = 0; i < 16; i++)
 			{
-				((byte*) a)[i] = 0;
+				((byte*) holder)[i] = 0;
 			}
-			return a;
+			return holder;
 		}
 
-		internal static unsafe void CurveHolderAddCurveData(CurveHolder* a, GAME.CurveData* curve)
+		internal static unsafe void CurveHolderAddCurveData(CurveHolder* holder, GAME.CurveData* curve)
 		{
 			PointManager* manager = (PointManager*) @new(96u);
 			*(GAME.CurveData**) ((byte*) manager + PointCurveOffset) = curve;
-			*(PointManager**) VectorPush((byte**) ((byte*) a + HolderCurvesOffset), 4) = manager;
+			*(PointManager**) VectorPush((byte**) ((byte*) holder + HolderCurvesOffset), 4) = manager;
 		}
 
-		internal static unsafe PointManager* CurveHolderGetCurveData(CurveHolder* a, uint i)
+		internal static unsafe PointManager* CurveHolderGetCurveData(CurveHolder* holder, uint i)
 		{
-			return (*(PointManager***) ((byte*) a + HolderCurvesOffset))[i];
+			return (*(PointManager***) ((byte*) holder + HolderCurvesOffset))[i];
 		}
 
 		// Point lists of the point manager: the curve's points (x a fraction of the domain).
-		static unsafe std.PointList* PointList(PointManager* a)
+		static unsafe std.PointList* PointList(PointManager* manager)
 		{
-			return (std.PointList*) ((byte*) a + PointListOffset);
+			return (std.PointList*) ((byte*) manager + PointListOffset);
 		}
 
-		internal static unsafe void LoadPointList(PointManager* a)
+		internal static unsafe void LoadPointList(PointManager* manager)
 		{
-			GAME.CurveData* curve = GetCurveData(a);
-			ResizePointList(PointList(a), curve->count);
+			GAME.CurveData* curve = GetCurveData(manager);
+			ResizePointList(PointList(manager), curve->count);
 			for (int i = 0; i < curve->count; i++)
 			{
-				PointList(a)->begin[i] = curve->points[i];
+				PointList(manager)->begin[i] = curve->points[i];
 			}
-			*(int*) ((byte*) a + PointCountOffset) = curve->count;
+			*(int*) ((byte*) manager + PointCountOffset) = curve->count;
 		}
 
-		internal static unsafe void StorePointList(PointManager* a)
+		internal static unsafe void StorePointList(PointManager* manager)
 		{
-			*(int*) ((byte*) a + PointCountOffset) = (int) (PointList(a)->end - PointList(a)->begin);
-			GetCurveData(a)->SetPoints(PointList(a)->begin, *(int*) ((byte*) a + PointCountOffset));
+			*(int*) ((byte*) manager + PointCountOffset) = (int) (PointList(manager)->end - PointList(manager)->begin);
+			GetCurveData(manager)->SetPoints(PointList(manager)->begin, *(int*) ((byte*) manager + PointCountOffset));
 		}
 
-		internal static unsafe void FinalizePopCurveHolder(CurveHolder* a)
+		internal static unsafe void FinalizePopCurveHolder(CurveHolder* holder)
 		{
-			for (uint i = 0; i < GetCurveCount(a); i++)
+			for (uint i = 0; i < GetCurveCount(holder); i++)
 			{
-				LoadPointList(CurveHolderGetCurveData(a, i));
+				LoadPointList(CurveHolderGetCurveData(holder, i));
 			}
 		}
 
 		// Every curve of the holder saves its points, so one undo step restores one edit.
-		internal static unsafe void SaveCurveHolderHistory(CurveHolder* a)
+		internal static unsafe void SaveCurveHolderHistory(CurveHolder* holder)
 		{
-			for (uint i = 0; i < GetCurveCount(a); i++)
+			for (uint i = 0; i < GetCurveCount(holder); i++)
 			{
-				PointManager* manager = CurveHolderGetCurveData(a, i);
+				PointManager* manager = CurveHolderGetCurveData(holder, i);
 				LoadPointList(manager);
 				SaveHistory(manager);
 			}
 		}
 
-		internal static unsafe void CurveHolderUndoCurve(CurveHolder* a)
+		internal static unsafe void CurveHolderUndoCurve(CurveHolder* holder)
 		{
-			for (uint i = 0; i < GetCurveCount(a); i++)
+			for (uint i = 0; i < GetCurveCount(holder); i++)
 			{
-				PointManager* manager = CurveHolderGetCurveData(a, i);
+				PointManager* manager = CurveHolderGetCurveData(holder, i);
 				std.PointListVector* history = (std.PointListVector*) ((byte*) manager + PointHistoryOffset);
 				if (history->end == history->begin)
 				{
@@ -183,43 +183,43 @@ namespace PSEditor
 			}
 		}
 
-		internal static unsafe void CurveHolderSetValue(CurveHolder* a, float domain, float range)
+		internal static unsafe void CurveHolderSetValue(CurveHolder* holder, float domain, float range)
 		{
-			for (uint i = 0; i < GetCurveCount(a); i++)
+			for (uint i = 0; i < GetCurveCount(holder); i++)
 			{
-				GAME.CurveData* curve = GetCurveData(CurveHolderGetCurveData(a, i));
+				GAME.CurveData* curve = GetCurveData(CurveHolderGetCurveData(holder, i));
 				curve->domain = domain;
 				curve->range = range;
 			}
 		}
 
-		internal static unsafe float CurveHolderGetDomain(CurveHolder* a)
+		internal static unsafe float CurveHolderGetDomain(CurveHolder* holder)
 		{
 			float domain = 0;
-			for (uint i = 0; i < GetCurveCount(a); i++)
+			for (uint i = 0; i < GetCurveCount(holder); i++)
 			{
-				domain = Math.Max(domain, GetCurveWidth(GetCurveData(CurveHolderGetCurveData(a, i))));
+				domain = Math.Max(domain, GetCurveWidth(GetCurveData(CurveHolderGetCurveData(holder, i))));
 			}
 			return domain;
 		}
 
-		internal static unsafe void UpdateCurveHolderBounds(CurveHolder* a, int Width, int Height)
+		internal static unsafe void UpdateCurveHolderBounds(CurveHolder* holder, int width, int height)
 		{
-			for (uint i = 0; i < GetCurveCount(a); i++)
+			for (uint i = 0; i < GetCurveCount(holder); i++)
 			{
-				UpdateHandleSize(CurveHolderGetCurveData(a, i), Width, Height);
+				UpdateHandleSize(CurveHolderGetCurveData(holder, i), width, height);
 			}
 		}
 
-		// The point whose handle holds (X, Y) in curve units, or -1.
-		internal static unsafe int FindCurvePoint(PointManager* a, float X, float Y)
+		// The point whose handle holds (x, y) in curve units, or -1.
+		internal static unsafe int FindCurvePoint(PointManager* manager, float x, float y)
 		{
-			GAME.CurveData* curve = GetCurveData(a);
-			float width = *(float*) ((byte*) a + PointHandleWidthOffset);
-			float height = *(float*) ((byte*) a + PointHandleHeightOffset);
+			GAME.CurveData* curve = GetCurveData(manager);
+			float width = *(float*) ((byte*) manager + PointHandleWidthOffset);
+			float height = *(float*) ((byte*) manager + PointHandleHeightOffset);
 			for (int i = 0; i < curve->count; i++)
 			{
-				if (Math.Abs(curve->points[i].x * curve->domain - X) <= width * 0.5f && Math.Abs(curve->points[i].y - Y) <= height * 0.5f)
+				if (Math.Abs(curve->points[i].x * curve->domain - x) <= width * 0.5f && Math.Abs(curve->points[i].y - y) <= height * 0.5f)
 				{
 					return i;
 				}
@@ -228,9 +228,9 @@ namespace PSEditor
 		}
 
 		// Insert a point at u (fraction of the domain) into the point list and the curve; returns its index.
-		internal static unsafe int AddCurvePoint(PointManager* a, float u, float y)
+		internal static unsafe int AddCurvePoint(PointManager* manager, float u, float y)
 		{
-			std.PointList* list = PointList(a);
+			std.PointList* list = PointList(manager);
 			int count = (int) (list->end - list->begin);
 			int index = 0;
 			while (index < count && list->begin[index].x <= u)
@@ -244,14 +244,14 @@ namespace PSEditor
 			}
 			list->begin[index].x = u;
 			list->begin[index].y = y;
-			StorePointList(a);
+			StorePointList(manager);
 			return index;
 		}
 
 		// Move point i, keeping it between its neighbours.
-		internal static unsafe void MoveCurvePoint(PointManager* a, int i, float u, float y)
+		internal static unsafe void MoveCurvePoint(PointManager* manager, int i, float u, float y)
 		{
-			std.PointList* list = PointList(a);
+			std.PointList* list = PointList(manager);
 			int count = (int) (list->end - list->begin);
 			if (i > 0 && u < list->begin[i - 1].x)
 			{
@@ -263,19 +263,19 @@ namespace PSEditor
 			}
 			list->begin[i].x = u;
 			list->begin[i].y = y;
-			StorePointList(a);
+			StorePointList(manager);
 		}
 
-		internal static unsafe void RemoveCurvePoint(PointManager* a, int i)
+		internal static unsafe void RemoveCurvePoint(PointManager* manager, int i)
 		{
-			std.PointList* list = PointList(a);
+			std.PointList* list = PointList(manager);
 			int count = (int) (list->end - list->begin);
 			for (int j = i; j < count - 1; j++)
 			{
 				list->begin[j] = list->begin[j + 1];
 			}
 			ResizePointList(list, count - 1);
-			StorePointList(a);
+			StorePointList(manager);
 		}
 	}
 }

@@ -37,84 +37,84 @@ namespace PSEditor
 		const int PointHistoryOffset = 80;
 		const int PointCurveOffset = 92;
 
-		internal static unsafe GAME.Vec3* ScaleVector(GAME.Vec3* a, GAME.Vec3* v, float x)
+		internal static unsafe GAME.Vec3* ScaleVector(GAME.Vec3* output, GAME.Vec3* input, float scale)
 		{
-			float* result = (float*) a;
-			float* source = (float*) v;
-			result[0] = (float) (source[0] * (double) x);
-			result[1] = (float) (source[1] * (double) x);
-			result[2] = (float) (source[2] * (double) x);
-			return a;
+			float* result = (float*) output;
+			float* source = (float*) input;
+			result[0] = (float) (source[0] * (double) scale);
+			result[1] = (float) (source[1] * (double) scale);
+			result[2] = (float) (source[2] * (double) scale);
+			return output;
 		}
 
-		internal static unsafe void ResetPeakParticleCount(PSEditor.PSBackend* a)
+		internal static unsafe void ResetPeakParticleCount(PSEditor.PSBackend* backend)
 		{
-			*(int*) ((byte*) a + BackendPeakParticleCountOffset) = 0;
+			*(int*) ((byte*) backend + BackendPeakParticleCountOffset) = 0;
 		}
 
-		internal static unsafe int UpdateParticleCount(PSEditor.PSBackend* a)
+		internal static unsafe int UpdateParticleCount(PSEditor.PSBackend* backend)
 		{
-			int* peak = (int*) ((byte*) a + BackendPeakParticleCountOffset);
-			int num = GetEffectParticleCount(*(GAME.Effect**) ((byte*) a + BackendEffectOffset));
-			if (num > *peak)
+			int* peak = (int*) ((byte*) backend + BackendPeakParticleCountOffset);
+			int count = GetEffectParticleCount(*(GAME.Effect**) ((byte*) backend + BackendEffectOffset));
+			if (count > *peak)
 			{
-				*peak = num;
+				*peak = count;
 			}
-			return num;
+			return count;
 		}
 
-		internal static unsafe int GetPeakParticleCount(PSEditor.PSBackend* a)
+		internal static unsafe int GetPeakParticleCount(PSEditor.PSBackend* backend)
 		{
-			return *(int*) ((byte*) a + BackendPeakParticleCountOffset);
+			return *(int*) ((byte*) backend + BackendPeakParticleCountOffset);
 		}
 
-		internal static unsafe void SetPaused(PSEditor.PSBackend* a, [MarshalAs(UnmanagedType.U1)] bool val)
+		internal static unsafe void SetPaused(PSEditor.PSBackend* backend, [MarshalAs(UnmanagedType.U1)] bool paused)
 		{
-			*(bool*) ((byte*) a + BackendPausedOffset) = val;
-			SetEffectPaused(*(GAME.Effect**) ((byte*) a + BackendEffectOffset), val);
+			*(bool*) ((byte*) backend + BackendPausedOffset) = paused;
+			SetEffectPaused(*(GAME.Effect**) ((byte*) backend + BackendEffectOffset), paused);
 		}
 
-		internal static unsafe void SetSimulateFlight(PSEditor.PSBackend* a, [MarshalAs(UnmanagedType.U1)] bool val)
+		internal static unsafe void SetSimulateFlight(PSEditor.PSBackend* backend, [MarshalAs(UnmanagedType.U1)] bool simulateFlight)
 		{
-			*(bool*) ((byte*) a + BackendSimulateFlightOffset) = val;
+			*(bool*) ((byte*) backend + BackendSimulateFlightOffset) = simulateFlight;
 		}
 
-		internal static unsafe void PanHorizontal(PSEditor.PSBackend* a, float u)
+		internal static unsafe void PanHorizontal(PSEditor.PSBackend* backend, float delta)
 		{
-			float* panX = (float*) ((byte*) a + BackendPanXOffset);
-			float distance = *(float*) ((byte*) a + BackendDistanceOffset);
-			*panX = (float) (distance / 500d * u + *panX);
-			UpdateCamera(a);
+			float* panX = (float*) ((byte*) backend + BackendPanXOffset);
+			float distance = *(float*) ((byte*) backend + BackendDistanceOffset);
+			*panX = (float) (distance / 500d * delta + *panX);
+			UpdateCamera(backend);
 		}
 
-		internal static unsafe void PanVertical(PSEditor.PSBackend* a, float s)
+		internal static unsafe void PanVertical(PSEditor.PSBackend* backend, float delta)
 		{
-			float* panY = (float*) ((byte*) a + BackendPanYOffset);
-			float distance = *(float*) ((byte*) a + BackendDistanceOffset);
-			*panY = (float) (distance / 500d * s + *panY);
-			UpdateCamera(a);
+			float* panY = (float*) ((byte*) backend + BackendPanYOffset);
+			float distance = *(float*) ((byte*) backend + BackendDistanceOffset);
+			*panY = (float) (distance / 500d * delta + *panY);
+			UpdateCamera(backend);
 		}
 
-		internal static unsafe void RotateYaw(PSEditor.PSBackend* a, float p)
+		internal static unsafe void RotateYaw(PSEditor.PSBackend* backend, float angle)
 		{
-			float* yaw = (float*) ((byte*) a + BackendYawOffset);
-			*yaw = (float) (p + (double) *yaw);
-			UpdateCamera(a);
+			float* yaw = (float*) ((byte*) backend + BackendYawOffset);
+			*yaw = (float) (angle + (double) *yaw);
+			UpdateCamera(backend);
 		}
 
-		internal static unsafe void RotatePitch(PSEditor.PSBackend* a, float y)
+		internal static unsafe void RotatePitch(PSEditor.PSBackend* backend, float angle)
 		{
-			float* pitch = (float*) ((byte*) a + BackendPitchOffset);
-			*pitch = (float) ((double) *pitch - y);
-			UpdateCamera(a);
+			float* pitch = (float*) ((byte*) backend + BackendPitchOffset);
+			*pitch = (float) ((double) *pitch - angle);
+			UpdateCamera(backend);
 		}
 
-		internal static unsafe void Zoom(PSEditor.PSBackend* a, float z)
+		internal static unsafe void Zoom(PSEditor.PSBackend* backend, float delta)
 		{
-			float* distance = (float*) ((byte*) a + BackendDistanceOffset);
-			float num = (float) (*distance - z / 100d);
-			*distance = num;
-			if (num < 1)
+			float* distance = (float*) ((byte*) backend + BackendDistanceOffset);
+			float newDistance = (float) (*distance - delta / 100d);
+			*distance = newDistance;
+			if (newDistance < 1)
 			{
 				*distance = 1;
 			}
@@ -122,92 +122,92 @@ namespace PSEditor
 			{
 				*distance = 100;
 			}
-			UpdateCamera(a);
+			UpdateCamera(backend);
 		}
 
-		internal static unsafe GAME.Region* GetRegion(PSEditor.PSBackend* a)
+		internal static unsafe GAME.Region* GetRegion(PSEditor.PSBackend* backend)
 		{
-			return *(GAME.Region**) ((byte*) a + BackendRegionOffset);
+			return *(GAME.Region**) ((byte*) backend + BackendRegionOffset);
 		}
 
-		internal static unsafe void ResetCamera(PSEditor.PSBackend* a)
+		internal static unsafe void ResetCamera(PSEditor.PSBackend* backend)
 		{
-			*(float*) ((byte*) a + BackendYawOffset) = DegreesToRadians(30);
-			*(float*) ((byte*) a + BackendPitchOffset) = 0;
-			*(float*) ((byte*) a + BackendDistanceOffset) = 15;
-			*(float*) ((byte*) a + BackendPanXOffset) = 0;
-			*(float*) ((byte*) a + BackendPanYOffset) = 0;
-			UpdateCamera(a);
+			*(float*) ((byte*) backend + BackendYawOffset) = DegreesToRadians(30);
+			*(float*) ((byte*) backend + BackendPitchOffset) = 0;
+			*(float*) ((byte*) backend + BackendDistanceOffset) = 15;
+			*(float*) ((byte*) backend + BackendPanXOffset) = 0;
+			*(float*) ((byte*) backend + BackendPanYOffset) = 0;
+			UpdateCamera(backend);
 		}
 
-		internal static unsafe void Update(PSEditor.PSBackend* a, int dt)
+		internal static unsafe void Update(PSEditor.PSBackend* backend, int dt)
 		{
-			GAME.Timer* v = (GAME.Timer*) ((byte*) a + BackendTimerOffset);
-			UpdateTimer(v, false);
-			UpdateCamera(a);
-			GAME.Entity* entity = *(GAME.Entity**) ((byte*) a + BackendEntityOffset);
+			GAME.Timer* timer = (GAME.Timer*) ((byte*) backend + BackendTimerOffset);
+			UpdateTimer(timer, false);
+			UpdateCamera(backend);
+			GAME.Entity* entity = *(GAME.Entity**) ((byte*) backend + BackendEntityOffset);
 			if (entity != null)
 			{
-				UpdateEntity(entity, GetTimerTicks(v));
+				UpdateEntity(entity, GetTimerTicks(timer));
 			}
 		}
 
-		internal static unsafe void ClearDecals(PSEditor.PSBackend* a)
+		internal static unsafe void ClearDecals(PSEditor.PSBackend* backend)
 		{
-			GAME.DecalSet* v = GetLevelDecalSet(*(GAME.Level**) ((byte*) a + BackendLevelOffset));
-			if (v != null)
+			GAME.DecalSet* decals = GetLevelDecalSet(*(GAME.Level**) ((byte*) backend + BackendLevelOffset));
+			if (decals != null)
 			{
-				ClearDecalSet(v);
+				ClearDecalSet(decals);
 			}
 		}
 
-		internal static unsafe float VectorLength(GAME.Vec2* a)
+		internal static unsafe float VectorLength(GAME.Vec2* vector)
 		{
-			double Y = ((float*) a)[1];
-			double X = ((float*) a)[0];
-			float v = (float) ((X * X) + (Y * Y));
-			return SquareRoot(v);
+			double y = ((float*) vector)[1];
+			double x = ((float*) vector)[0];
+			float squaredLength = (float) ((x * x) + (y * y));
+			return SquareRoot(squaredLength);
 		}
 
-		internal static unsafe int GetCurveCount(PSEditor.CurveHolder* a)
+		internal static unsafe int GetCurveCount(PSEditor.CurveHolder* holder)
 		{
-			return (*(int*) ((byte*) a + 8) - *(int*) ((byte*) a + 4)) >> 2;
+			return (*(int*) ((byte*) holder + 8) - *(int*) ((byte*) holder + 4)) >> 2;
 		}
 
-		internal static unsafe GAME.CurveData* GetCurveData(PSEditor.PointManager* a)
+		internal static unsafe GAME.CurveData* GetCurveData(PSEditor.PointManager* manager)
 		{
-			return *(GAME.CurveData**) ((byte*) a + PointCurveOffset);
+			return *(GAME.CurveData**) ((byte*) manager + PointCurveOffset);
 		}
 
-		internal static unsafe void UpdateHandleSize(PSEditor.PointManager* a, float Width, float Height)
+		internal static unsafe void UpdateHandleSize(PSEditor.PointManager* manager, float width, float height)
 		{
-			GAME.CurveData* curve = *(GAME.CurveData**) ((byte*) a + PointCurveOffset);
-			*(float*) ((byte*) a + PointHandleWidthOffset) = (float) (GetCurveWidth(curve) * (11d / Width));
-			*(float*) ((byte*) a + PointHandleHeightOffset) = (float) (GetCurveHeight(curve) * (11d / Height));
+			GAME.CurveData* curve = *(GAME.CurveData**) ((byte*) manager + PointCurveOffset);
+			*(float*) ((byte*) manager + PointHandleWidthOffset) = (float) (GetCurveWidth(curve) * (11d / width));
+			*(float*) ((byte*) manager + PointHandleHeightOffset) = (float) (GetCurveHeight(curve) * (11d / height));
 		}
 
-		internal static unsafe float GetHeight(PSEditor.PointManager* a)
+		internal static unsafe float GetHeight(PSEditor.PointManager* manager)
 		{
-			return GetCurveHeight(*(GAME.CurveData**) ((byte*) a + PointCurveOffset));
+			return GetCurveHeight(*(GAME.CurveData**) ((byte*) manager + PointCurveOffset));
 		}
 
 		[return: MarshalAs(UnmanagedType.U1)]
-		internal static unsafe bool IsNearCurve(PSEditor.PointManager* a, float X, float Y)
+		internal static unsafe bool IsNearCurve(PSEditor.PointManager* manager, float x, float y)
 		{
-			float v0 = EvaluateCurve(*(GAME.CurveData**) ((byte*) a + PointCurveOffset), X);
-			float v = Math.Abs((float) ((double) v0 - Y));
-			if (v < *(float*) ((byte*) a + PointHandleHeightOffset) * 0.5)
+			float curveY = EvaluateCurve(*(GAME.CurveData**) ((byte*) manager + PointCurveOffset), x);
+			float distance = Math.Abs((float) ((double) curveY - y));
+			if (distance < *(float*) ((byte*) manager + PointHandleHeightOffset) * 0.5)
 			{
 				return true;
 			}
 			return false;
 		}
 
-		internal static unsafe void SaveHistory(PSEditor.PointManager* a)
+		internal static unsafe void SaveHistory(PSEditor.PointManager* manager)
 		{
-			std.PointList* v = (std.PointList*) ((byte*) a + PointListOffset);
-			PushPointList((std.PointListVector*) ((byte*) a + PointHistoryOffset), v);
-			ResizePointList(v, *(int*) ((byte*) a + PointCountOffset));
+			std.PointList* list = (std.PointList*) ((byte*) manager + PointListOffset);
+			PushPointList((std.PointListVector*) ((byte*) manager + PointHistoryOffset), list);
+			ResizePointList(list, *(int*) ((byte*) manager + PointCountOffset));
 		}
 
 		[STAThread]
