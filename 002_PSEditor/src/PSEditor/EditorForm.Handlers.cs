@@ -41,17 +41,17 @@ namespace PSEditor
 
 		internal unsafe void SaveAs(string path)
 		{
-			byte[] b = Encoding.UTF8.GetBytes(path);
+			byte[] bytes = Encoding.UTF8.GetBytes(path);
 			if (currentFile->capacity >= 16)
 				Memory.Delete(currentFile->strptr, (uint)currentFile->capacity + 1);
-			sbyte* s = b.Length >= 16 ? (sbyte*)Memory.New((uint)b.Length + 1) : &currentFile->buf;
-			if (b.Length >= 16)
-				currentFile->strptr = s;
-			for (int i = 0; i < b.Length; i++)
-				s[i] = (sbyte)b[i];
-			s[b.Length] = 0;
-			currentFile->length = b.Length;
-			currentFile->capacity = Math.Max(15, b.Length);
+			sbyte* chars = bytes.Length >= 16 ? (sbyte*)Memory.New((uint)bytes.Length + 1) : &currentFile->buf;
+			if (bytes.Length >= 16)
+				currentFile->strptr = chars;
+			for (int i = 0; i < bytes.Length; i++)
+				chars[i] = (sbyte)bytes[i];
+			chars[bytes.Length] = 0;
+			currentFile->length = bytes.Length;
+			currentFile->capacity = Math.Max(15, bytes.Length);
 			Save();
 		}
 
