@@ -1241,53 +1241,53 @@ namespace PSEditor
             cf.FinalizeLoad();
         }
 
-		private void DisableButtons(bool v)
+		private void DisableButtons(bool disable)
 		{
-			this.lightShadowsCheckBox.Enabled = !v;
-			this.lightEnabledCheckBox.Enabled = !v;
-			this.offDuringDayCheckbox.Enabled = !v;
-			this.lightSimpleCheckBox.Enabled = !v;
-			this.lightColorButton.Enabled = !v;
-			this.lightRadiusButton.Enabled = !v;
-			this.frictionButton.Enabled = !v;
-			this.emitLocallyBox.Enabled = !v;
-			this.twirlSpeedButton.Enabled = !v;
-			this.velocityStretchButton.Enabled = !v;
-			this.emitterLifeSpanUpDown.Enabled = !v;
-			this.FPSUpDown.Enabled = !v;
-			this.motionOrientBox.Enabled = !v;
-			this.flattenMotionBox.Enabled = !v;
-			this.xRotButton.Enabled = !v;
-			this.yRotButton.Enabled = !v;
-			this.zRotButton.Enabled = !v;
-			this.texturePickButton.Enabled = !v;
-			this.shaderPickButton.Enabled = !v;
-			this.dropDecalPickButton.Enabled = !v;
-			this.emissionSpeedButton.Enabled = !v;
-			this.particleColorButton.Enabled = !v;
-			this.rotationSpeedButton.Enabled = !v;
-			this.emissionSpeedButton.Enabled = !v;
-			this.particleSizeButton.Enabled = !v;
-			this.deleteEmittorButton.Enabled = !v;
-			this.emitterNameBox.Enabled = !v;
-			this.forceButton.Enabled = !v;
-			this.gravityButton.Enabled = !v;
-			this.xOffsetButton.Enabled = !v;
-			this.yOffsetButton.Enabled = !v;
-			this.zOffsetButton.Enabled = !v;
-			this.emitterSizeButton.Enabled = !v;
-			this.emitterTypeBox.Enabled = !v;
-			this.cloneButton.Enabled = !v;
-			this.renderCheckBox.Enabled = !v;
-			this.angleButton.Enabled = !v;
-			this.particleLifeSpanUpDown.Enabled = !v;
-			this.loopingBox.Enabled = !v;
-			this.checkBox1.Enabled = !v;
-			this.randomOrientationBox.Enabled = !v;
-			this.orientVerticallyBox.Enabled = !v;
-			this.initialXRotUpDown.Enabled = !v;
-			this.initialYRotUpDown.Enabled = !v;
-			this.initialZRotUpDown.Enabled = !v;
+			this.lightShadowsCheckBox.Enabled = !disable;
+			this.lightEnabledCheckBox.Enabled = !disable;
+			this.offDuringDayCheckbox.Enabled = !disable;
+			this.lightSimpleCheckBox.Enabled = !disable;
+			this.lightColorButton.Enabled = !disable;
+			this.lightRadiusButton.Enabled = !disable;
+			this.frictionButton.Enabled = !disable;
+			this.emitLocallyBox.Enabled = !disable;
+			this.twirlSpeedButton.Enabled = !disable;
+			this.velocityStretchButton.Enabled = !disable;
+			this.emitterLifeSpanUpDown.Enabled = !disable;
+			this.FPSUpDown.Enabled = !disable;
+			this.motionOrientBox.Enabled = !disable;
+			this.flattenMotionBox.Enabled = !disable;
+			this.xRotButton.Enabled = !disable;
+			this.yRotButton.Enabled = !disable;
+			this.zRotButton.Enabled = !disable;
+			this.texturePickButton.Enabled = !disable;
+			this.shaderPickButton.Enabled = !disable;
+			this.dropDecalPickButton.Enabled = !disable;
+			this.emissionSpeedButton.Enabled = !disable;
+			this.particleColorButton.Enabled = !disable;
+			this.rotationSpeedButton.Enabled = !disable;
+			this.emissionSpeedButton.Enabled = !disable;
+			this.particleSizeButton.Enabled = !disable;
+			this.deleteEmittorButton.Enabled = !disable;
+			this.emitterNameBox.Enabled = !disable;
+			this.forceButton.Enabled = !disable;
+			this.gravityButton.Enabled = !disable;
+			this.xOffsetButton.Enabled = !disable;
+			this.yOffsetButton.Enabled = !disable;
+			this.zOffsetButton.Enabled = !disable;
+			this.emitterSizeButton.Enabled = !disable;
+			this.emitterTypeBox.Enabled = !disable;
+			this.cloneButton.Enabled = !disable;
+			this.renderCheckBox.Enabled = !disable;
+			this.angleButton.Enabled = !disable;
+			this.particleLifeSpanUpDown.Enabled = !disable;
+			this.loopingBox.Enabled = !disable;
+			this.checkBox1.Enabled = !disable;
+			this.randomOrientationBox.Enabled = !disable;
+			this.orientVerticallyBox.Enabled = !disable;
+			this.initialXRotUpDown.Enabled = !disable;
+			this.initialYRotUpDown.Enabled = !disable;
+			this.initialZRotUpDown.Enabled = !disable;
 		}
 
         private unsafe void gravityButton_Click(object sender, System.EventArgs e)
@@ -1467,9 +1467,9 @@ namespace PSEditor
                 newemitter = null;
             RSDK.AddEmitterData(effectData, newemitter);
             RSDK.AddEmitter(effect, newemitter);
-            String s = "New " + this.selectedEmitterItem.Text;
-            RSDK.SetEmitterString(newemitter, 0, s);
-            emitterList.Items.Add(s);
+            String name = "New " + this.selectedEmitterItem.Text;
+            RSDK.SetEmitterString(newemitter, 0, name);
+            emitterList.Items.Add(name);
             RSDK.SetupEffectEmitters(effect);
             RSDK.UpdateEmitterData(effect, effectData);
         }
