@@ -42,7 +42,7 @@ namespace TexViewer
     int framesPerSecond = 0;
 
     /// <summary>
-    /// One entry per header-sized block read by Open, in file order; the frame combo's index is an
+    /// One entry per block read by Open, in file order; the frame combo's index is an
     /// index into this list.
     /// </summary>
     List<Frame> frames = new List<Frame>();
@@ -150,11 +150,11 @@ namespace TexViewer
           // ends within, or whose tag matches neither packed value.
           for (;;) // Load all Textures
           {
-            byte[] header = new byte[blockSize];
-            int read = reader.Read(header, 0, blockSize);
-            if (header == null || read != blockSize) break;
+            byte[] block = new byte[blockSize];
+            int read = reader.Read(block, 0, blockSize);
+            if (block == null || read != blockSize) break;
 
-            DDSInfo info = new DDSInfo(header);
+            DDSInfo info = new DDSInfo(block);
             bool headerValid = ((info.magic & 0x00FFFFFF) == headerMagic)|| ((info.magic & 0x00FFFFFF) == headerMagicTex);
             // A top byte of 0x52 is passed to DDSBitmapCollection as the reversed flag; any other
             // value leaves it false.
@@ -165,7 +165,7 @@ namespace TexViewer
             // the pixel data for that frame. A block whose data doesn't fit its header also ends the
             // reading.
             DDSBitmapCollection bitmaps;
-            try { bitmaps = new DDSBitmapCollection(info, header, reversed); }
+            try { bitmaps = new DDSBitmapCollection(info, block, reversed); }
             catch (InvalidDataException) { break; }
             frames.Add(new Frame() { reversed = reversed, info = info, bitmaps = bitmaps, frameSize = blockSize });
           };
