@@ -828,8 +828,8 @@ namespace Viewer
 			int indexOf;
 			TreeNode node;
 			int start;
-			TreeNode node2;
-			int num3;
+			TreeNode fileNode;
+			int imageIndex;
 			string lowerFileName;
 			TreeNodeCollection nodes = treeView.Nodes;
 
@@ -862,22 +862,22 @@ namespace Viewer
 			lowerFileName = fileName.ToLower();
 			if(lowerFileName.EndsWith(".msh")) 
 			{
-				num3 = 2;
+				imageIndex = 2;
 			} 
 			else 
 			{
-				num3 = (lowerFileName.EndsWith(".anm")) ? 3 : 4;
+				imageIndex = (lowerFileName.EndsWith(".anm")) ? 3 : 4;
 			}
 			if(start == 0) 
 			{
-				node2 = new TreeNode(fileName.Substring(0), num3, num3);
+				fileNode = new TreeNode(fileName.Substring(0), imageIndex, imageIndex);
 			} 
 			else 
 			{
-				node2 = new TreeNode(fileName.Substring(start + 1), num3, num3);
+				fileNode = new TreeNode(fileName.Substring(start + 1), imageIndex, imageIndex);
 			}
-			nodes.Add(node2);
-			node2.Tag = lowerFileName;
+			nodes.Add(fileNode);
+			fileNode.Tag = lowerFileName;
 		}
 		
 		public unsafe void OnAttachPointSelectionChanged() 
@@ -893,32 +893,28 @@ namespace Viewer
 		
 		private unsafe void displayPane_MouseMove(object sender, System.Windows.Forms.MouseEventArgs e)
 		{
-            float num2;
-            float num;
-            num2 = ((float) e.X) / ((float) this.displayPane.Width);
-            num = ((float) e.Y) / ((float) this.displayPane.Height);
-            Native.SetMousePosition(this.backend, num2, num);
-            double num3;
+            float x;
+            float y;
+            x = (float)e.X / this.displayPane.Width;
+            y = (float)e.Y / this.displayPane.Height;
+            Native.SetMousePosition(this.backend, x, y);
+            double pitch;
             if (this.panningCamera )
             {
-                float num5;
-                float num6;
-                num6 = e.X;
-                Native.PanCameraX(this.backend, num6 - ((float) this.lastMouseX));
-                num5 = e.Y;
-                Native.PanCameraY(this.backend, num5 - ((float) this.lastMouseY));
+                Native.PanCameraX(this.backend, (float)e.X - this.lastMouseX);
+                Native.PanCameraY(this.backend, (float)e.Y - this.lastMouseY);
                 this.lastMouseX = e.X;
                 this.lastMouseY = e.Y;
             }
             else if (this.movingCamera )
             {
-                double num7;
-                num7 = Native.GetCameraYaw(this.backend);
-                Native.SetCameraYaw(this.backend, (float)(num7 - ((e.X - this.lastMouseX) / 100.0)));
+                double yaw;
+                yaw = Native.GetCameraYaw(this.backend);
+                Native.SetCameraYaw(this.backend, (float)(yaw - ((e.X - this.lastMouseX) / 100.0)));
                 if (!this.toolBarButtonDefaultView.Pushed )
                 {
-                    num3 = Native.GetCameraPitch(this.backend);
-                    Native.SetCameraPitch(this.backend, (float)(((e.Y - this.lastMouseY) / 100.0) + num3));
+                    pitch = Native.GetCameraPitch(this.backend);
+                    Native.SetCameraPitch(this.backend, (float)(((e.Y - this.lastMouseY) / 100.0) + pitch));
                 }
                 this.lastMouseX = e.X;
                 this.lastMouseY = e.Y;
@@ -956,16 +952,16 @@ namespace Viewer
 		private unsafe void keyFrameBar_FrameChanged(object sender, System.EventArgs e)
 		{
 			GAME.GraphicsAnim * anim;
-            int num3;
-            int num2;
-            int num;
+            int fps;
+            int frame;
+            int time;
             anim = Native.GetAnimation(this.backend);
             if ((anim != null) && !this.toolBarButtonPlay.Pushed )
             {
-                num2 = this.keyFrameBar.CurrentFrame;
-                num3 = Native.GetFramesPerSecond(anim);
-                num = (int)Math.Floor((float)((((float) num2) * 1000.0) / ((float) num3)) + 0.5f);
-                Native.SetTime(this.backend, num);
+                frame = this.keyFrameBar.CurrentFrame;
+                fps = Native.GetFramesPerSecond(anim);
+                time = (int)Math.Floor((float)((float)frame * 1000.0 / (float)fps) + 0.5f);
+                Native.SetTime(this.backend, time);
             }
             this.UpdateInterfaceForFrame(this.keyFrameBar.CurrentFrame);
         }
@@ -1026,14 +1022,14 @@ namespace Viewer
 		private unsafe void AdvanceAnimation(int numFrames)
 		{
 			GAME.GraphicsAnim * anim;
-            int num;
-            int num2;
+            int time;
+            int frame;
             anim = Native.GetAnimation(this.backend);
             if (anim != null)
             {
-                num2 = this.keyFrameBar.CurrentFrame;
-                num = (num2 * 1000) / Native.GetFramesPerSecond(anim);
-                Native.SetTime(this.backend, num);
+                frame = this.keyFrameBar.CurrentFrame;
+                time = (frame * 1000) / Native.GetFramesPerSecond(anim);
+                Native.SetTime(this.backend, time);
                 this.SetCurrentFrame(this.keyFrameBar.CurrentFrame + numFrames);
             }
         }
