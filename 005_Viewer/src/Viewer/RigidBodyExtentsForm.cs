@@ -58,17 +58,17 @@ namespace Viewer
 
 		public unsafe RigidBodyExtentsForm(ViewerBackend* _backend)
 		{
-			bool flag = false;
+			bool constructed = false;
 			try
 			{
 				backend = _backend;
 				InitializeComponent();
 				currentRigidBody = -1;
-				flag = true;
+				constructed = true;
 			}
 			finally
 			{
-				if (!flag)
+				if (!constructed)
 				{
 					Dispose(true);
 				}
@@ -95,15 +95,15 @@ namespace Viewer
 				CollidesCheckBox.Enabled = true;
 				FallSoundCheckBox.Enabled = true;
 				RemoveButton.Enabled = true;
-				GAME.RigidBodyDescription* ptr = NativeMethods.GetRigidBody(NativeMethods.GetMifManager(backend), (uint)currentRigidBody);
-				ShapeCombo.SelectedIndex = *(int*)((byte*)ptr + 104);
-				ExtentsXUpDown.Value = Convert.ToDecimal(*(float*)((byte*)ptr + 108));
-				ExtentsYUpDown.Value = Convert.ToDecimal(*(float*)((byte*)ptr + 112));
-				ExtentsZUpDown.Value = Convert.ToDecimal(*(float*)((byte*)ptr + 116));
-				PositionAdjUpDown.Value = Convert.ToDecimal(*(float*)((byte*)ptr + 136));
-				MassUpDown.Value = Convert.ToDecimal(*(float*)((byte*)ptr + 124));
-				FrictionUpDown.Value = Convert.ToDecimal(*(float*)((byte*)ptr + 128));
-				RestitutionUpDown.Value = Convert.ToDecimal(*(float*)((byte*)ptr + 132));
+				GAME.RigidBodyDescription* body = NativeMethods.GetRigidBody(NativeMethods.GetMifManager(backend), (uint)currentRigidBody);
+				ShapeCombo.SelectedIndex = *(int*)((byte*)body + 104);
+				ExtentsXUpDown.Value = Convert.ToDecimal(*(float*)((byte*)body + 108));
+				ExtentsYUpDown.Value = Convert.ToDecimal(*(float*)((byte*)body + 112));
+				ExtentsZUpDown.Value = Convert.ToDecimal(*(float*)((byte*)body + 116));
+				PositionAdjUpDown.Value = Convert.ToDecimal(*(float*)((byte*)body + 136));
+				MassUpDown.Value = Convert.ToDecimal(*(float*)((byte*)body + 124));
+				FrictionUpDown.Value = Convert.ToDecimal(*(float*)((byte*)body + 128));
+				RestitutionUpDown.Value = Convert.ToDecimal(*(float*)((byte*)body + 132));
 			}
 			else
 			{
@@ -348,21 +348,20 @@ namespace Viewer
 
 		private unsafe void RigidBodyListBox_SelectedIndexChanged(object sender, EventArgs e)
 		{
-			GAME.MIFManager* ptr = NativeMethods.GetMifManager(backend);
+			GAME.MIFManager* manager = NativeMethods.GetMifManager(backend);
 			if (currentRigidBody != -1)
 			{
-				*(sbyte*)((byte*)NativeMethods.GetRigidBody(ptr, (uint)currentRigidBody) + 201) = 0;
+				*(sbyte*)((byte*)NativeMethods.GetRigidBody(manager, (uint)currentRigidBody) + 201) = 0;
 			}
-			if (RigidBodyListBox.SelectedIndex >= 0 && (uint)RigidBodyListBox.SelectedIndex < NativeMethods.GetRigidBodyCount(ptr))
+			if (RigidBodyListBox.SelectedIndex >= 0 && (uint)RigidBodyListBox.SelectedIndex < NativeMethods.GetRigidBodyCount(manager))
 			{
 				int selectedIndex = RigidBodyListBox.SelectedIndex;
 				currentRigidBody = selectedIndex;
-				int num = selectedIndex;
-				GAME.RigidBodyDescription* ptr2 = NativeMethods.GetRigidBody(ptr, (uint)num);
-				*(sbyte*)((byte*)ptr2 + 201) = 1;
+				GAME.RigidBodyDescription* body = NativeMethods.GetRigidBody(manager, (uint)selectedIndex);
+				*(sbyte*)((byte*)body + 201) = 1;
 				UpdateExtentsBoxes();
-				CollidesCheckBox.Checked = *((byte*)ptr2 + 120) != 0;
-				FallSoundCheckBox.Checked = *((byte*)ptr2 + 200) != 0;
+				CollidesCheckBox.Checked = *((byte*)body + 120) != 0;
+				FallSoundCheckBox.Checked = *((byte*)body + 200) != 0;
 			}
 		}
 
@@ -375,8 +374,8 @@ namespace Viewer
 		{
 			if (currentRigidBody != -1)
 			{
-				GAME.RigidBodyDescription* ptr = NativeMethods.GetRigidBody(NativeMethods.GetMifManager(backend), (uint)currentRigidBody);
-				*(bool*)((byte*)ptr + 120) = CollidesCheckBox.Checked;
+				GAME.RigidBodyDescription* body = NativeMethods.GetRigidBody(NativeMethods.GetMifManager(backend), (uint)currentRigidBody);
+				*(bool*)((byte*)body + 120) = CollidesCheckBox.Checked;
 			}
 		}
 
@@ -392,14 +391,14 @@ namespace Viewer
 		{
 			if (currentRigidBody != -1)
 			{
-				GAME.MIFManager* ptr = NativeMethods.GetMifManager(backend);
-				if (!NativeMethods.RemoveRigidBody(ptr, (uint)currentRigidBody, true))
+				GAME.MIFManager* manager = NativeMethods.GetMifManager(backend);
+				if (!NativeMethods.RemoveRigidBody(manager, (uint)currentRigidBody, true))
 				{
 					if (MessageBox.Show("Rigid body has children. Are you sure you want to remove it?", "Confirm Remove", MessageBoxButtons.YesNo, MessageBoxIcon.Hand) == DialogResult.No)
 					{
 						return;
 					}
-					NativeMethods.RemoveRigidBody(ptr, (uint)currentRigidBody, false);
+					NativeMethods.RemoveRigidBody(manager, (uint)currentRigidBody, false);
 				}
 				NativeMethods.RefreshRagdoll(backend);
 				currentRigidBody = -1;
@@ -420,9 +419,8 @@ namespace Viewer
 		{
 			if (currentRigidBody != -1)
 			{
-				float num = Convert.ToSingle(ExtentsXUpDown.Value);
-				GAME.RigidBodyDescription* ptr = NativeMethods.GetRigidBody(NativeMethods.GetMifManager(backend), (uint)currentRigidBody);
-				*(float*)((byte*)ptr + 108) = num;
+				GAME.RigidBodyDescription* body = NativeMethods.GetRigidBody(NativeMethods.GetMifManager(backend), (uint)currentRigidBody);
+				*(float*)((byte*)body + 108) = Convert.ToSingle(ExtentsXUpDown.Value);
 			}
 		}
 
@@ -430,9 +428,8 @@ namespace Viewer
 		{
 			if (currentRigidBody != -1)
 			{
-				float num = Convert.ToSingle(ExtentsYUpDown.Value);
-				GAME.RigidBodyDescription* ptr = NativeMethods.GetRigidBody(NativeMethods.GetMifManager(backend), (uint)currentRigidBody);
-				*(float*)((byte*)ptr + 112) = num;
+				GAME.RigidBodyDescription* body = NativeMethods.GetRigidBody(NativeMethods.GetMifManager(backend), (uint)currentRigidBody);
+				*(float*)((byte*)body + 112) = Convert.ToSingle(ExtentsYUpDown.Value);
 			}
 		}
 
@@ -440,9 +437,8 @@ namespace Viewer
 		{
 			if (currentRigidBody != -1)
 			{
-				float num = Convert.ToSingle(ExtentsZUpDown.Value);
-				GAME.RigidBodyDescription* ptr = NativeMethods.GetRigidBody(NativeMethods.GetMifManager(backend), (uint)currentRigidBody);
-				*(float*)((byte*)ptr + 116) = num;
+				GAME.RigidBodyDescription* body = NativeMethods.GetRigidBody(NativeMethods.GetMifManager(backend), (uint)currentRigidBody);
+				*(float*)((byte*)body + 116) = Convert.ToSingle(ExtentsZUpDown.Value);
 			}
 		}
 
@@ -450,9 +446,8 @@ namespace Viewer
 		{
 			if (currentRigidBody != -1)
 			{
-				GAME.RigidBodyDescription* ptr = NativeMethods.GetRigidBody(NativeMethods.GetMifManager(backend), (uint)currentRigidBody);
-				decimal value = PositionAdjUpDown.Value;
-				*(float*)((byte*)ptr + 136) = Convert.ToSingle(value);
+				GAME.RigidBodyDescription* body = NativeMethods.GetRigidBody(NativeMethods.GetMifManager(backend), (uint)currentRigidBody);
+				*(float*)((byte*)body + 136) = Convert.ToSingle(PositionAdjUpDown.Value);
 			}
 		}
 
@@ -460,8 +455,8 @@ namespace Viewer
 		{
 			if (currentRigidBody != -1)
 			{
-				GAME.RigidBodyDescription* ptr = NativeMethods.GetRigidBody(NativeMethods.GetMifManager(backend), (uint)currentRigidBody);
-				*(int*)((byte*)ptr + 104) = ShapeCombo.SelectedIndex;
+				GAME.RigidBodyDescription* body = NativeMethods.GetRigidBody(NativeMethods.GetMifManager(backend), (uint)currentRigidBody);
+				*(int*)((byte*)body + 104) = ShapeCombo.SelectedIndex;
 			}
 		}
 
@@ -469,9 +464,8 @@ namespace Viewer
 		{
 			if (currentRigidBody != -1)
 			{
-				GAME.RigidBodyDescription* ptr = NativeMethods.GetRigidBody(NativeMethods.GetMifManager(backend), (uint)currentRigidBody);
-				decimal value = MassUpDown.Value;
-				*(float*)((byte*)ptr + 124) = Convert.ToSingle(value);
+				GAME.RigidBodyDescription* body = NativeMethods.GetRigidBody(NativeMethods.GetMifManager(backend), (uint)currentRigidBody);
+				*(float*)((byte*)body + 124) = Convert.ToSingle(MassUpDown.Value);
 			}
 		}
 
@@ -479,9 +473,8 @@ namespace Viewer
 		{
 			if (currentRigidBody != -1)
 			{
-				GAME.RigidBodyDescription* ptr = NativeMethods.GetRigidBody(NativeMethods.GetMifManager(backend), (uint)currentRigidBody);
-				decimal value = FrictionUpDown.Value;
-				*(float*)((byte*)ptr + 128) = Convert.ToSingle(value);
+				GAME.RigidBodyDescription* body = NativeMethods.GetRigidBody(NativeMethods.GetMifManager(backend), (uint)currentRigidBody);
+				*(float*)((byte*)body + 128) = Convert.ToSingle(FrictionUpDown.Value);
 			}
 		}
 
@@ -489,9 +482,8 @@ namespace Viewer
 		{
 			if (currentRigidBody != -1)
 			{
-				GAME.RigidBodyDescription* ptr = NativeMethods.GetRigidBody(NativeMethods.GetMifManager(backend), (uint)currentRigidBody);
-				decimal value = RestitutionUpDown.Value;
-				*(float*)((byte*)ptr + 132) = Convert.ToSingle(value);
+				GAME.RigidBodyDescription* body = NativeMethods.GetRigidBody(NativeMethods.GetMifManager(backend), (uint)currentRigidBody);
+				*(float*)((byte*)body + 132) = Convert.ToSingle(RestitutionUpDown.Value);
 			}
 		}
 	}
