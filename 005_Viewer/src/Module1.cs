@@ -186,7 +186,7 @@ internal partial class Module1
             var _Len = *(uint*)((uint)_Right + 16) + 1;
             if (_Len != 0)
             {
-                memmove((void*)self, (void*)_Right, _Len);
+                memmove(self, _Right, _Len);
             }
         }
         else
@@ -698,7 +698,7 @@ internal partial class Module1
             {
                 if (!_Constructed)
                 {
-                    delete((void*)_First, (void*)_First);
+                    delete(_First, _First);
                 }
             }
 
@@ -726,7 +726,7 @@ internal partial class Module1
             {
                 if (!_Constructed)
                 {
-                    delete((void*)_First, (void*)_First);
+                    delete(_First, _First);
                 }
             }
 
@@ -817,7 +817,7 @@ internal partial class Module1
             {
                 if (!_Constructed)
                 {
-                    delete((void*)_First, (void*)_First);
+                    delete(_First, _First);
                 }
             }
             *(int*)((uint)self + 4) = *(int*)((uint)self + 4) + 204;
@@ -843,7 +843,7 @@ internal partial class Module1
             {
                 if (!_Constructed)
                 {
-                    delete((void*)_First, (void*)_First);
+                    delete(_First, _First);
                 }
             }
             *(int*)((uint)self + 4) = *(int*)((uint)self + 4) + 204;
@@ -890,7 +890,7 @@ internal partial class Module1
             {
                 if (!_Constructed)
                 {
-                    delete((void*)_First, (void*)_First);
+                    delete(_First, _First);
                 }
             }
             *(int*)((uint)self + 4) = *(int*)((uint)self + 4) + 76;
@@ -916,7 +916,7 @@ internal partial class Module1
             {
                 if (!_Constructed)
                 {
-                    delete((void*)_First, (void*)_First);
+                    delete(_First, _First);
                 }
             }
             *(int*)((uint)self + 4) = *(int*)((uint)self + 4) + 76;

@@ -118,7 +118,7 @@ namespace Viewer
 			this.lastMouseX = e.X;
 			this.lastMouseY = e.Y;
 			this.ActiveControl = null;
-			Native.SetMousePosition(this.backend, ((float)e.X) / ((float)this.displayPane.Width), ((float)e.Y) / ((float)this.displayPane.Height));
+			Native.SetMousePosition(this.backend, (float)e.X / this.displayPane.Width, (float)e.Y / this.displayPane.Height);
 			if (e.Button == MouseButtons.Left)
 			{
 				this.movingCamera = !Native.HandleMouseButton(this.backend, 0, 1);

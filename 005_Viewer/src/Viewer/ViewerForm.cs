@@ -1077,7 +1077,7 @@ namespace Viewer
 			if(fileDialog.ShowDialog() == DialogResult.OK)
 			{
 				fileNamePtr = Marshal.StringToHGlobalAnsi(fileDialog.FileName);
-				fileName    = (sbyte *)(void *)fileNamePtr;
+				fileName    = (sbyte *)fileNamePtr;
 				
                 if (!Native.LoadLighting(this.backend, fileName))
                 {
@@ -1085,7 +1085,7 @@ namespace Viewer
                         MessageBoxButtons.OK, MessageBoxIcon.Error);
                 }
 
-				Marshal.FreeHGlobal((IntPtr)(void *)fileName);
+				Marshal.FreeHGlobal((IntPtr)fileName);
 			}
 		}
 		
