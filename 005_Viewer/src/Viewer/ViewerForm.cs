@@ -998,8 +998,7 @@ namespace Viewer
             }
             else if (e.Button == this.toolBarButtonDefaultView )
             {
-                ToolBarButton button = this.toolBarButtonDefaultView;
-                if (button.Pushed )
+                if (this.toolBarButtonDefaultView.Pushed )
                 {
                     Native.SetCameraPitch(this.backend, Native.DegreesToRadians(40f));
                     Native.SetCameraDistance(this.backend, 28f);
